@@ -1,0 +1,12 @@
+namespace GARRINO.Core
+{
+	/// <summary>
+	/// The background music tracks that can be selected.
+	/// </summary>
+	public enum BGMType
+	{
+		Normal,
+		Result,
+		Scenario,
+	}
+}

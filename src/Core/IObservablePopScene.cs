@@ -1,0 +1,12 @@
+using UniRx;
+
+namespace GARRINO.Core
+{
+	/// <summary>
+	/// Signals a request to pop the current scene.
+	/// </summary>
+	public interface IObservablePopScene
+	{
+		IObservable<Unit> OnPopSceneAsObservable();
+	}
+}

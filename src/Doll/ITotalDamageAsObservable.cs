@@ -1,0 +1,12 @@
+using UniRx;
+
+namespace GARRINO.Doll
+{
+	public interface ITotalDamageAsObservable
+	{
+		/// <summary>
+		/// Publishes the running total of damage taken.
+		/// </summary>
+		IObservable<int> OnTotalDamageAsObservable();
+	}
+}

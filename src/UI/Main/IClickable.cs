@@ -1,0 +1,10 @@
+namespace GARRINO.UI.Main
+{
+	public interface IClickable
+	{
+		/// <summary>
+		/// Performs the click action.
+		/// </summary>
+		void Click();
+	}
+}

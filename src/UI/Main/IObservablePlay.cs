@@ -1,0 +1,12 @@
+using UniRx;
+
+namespace GARRINO.UI.Main
+{
+	public interface IObservablePlay
+	{
+		/// <summary>
+		/// Signals that play has started.
+		/// </summary>
+		IObservable<Unit> OnPlayObservable();
+	}
+}
