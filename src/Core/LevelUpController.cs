@@ -167,7 +167,7 @@ namespace GARRINO.Core
 
             // Runs only after every change subscription exists, so the first point and level
             // values it pushes reach the text and the buttons.
-            _core.Initialize ();
+            _core.Initialize (this);
 
 			// The first-upgrade tutorial shows only after the result tutorial and before the whole
 			// tutorial is finished.
@@ -180,13 +180,14 @@ namespace GARRINO.Core
 			SetupPurchaseButtons();
 
 			// For purchase
+			// Ends with this screen, as the purchaser outlives it.
 			CommonController.Instance.OnSuccessPurchaseAsObservable()
 				.Subscribe (_ =>
 				{
 					// Purchases change the stored point total outside the core, so the text is
 					// reread from storage here.
 					pointText.text = Common.PlayerPrefsManager.Point.ToString();
-				});
+				}).AddTo (this);
 
 		    if (Common.PlayerPrefsManager.DoneTutorial && Ad.AdController.CanShowDelayPopUp()) {
 

@@ -31,7 +31,7 @@ namespace GARRINO.Core
         /// those getters must be called before Initialize, or the first OnNext here throws on a
         /// null subject. Anything subscribed after this call misses the initial values.
         /// </summary>
-        public void Initialize()
+        public void Initialize(Component owner)
         {
             var commonController = SingletonMonoBehaviour<CommonController>.Instance;
 
@@ -124,11 +124,12 @@ namespace GARRINO.Core
                 });
 
             // A completed purchase can change the point total, so every button is recomputed.
+            // The purchaser outlives the screen, so the subscription ends with the owner that hands it in.
             SingletonMonoBehaviour<CommonController>.Instance.OnSuccessPurchaseAsObservable()
                 .Subscribe((Unit _) =>
                 {
                     UpdateAllData(moneyAndAmountMasters: moneyAndAmountMasters, trapMasters: trapMasters);
-                });
+                }).AddTo(owner);
         }
 
         public IObservable<int> OnChangePointObservable()

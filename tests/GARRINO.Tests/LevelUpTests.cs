@@ -102,6 +102,26 @@ namespace GARRINO.Tests
         }
 
         [Fact]
+        public void APaidPurchaseOnALaterVisitSavesAndShowsTheNewTotal()
+        {
+            PlayerPrefsManager.Point = 150;
+            Scenes.ShowLevelUp();
+            Engine.Run(1);
+            GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.BackButton).GetComponent<Button>().onClick.Invoke();
+            Engine.Run(1);
+            Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
+
+            Scenes.ShowLevelUp();
+            Engine.Run(1);
+            UnityPurchasing.SetNextPurchasePaid();
+            GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.PurchaseGrid).GetComponentsInChildren<Button>()[1].onClick.Invoke();
+            Engine.Step();
+            Assert.Equal(150 + 1600, PlayerPrefsManager.Point);
+            Assert.Equal("1750", PointText());
+            Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+        }
+
+        [Fact]
         public void DelayPopUpFadesInShowsAdAndClosesOnItsButton()
         {
             Engine.Platform = RuntimePlatform.Android;
