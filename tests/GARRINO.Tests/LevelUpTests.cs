@@ -28,11 +28,11 @@ namespace GARRINO.Tests
         public void UpgradingMoneyPaysCostRaisesLevelAndDisablesWhatCannotBePaid()
         {
             Engine.Platform = RuntimePlatform.Android; // touches reach the Clicker on phones
-            PlayerPrefsManager.Point = 150;
+            PlayerPrefsManager.Point = 100;
             Scenes.ShowLevelUp();
             Engine.Run(1);
             GameObject money = Scenes.LevelUpButtonOf("Money"), amount = Scenes.LevelUpButtonOf("Amount"), bomb = Scenes.LevelUpButtonOf("Bomb");
-            Assert.Equal(new[] { "Lv.1", "100", "150" }, new[] { Shown(money, "Level"), Shown(money, "Cost"), PointText() });
+            Assert.Equal(new[] { "Lv.1", "50", "100" }, new[] { Shown(money, "Level"), Shown(money, "Cost"), PointText() });
             Assert.False(Disabled(money) || Disabled(amount) || Disabled(bomb));
             Assert.Equal(1f, Scenes.LevelUpButtonOf("Saw").transform.Find("Key").GetComponent<Image>().color.a);
 
@@ -40,7 +40,8 @@ namespace GARRINO.Tests
             Assert.Equal(50, PlayerPrefsManager.Point);
             Assert.Equal(2, PlayerPrefsManager.MoneyLevel);
             Assert.Equal(new[] { "Lv.2", "200", "50" }, new[] { Shown(money, "Level"), Shown(money, "Cost"), PointText() });
-            Assert.True(Disabled(money) && Disabled(amount) && Disabled(bomb));
+            Assert.True(Disabled(money) && Disabled(bomb));
+            Assert.False(Disabled(amount));
             Assert.Equal("se_powerup", SeSource().lastPlayedClip.name);
 
             Engine.Run(1);

@@ -66,17 +66,17 @@ namespace GARRINO.Tests
             Click(Tag.UI.Result.UpgradeButton);
             Engine.Run(1);
             Scenes.Tap(Scenes.LevelUpButtonOf("Money"));
-            Assert.Equal(60, PlayerPrefsManager.Point);
+            Assert.Equal(110, PlayerPrefsManager.Point);
             Assert.Equal("160", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
             Click(Tag.UI.LevelUp.BackButton);
             Engine.Run(1);
             Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
-            Assert.Equal("60", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
+            Assert.Equal("110", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
             Click(Tag.UI.Result.NextButton);
             Engine.Run(1);
             Assert.False(SceneManager.GetSceneByName(SceneName.Result).isLoaded);
-            Assert.Equal(60, PlayerPrefsManager.Point);
+            Assert.Equal(110, PlayerPrefsManager.Point);
         }
 
         [Fact]

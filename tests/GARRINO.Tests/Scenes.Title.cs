@@ -89,7 +89,7 @@ namespace GARRINO.Tests
             internal static void RegisterLevelUp(Action<GameObject> onBuilt)
             {
                 var prefab = LevelUpButton(null, "LevelUpButton");
-                Engine.RegisterAsset("Prefabs/LevelUpButton", prefab);
+                Engine.RegisterAsset("Prefabs/LevelUpButton", prefab.gameObject);
                 Register(SceneName.LevelUp, root =>
                 {
                     var t = root.transform;

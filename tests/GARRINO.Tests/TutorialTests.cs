@@ -194,7 +194,7 @@ namespace GARRINO.Tests
         [Fact]
         public void FirstPowerUpUpgradesMoneyAndAmountGoesBackAndTheNextTapLeavesTheResult()
         {
-            var t = FirstResultScreen(190, 140);   // 19 + 140 + the gift of 100 pay for both upgrades (100 + 150)
+            var t = FirstResultScreen(95, 0);   // a weak first day: 10, and the gift of 100 pays for both upgrades (50 + 50)
             Place(Tag.UI.Result.NextButton, new Vector3(-300, -500, 0), new Vector2(200, 80));
             t.Dismiss();
             TutorialScene.Tap(t.Sphere);
@@ -209,6 +209,7 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(300, 120, 1), t.Cube.transform.localScale);
             TutorialScene.Tap(t.Cube);
             Assert.Equal(2, PlayerPrefsManager.MoneyLevel);
+            Assert.Equal(60, PlayerPrefsManager.Point);
             Assert.Equal("se_powerup", LastSE());
             Assert.Equal(new Vector3(150, 270, 0), t.Cube.transform.position);
             TutorialScene.Tap(t.Cube);
@@ -223,8 +224,8 @@ namespace GARRINO.Tests
             TutorialScene.Tap(t.Sphere);
             Assert.Equal("se_button2", LastSE());
             Assert.True(Engine.RunUntil(() => !Loaded(SceneName.LevelUp), 2));
-            Assert.Equal(9, PlayerPrefsManager.Point);
-            Assert.Equal("9", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
+            Assert.Equal(10, PlayerPrefsManager.Point);
+            Assert.Equal("10", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
             // Then Next on the result screen: the tap leaves the result and the Tutorial scene unloads.
             Assert.Equal(new Vector3(-200, -540, 0), t.Sphere.transform.position);
