@@ -29,7 +29,6 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_TimedDestroys = new List<KeyValuePair<Object, float>>();
         static readonly List<Object> s_PendingDestroys = new List<Object>();
         static readonly List<Action> s_NextFrame = new List<Action>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         internal static readonly List<SceneData> s_Scenes = new List<SceneData>();
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
@@ -38,8 +37,6 @@ namespace UnityEngine
         static SceneData s_DontDestroy, s_Active, s_Building;
         static int s_DeferDepth, s_SceneHandles;
         static float s_FixedAccumulator;
-
-        class InvokeEntry { internal MonoBehaviour target; internal string method; internal float time, repeat; }
 
         /// <summary>Raised by Reset, after every object is gone, so stand-ins with static state can clear it.</summary>
         public static event Action OnReset;
@@ -76,7 +73,6 @@ namespace UnityEngine
             RunFixedUpdates();
             Time.s_InFixed = false;
             Broadcast("Update");
-            RunInvokes();
             ResumeCoroutines(w => !(w is WaitForEndOfFrame || w is WaitForFixedUpdate)); // any other value waits one frame, as in Unity
             Broadcast("LateUpdate");
             ResumeCoroutines(w => w is WaitForEndOfFrame);
@@ -91,13 +87,13 @@ namespace UnityEngine
             for (float t = 0; t < maxSeconds; t += FrameTime) { if (condition()) return true; Step(); }
             return condition();
         }
-        /// <summary>True while a scene load or unload, a coroutine (but UniRx's endless micro-coroutine runners), a timed
-        /// destroy or an Invoke is waiting.</summary>
+        /// <summary>True while a scene load or unload, a coroutine (but UniRx's endless micro-coroutine runners) or a
+        /// timed destroy is waiting.</summary>
         public static bool Pending
         {
             get
             {
-                return s_NextFrame.Count > 0 || s_TimedDestroys.Count > 0 || s_Invokes.Count > 0
+                return s_NextFrame.Count > 0 || s_TimedDestroys.Count > 0
                     || s_Coroutines.Any(c => !c.m_Done && !c.m_Routine.GetType().Name.Contains("MicroCoroutine"));
             }
         }
@@ -107,7 +103,7 @@ namespace UnityEngine
         {
             foreach (var g in s_Objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
             s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_TimedDestroys.Clear(); s_PendingDestroys.Clear();
-            s_NextFrame.Clear(); s_Invokes.Clear(); s_Scenes.Clear(); s_Builders.Clear(); s_Assets.Clear(); s_AwakeQueue.Clear();
+            s_NextFrame.Clear(); s_Scenes.Clear(); s_Builders.Clear(); s_Assets.Clear(); s_AwakeQueue.Clear();
             s_DontDestroy = s_Active = s_Building = null; s_DeferDepth = 0; s_FixedAccumulator = 0;
             Resources.ClearCache();
             Time.ResetTime();
@@ -313,22 +309,6 @@ namespace UnityEngine
             foreach (var a in list)
             {
                 try { a(); } catch (Exception e) { Debug.LogException(e); }
-            }
-        }
-
-        // Invoke ---------------------------------------------------------------------------------------------
-        internal static void InvokeLater(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            s_Invokes.Add(new InvokeEntry { target = mb, method = method, time = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour mb, string method) { s_Invokes.RemoveAll(e => e.target == mb && (method == null || e.method == method)); }
-        static void RunInvokes()
-        {
-            foreach (var e in s_Invokes.Where(e => Time.time >= e.time).ToList())
-            {
-                if (e.target == null) { s_Invokes.Remove(e); continue; }
-                if (e.repeat > 0) e.time += e.repeat; else s_Invokes.Remove(e);
-                if (e.target.isActiveAndEnabled) Invoke(e.target, e.method, null, false);
             }
         }
 

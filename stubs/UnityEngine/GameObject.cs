@@ -6,8 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum SendMessageOptions { RequireReceiver = 0 }
 
     public sealed class GameObject : Object
     {
@@ -17,7 +16,6 @@ namespace UnityEngine
         internal bool m_IsAsset;
         Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes, true) { }
         public GameObject(string name, params Type[] components) : this(name, components, true) { }
 
@@ -35,13 +33,10 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return !m_Destroyed && m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); } }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(m_Transform.root.gameObject.m_Scene); } }
         public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SetActive(bool value)
@@ -86,8 +81,7 @@ namespace UnityEngine
             }
             if (requirements)
                 foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                        if (req != null && GetComponent(req) == null) AddComponentInternal(req, true);
+                    if (GetComponent(r.m_Type0) == null) AddComponentInternal(r.m_Type0, true);
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             m_Components.Add(c);
@@ -110,23 +104,14 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type); }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public Component[] GetComponents(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T[] GetComponents<T>() { return m_Components.Where(c => !c.m_Destroyed && c is T).Cast<T>().ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type) { return (Component)(object)GetComponentsInChildren<Component>(false).FirstOrDefault(c => type.IsInstanceOfType(c)); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return Hierarchy().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
-        }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return Hierarchy().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents(type)).ToArray();
         }
         public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -138,9 +123,7 @@ namespace UnityEngine
         }
 
         // Messages -------------------------------------------------------------------------------------------
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -150,16 +133,8 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in Hierarchy().ToList()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
 
         // Look-ups -------------------------------------------------------------------------------------------
-        public static GameObject Find(string name)
-        {
-            return Engine.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {

@@ -11,28 +11,15 @@ using System.Reflection;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class PropertyAttribute : Attribute { }
-    public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-    public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
-
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
-    public class UnityException : Exception { public UnityException(string message) : base(message) { } }
 
     public class Object
     {
@@ -42,8 +29,6 @@ namespace UnityEngine
         internal bool m_Destroyed, m_Destroying;
 
         public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_InstanceID; }
         public override int GetHashCode() { return m_InstanceID; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -62,14 +47,11 @@ namespace UnityEngine
             return ReferenceEquals(x, y);
         }
         public static bool operator !=(Object x, Object y) { return !(x == y); }
-        public static implicit operator bool(Object exists) { return !IsNull(exists); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
         [Obsolete("use Object.Destroy instead.")] public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        [Obsolete("use Object.Destroy instead.")] public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
@@ -83,22 +65,10 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
         // Instantiate ---------------------------------------------------------------------------------------
-        public static Object Instantiate(Object original) { return Clone(original, null, true); }
         public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false); }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            var clone = Clone(original, parent, true);
-            var t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
         static Object Clone(Object original, Transform parent, bool worldSpace)
         {
