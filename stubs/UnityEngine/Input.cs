@@ -4,15 +4,11 @@
 // button until the end of the next frame that Engine.Step runs.
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Ended = 3 }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -21,13 +17,12 @@ namespace UnityEngine
         const int Buttons = 3;
         static readonly bool[] s_Held = new bool[Buttons];
         // The frame (Time.frameCount when set, plus one) through which the Down/Up flag holds; -1 = none.
-        static readonly int[] s_DownUntil = { -1, -1, -1 }, s_UpUntil = { -1, -1, -1 };
-        static Touch[] s_Touches = new Touch[0];
+        static readonly int[] s_DownUntil = new int[Buttons], s_UpUntil = new int[Buttons];
+        static Touch[] s_Touches;
+
+        static Input() { ResetInput(); }
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool mousePresent { get { return true; } }
-        public static bool touchSupported { get { return Application.isMobilePlatform; } }
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static bool GetMouseButton(int button) { return Valid(button) && s_Held[button]; }
         public static bool GetMouseButtonDown(int button) { return Valid(button) && Time.frameCount <= s_DownUntil[button]; }
@@ -39,7 +34,6 @@ namespace UnityEngine
         }
 
         public static int touchCount { get { return s_Touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static Touch GetTouch(int index)
         {
             if (index < 0 || index >= s_Touches.Length) throw new System.ArgumentException("Index out of bounds.");
@@ -64,7 +58,6 @@ namespace UnityEngine
             for (int i = 0; i < Buttons; i++) { s_Held[i] = false; s_DownUntil[i] = s_UpUntil[i] = -1; }
             s_Touches = new Touch[0];
             mousePosition = Vector3.zero;
-            multiTouchEnabled = true;
         }
     }
 }

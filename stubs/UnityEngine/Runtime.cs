@@ -14,19 +14,16 @@ namespace UnityEngine
     {
         internal static bool s_InFixed;
         static float s_DeltaTime, s_UnscaledDeltaTime;
-        public static float timeScale { get; set; } = 1f;
+        static Time() { ResetTime(); }
+        public static float timeScale { get; set; }
         public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : s_DeltaTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; set; }
         public static float fixedTime { get; internal set; }
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static int frameCount { get; private set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void BeginFrame(float step)
         {
@@ -45,47 +42,30 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
-    public interface ILogHandler
+    public interface ILogger
     {
-        void LogFormat(LogType logType, Object context, string format, params object[] args);
-        void LogException(Exception exception, Object context);
-    }
-
-    public interface ILogger : ILogHandler
-    {
-        LogType filterLogType { get; set; }
-        bool logEnabled { get; set; }
+        LogType filterLogType { set; }
         void Log(object message);
-        void Log(LogType logType, object message);
     }
 
     public class Logger : ILogger
     {
         public LogType filterLogType { get; set; } = LogType.Log;
-        public bool logEnabled { get; set; } = true;
-        public ILogHandler logHandler { get; set; }
-
         public bool IsLogTypeAllowed(LogType logType)
         {
-            if (!logEnabled) return false;
             if (logType == LogType.Exception || filterLogType == LogType.Exception) return true;
             return logType <= filterLogType;
         }
         public void Log(object message) { Log(LogType.Log, message); }
         public void Log(LogType logType, object message) { if (IsLogTypeAllowed(logType)) Debug.Write(logType, message == null ? "Null" : message.ToString(), null); }
-        public void Log(string tag, object message) { Log(LogType.Log, tag + ": " + message); }
-        public void LogWarning(string tag, object message) { Log(LogType.Warning, tag + ": " + message); }
-        public void LogError(string tag, object message) { Log(LogType.Error, tag + ": " + message); }
-        public void LogFormat(LogType logType, Object context, string format, params object[] args) { Log(logType, string.Format(format, args)); }
-        public void LogException(Exception exception, Object context) { if (logEnabled) Debug.Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
+        public void LogException(Exception exception, Object context) { Debug.Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
     }
 
     public static class Debug
     {
         static readonly Logger s_Logger = new Logger();
-        public static ILogger unityLogger { get { return s_Logger; } }
         [Obsolete("Debug.logger is obsolete. Please use Debug.unityLogger instead")]
         public static ILogger logger { get { return s_Logger; } }
         public static bool isDebugBuild { get { return true; } }
@@ -98,33 +78,18 @@ namespace UnityEngine
 
         public static void Log(object message) { s_Logger.Log(LogType.Log, message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { s_Logger.Log(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { s_Logger.Log(LogType.Error, message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { s_Logger.LogException(exception, null); }
         public static void LogException(Exception exception, Object context) { s_Logger.LogException(exception, context); }
-        public static void Assert(bool condition) { if (!condition) s_Logger.Log(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) s_Logger.Log(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void Break() { }
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20
+        OSXEditor = 0, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
     }
-
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -139,21 +104,7 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform { get { return Engine.Platform; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static bool isFocused { get { return true; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-        public static string version { get { return "1.0"; } }
-        public static string unityVersion { get { return "5.6.0f3"; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
     }
 
     /// <summary>PlayerPrefs kept in a JSON file in the folder named by PLAYERPREFS_DIR (default ~/.config/unity3d-standin).</summary>
@@ -210,13 +161,10 @@ namespace UnityEngine
         public static int GetInt(string key) { return Get(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
         public static void SetFloat(string key, float value) { Set(key, value); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
         public static void SetString(string key, string value) { Set(key, value); }
-        public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         /// <summary>Not Unity's: drops the in-memory copy so the next read loads the file again (a new run).</summary>
         public static void Reload() { s_Values = null; }
@@ -225,12 +173,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly string m_Text;
-        readonly byte[] m_Bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Text = text; m_Bytes = System.Text.Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(byte[] bytes) { m_Bytes = bytes; m_Text = System.Text.Encoding.UTF8.GetString(bytes); }
+        public TextAsset(string text) { m_Text = text; }
+        internal TextAsset(byte[] bytes) { m_Text = System.Text.Encoding.UTF8.GetString(bytes); }
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return m_Bytes; } }
         public override string ToString() { return m_Text; }
     }
 
@@ -246,13 +191,20 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; internal set; }
-        public Rect rect { get { return new Rect(0, 0, texture != null ? texture.width : 0, texture != null ? texture.height : 0); } }
+        Vector2 m_Pivot;   // as given to Create: a fraction of the rect, (0, 0) its bottom left corner
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
         public float pixelsPerUnit { get { return 100f; } }
-        public Vector2 pivot { get { return rect.size / 2; } }
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite { texture = texture }; }
+        /// <summary>The rect in world units, centred so that the pivot sits at the origin, as in Unity.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0);
+                return new Bounds(new Vector3((0.5f - m_Pivot.x) * size.x, (0.5f - m_Pivot.y) * size.y, 0), size);
+            }
+        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, m_Pivot = pivot }; }
     }
 
     public sealed class AudioClip : Object
@@ -285,7 +237,6 @@ namespace UnityEngine
         }
 
         public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             var result = new List<Object>();
@@ -307,7 +258,7 @@ namespace UnityEngine
                 var bytes = File.ReadAllBytes(file);
                 int w = 0, h = 0;
                 if (ext == ".png" && bytes.Length >= 24) { w = bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19]; h = bytes[20] << 24 | bytes[21] << 16 | bytes[22] << 8 | bytes[23]; }
-                asset = new Sprite { texture = new Texture2D(w, h) { name = Path.GetFileNameWithoutExtension(file) } };
+                asset = Sprite.Create(new Texture2D(w, h) { name = Path.GetFileNameWithoutExtension(file) }, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
             }
             else if (ext == ".wav")
             {
@@ -326,17 +277,12 @@ namespace UnityEngine
             if (asset != null) { asset.name = Path.GetFileNameWithoutExtension(file); s_Cache[file] = asset; }
             return asset;
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
