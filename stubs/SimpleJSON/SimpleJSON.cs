@@ -1,6 +1,6 @@
 // Stands in for SimpleJSON (namespace SimpleJSON): JSON.Parse and the node tree the game reads (this[string],
-// this[int], Children, Value, AsInt, AsFloat, AsArray, string conversion). Parsing is handed to
-// System.Text.Json. A missing key or index gives a node that compares equal to null, converts to a null
+// Children, Value, AsInt, AsFloat, AsArray, string conversion). Parsing is handed to
+// System.Text.Json. A missing key gives a node that compares equal to null, converts to a null
 // string, reads 0 and can be indexed again. (JSONBinaryTag stays in src/SimpleJSON.)
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,7 +21,6 @@ namespace SimpleJSON
     public abstract class JSONNode
     {
         public virtual JSONNode this[string aKey] { get { return new JSONLazyCreator(); } }
-        public virtual JSONNode this[int aIndex] { get { return new JSONLazyCreator(); } }
         public virtual IEnumerable<JSONNode> Children { get { yield break; } }
         public virtual string Value { get { return ""; } }
         internal virtual bool IsNull { get { return false; } }
@@ -100,11 +99,6 @@ namespace SimpleJSON
             get { JSONNode n; return _dict.TryGetValue(aKey, out n) ? n : new JSONLazyCreator(); }
         }
 
-        public override JSONNode this[int aIndex]
-        {
-            get { return aIndex >= 0 && aIndex < _keys.Count ? _dict[_keys[aIndex]] : new JSONLazyCreator(); }
-        }
-
         public override IEnumerable<JSONNode> Children { get { foreach (var k in _keys) yield return _dict[k]; } }
     }
 
@@ -113,11 +107,6 @@ namespace SimpleJSON
         readonly List<JSONNode> _list = new List<JSONNode>();
 
         internal void Add(JSONNode node) { _list.Add(node); }
-
-        public override JSONNode this[int aIndex]
-        {
-            get { return aIndex >= 0 && aIndex < _list.Count ? _list[aIndex] : new JSONLazyCreator(); }
-        }
 
         public override IEnumerable<JSONNode> Children { get { foreach (var n in _list) yield return n; } }
     }

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Answer<object>(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
-        public void CallStatic(string methodName, params object[] args) { Answer<object>(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
         public virtual void Dispose() { }
 

@@ -1,5 +1,5 @@
 // Plain stand-in for Unity's AudioSource and AudioListener. No sound is made: a source keeps its settings and
-// its play state (playing from Play until Stop or Pause, or until a non-looping clip's length has passed in
+// its play state (playing from Play until Stop, or until a non-looping clip's length has passed in
 // game time), and records the last clip it played for tests.
 namespace UnityEngine
 {
@@ -13,8 +13,7 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         [field: SerializeField] public float pitch { get; set; } = 1f;
         [field: SerializeField] public bool loop { get; set; }
-        [field: SerializeField] public bool mute { get; set; }
-        [field: SerializeField] public bool playOnAwake { get; set; } = true;
+        public bool playOnAwake { get; } = true;
         public float time { get; set; }
 
         /// <summary>Not Unity's: the clip of the last Play or PlayOneShot (null until one).</summary>
@@ -38,8 +37,6 @@ namespace UnityEngine
             m_Playing = true; m_StartTime = Time.time; lastPlayedClip = clip;
         }
         public void Stop() { m_Playing = false; time = 0; }
-        public void Pause() { if (isPlaying) { time += Elapsed; m_Playing = false; } }
-        public void UnPause() { if (clip != null) { m_Playing = true; m_StartTime = Time.time; } }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) lastPlayedClip = clip; }
 
@@ -47,10 +44,5 @@ namespace UnityEngine
         internal override void OnDisabledInternal() { Stop(); }
     }
 
-    public sealed class AudioListener : Behaviour
-    {
-        static AudioListener() { Engine.OnReset += () => { volume = 1f; pause = false; }; }
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
+    public sealed class AudioListener : Behaviour { }
 }

@@ -20,8 +20,6 @@ namespace UnityEngine.Events
         internal void Add(Delegate call) { if (call != null) m_Calls.Add(call); }
         internal void Remove(Delegate call) { m_Calls.RemoveAll(d => d.Equals(call)); }
         internal Delegate[] Calls() { return m_Calls.ToArray(); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
         public override string ToString() { return base.ToString() + " " + GetType().FullName; }
     }
 
@@ -46,7 +44,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in Calls()) d(arg0, arg1); }
     }
 
     [Serializable]
@@ -54,7 +51,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> d in Calls()) d(arg0, arg1, arg2); }
     }
 
     [Serializable]
@@ -62,6 +58,5 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (UnityAction<T0, T1, T2, T3> d in Calls()) d(arg0, arg1, arg2, arg3); }
     }
 }

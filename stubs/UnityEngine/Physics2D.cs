@@ -20,13 +20,11 @@ namespace UnityEngine
         public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
         [field: SerializeField] public bool simulated { get; set; } = true;
         [field: SerializeField] public float gravityScale { get; set; } = 1f;
-        public float mass { get { return m_Mass; } set { m_Mass = Mathf.Max(value, 0.0001f); } }
-        /// <summary>Kept as set (Unity derives it from the colliders); used by AddTorque and AddForceAtPosition.</summary>
-        [field: SerializeField] public float inertia { get; set; } = 1f;
+        public float mass { get { return m_Mass; } }
+        /// <summary>1 (Unity derives it from the colliders); used by AddTorque and AddForceAtPosition.</summary>
+        public float inertia { get; } = 1f;
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        [field: SerializeField] public float drag { get; set; }
-        [field: SerializeField] public float angularDrag { get; set; } = 0.05f;
         [field: SerializeField] public Vector2 centerOfMass { get; set; }
         public Vector2 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
@@ -53,7 +51,8 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        [field: SerializeField] public bool isTrigger { get; set; }
+        /// <summary>Nothing is simulated, so whether the collider is a trigger changes nothing.</summary>
+        public bool isTrigger { set { } }
         [field: SerializeField] public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 
@@ -87,7 +86,7 @@ namespace UnityEngine
 
     public sealed class CircleCollider2D : Collider2D
     {
-        [field: SerializeField] public float radius { get; set; } = 0.5f;
+        public float radius { get; } = 0.5f;
         public override Bounds bounds
         {
             get
@@ -103,13 +102,12 @@ namespace UnityEngine
     {
         [SerializeField] List<Vector2[]> m_Paths = new List<Vector2[]> { new Vector2[0] };
 
-        public Vector2[] points { get { return GetPath(0); } set { SetPath(0, value); } }
+        public Vector2[] points { set { SetPath(0, value); } }
         public int pathCount
         {
             get { return m_Paths.Count; }
             set { while (m_Paths.Count < value) m_Paths.Add(new Vector2[0]); if (value < m_Paths.Count) m_Paths.RemoveRange(value, m_Paths.Count - value); }
         }
-        public Vector2[] GetPath(int index) { return (Vector2[])m_Paths[index].Clone(); }
         public void SetPath(int index, Vector2[] points)
         {
             if (index >= pathCount) pathCount = index + 1;
@@ -121,112 +119,52 @@ namespace UnityEngine
     public sealed class EdgeCollider2D : Collider2D
     {
         [SerializeField] Vector2[] m_Points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
-        public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = (Vector2[])(value ?? new Vector2[0]).Clone(); } }
         internal override IEnumerable<Vector2> LocalPoints() { return m_Points.Select(p => p + offset); }
     }
 
-    [Serializable]
-    public struct JointAngleLimits2D
-    {
-        public float min { get; set; }
-        public float max { get; set; }
-    }
+    public class Joint2D : Behaviour { }
 
-    [Serializable]
-    public struct JointMotor2D
-    {
-        public float motorSpeed { get; set; }
-        public float maxMotorTorque { get; set; }
-    }
+    public class AnchoredJoint2D : Joint2D { }
 
-    public class Joint2D : Behaviour
-    {
-        [field: SerializeField] public Rigidbody2D connectedBody { get; set; }
-        public Rigidbody2D attachedRigidbody { get { return GetComponent<Rigidbody2D>(); } }
-        [field: SerializeField] public bool enableCollision { get; set; }
-        [field: SerializeField] public float breakForce { get; set; } = float.PositiveInfinity;
-        [field: SerializeField] public float breakTorque { get; set; } = float.PositiveInfinity;
-    }
+    public sealed class HingeJoint2D : AnchoredJoint2D { }
 
-    public class AnchoredJoint2D : Joint2D
-    {
-        [field: SerializeField] public Vector2 anchor { get; set; }
-        [field: SerializeField] public Vector2 connectedAnchor { get; set; }
-        [field: SerializeField] public bool autoConfigureConnectedAnchor { get; set; } = true;
-    }
-
-    public sealed class HingeJoint2D : AnchoredJoint2D
-    {
-        [field: SerializeField] public bool useLimits { get; set; }
-        [field: SerializeField] public JointAngleLimits2D limits { get; set; }
-        [field: SerializeField] public bool useMotor { get; set; }
-        [field: SerializeField] public JointMotor2D motor { get; set; }
-    }
-
-    /// <summary>A contact of a Collision2D; its members are settable so that a host or test can build one.</summary>
+    /// <summary>A contact of a Collision2D, built by the host or a test; only its point is read.</summary>
     public struct ContactPoint2D
     {
         public ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider = null, Collider2D otherCollider = null) : this()
         {
-            this.point = point; this.normal = normal; this.collider = collider; this.otherCollider = otherCollider;
+            this.point = point;
         }
         public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     /// <summary>What OnCollision*2D receives; built by the host or a test (public constructor and setters).</summary>
     public class Collision2D
     {
-        Rigidbody2D m_Rigidbody;
         ContactPoint2D[] m_Contacts = new ContactPoint2D[0];
 
-        public Collision2D() { }
         public Collision2D(Collider2D collider, Collider2D otherCollider, params ContactPoint2D[] contacts)
         {
-            this.collider = collider; this.otherCollider = otherCollider; this.contacts = contacts;
+            this.collider = collider; this.contacts = contacts;
         }
 
         /// <summary>The other object's collider.</summary>
         public Collider2D collider { get; set; }
-        /// <summary>The receiving object's own collider.</summary>
-        public Collider2D otherCollider { get; set; }
-        public Rigidbody2D rigidbody { get { return m_Rigidbody ?? (collider != null ? collider.attachedRigidbody : null); } set { m_Rigidbody = value; } }
-        public Rigidbody2D otherRigidbody { get { return otherCollider != null ? otherCollider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
         public ContactPoint2D[] contacts { get { return m_Contacts; } set { m_Contacts = value ?? new ContactPoint2D[0]; } }
-        public int contactCount { get { return m_Contacts.Length; } }
-        public Vector2 relativeVelocity { get; set; }
-        public bool enabled { get; set; } = true;
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public Vector2 centroid { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
         public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
-        static Physics2D() { Engine.OnReset += () => gravity = new Vector2(0, -9.81f); }
-        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             return Hits(origin, direction, distance, layerMask).FirstOrDefault();
@@ -241,28 +179,24 @@ namespace UnityEngine
             foreach (var col in Object.FindObjectsOfType<Collider2D>())
             {
                 if (!col.enabled || (layerMask & (1 << col.gameObject.layer)) == 0) continue;
-                if (RayBox(origin, dir, col.bounds, out float t, out Vector2 normal) && t <= distance)
-                {
-                    var p = origin + dir * t;
-                    hits.Add(new RaycastHit2D { collider = col, point = p, centroid = p, normal = normal, distance = t, fraction = float.IsInfinity(distance) ? 0f : (distance > 0 ? t / distance : 0f) });
-                }
+                if (RayBox(origin, dir, col.bounds, out float t) && t <= distance)
+                    hits.Add(new RaycastHit2D { collider = col, point = origin + dir * t, distance = t });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
         // Slab test of the ray against the box in x/y; a ray that starts inside hits at its origin.
-        static bool RayBox(Vector2 o, Vector2 d, Bounds b, out float tHit, out Vector2 normal)
+        static bool RayBox(Vector2 o, Vector2 d, Bounds b, out float tHit)
         {
             float tMin = 0f, tMax = float.PositiveInfinity;
-            normal = -d; tHit = 0;
+            tHit = 0;
             for (int i = 0; i < 2; i++)
             {
                 float lo = b.min[i], hi = b.max[i], oi = o[i], di = d[i];
                 if (Math.Abs(di) < 1e-9f) { if (oi < lo || oi > hi) return false; continue; }
                 float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
-                var n = i == 0 ? new Vector2(-Math.Sign(di), 0) : new Vector2(0, -Math.Sign(di));
                 if (t1 > t2) { var tmp = t1; t1 = t2; t2 = tmp; }
-                if (t1 > tMin) { tMin = t1; normal = n; }
+                if (t1 > tMin) tMin = t1;
                 if (t2 < tMax) tMax = t2;
                 if (tMin > tMax) return false;
             }
@@ -275,14 +209,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         [field: SerializeField] public bool enabled { get; set; } = true;
-        [field: SerializeField] public bool isTrigger { get; set; }
     }
 
-    public class Collision
-    {
-        public Collider collider { get; set; }
-        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Vector3 relativeVelocity { get; set; }
-    }
+    public class Collision { }
 }

@@ -11,10 +11,10 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { ProductUnavailable, UserCancelled }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IStoreListener
     {
@@ -26,23 +26,17 @@ namespace UnityEngine.Purchasing
 
     public interface IStoreController
     {
-        ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
-    public interface IStoreExtension { }
-    public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
+    public interface IExtensionProvider { }
     public interface IPurchasingModule { }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
+        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; }
         public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
         public string id { get; private set; }
-        public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
         public override bool Equals(object obj) { return obj is ProductDefinition d && d.id == id; }
         public override int GetHashCode() { return id.GetHashCode(); }
     }
@@ -52,19 +46,14 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition, bool available) { this.definition = definition; availableToPurchase = available; }
         public ProductDefinition definition { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public string transactionID { get; internal set; }
-        public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
     {
         readonly Product[] m_Products;
         internal ProductCollection(IEnumerable<Product> products) { m_Products = products.ToArray(); }
-        public Product[] all { get { return m_Products; } }
         public HashSet<Product> set { get { return new HashSet<Product>(m_Products); } }
         public Product WithID(string id) { return m_Products.FirstOrDefault(p => p.definition.id == id); }
-        public Product WithStoreSpecificID(string id) { return m_Products.FirstOrDefault(p => p.definition.storeSpecificId == id); }
     }
 
     public class PurchaseEventArgs
@@ -76,7 +65,6 @@ namespace UnityEngine.Purchasing
     public class IDs : IEnumerable<KeyValuePair<string, string>>
     {
         readonly Dictionary<string, string> m_Dic = new Dictionary<string, string>();
-        public void Add(string id, params string[] stores) { foreach (var s in stores) m_Dic[s] = id; }
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return m_Dic.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
@@ -85,7 +73,6 @@ namespace UnityEngine.Purchasing
     {
         static readonly StandardPurchasingModule s_Instance = new StandardPurchasingModule();
         public static StandardPurchasingModule Instance() { return s_Instance; }
-        public bool useFakeStoreAlways { get; set; }
     }
 
     public class ConfigurationBuilder
@@ -120,10 +107,8 @@ namespace UnityEngine.Purchasing
         sealed class Controller : IStoreController, IExtensionProvider
         {
             readonly IStoreListener m_Listener;
-            int m_Transactions;
             public Controller(IStoreListener listener, IEnumerable<Product> products) { m_Listener = listener; this.products = new ProductCollection(products); }
             public ProductCollection products { get; private set; }
-            public T GetExtension<T>() where T : IStoreExtension { return default(T); }
             public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId, ProductType.Consumable), false)); }
             public void InitiatePurchase(Product product)
             {
@@ -140,12 +125,9 @@ namespace UnityEngine.Purchasing
                     return;
                 }
                 s_NextPaid = false;
-                product.transactionID = "transaction." + (++m_Transactions);
-                product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\"}";
                 Debug.Log("UnityPurchasing: purchase of " + product.definition.id + " paid");
                 m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
-            public void ConfirmPendingPurchase(Product product) { }
         }
     }
 }

@@ -16,22 +16,16 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_Data != null ? m_Data.name : null; } }
         public bool isLoaded { get { return m_Data != null && m_Data.loaded; } }
         public int handle { get { return m_Data != null ? m_Data.handle : 0; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-        public bool IsValid() { return m_Data != null; }
         public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : Engine.RootsOf(m_Data); }
 
-        public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Data != b.m_Data; }
         public override bool Equals(object other) { return other is Scene s && s.m_Data == m_Data; }
         public override int GetHashCode() { return handle; }
-        internal SceneData Data { get { return m_Data; } }
     }
 
     public static class SceneManager
     {
         public static int sceneCount { get { return Engine.s_Scenes.Count; } }
         public static Scene GetSceneAt(int index) { return new Scene(Engine.s_Scenes[index]); }
-        public static Scene GetActiveScene() { return new Scene(Engine.s_Scenes.Count > 0 ? Engine.ActiveSceneData() : null); }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.s_Scenes.FirstOrDefault(s => s.name == name)); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -39,8 +33,5 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.LoadScene(sceneName, mode, false); }
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Engine.UnloadScene(Engine.s_Scenes.FirstOrDefault(s => s.name == sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return Engine.UnloadScene(scene.Data); }
-        [Obsolete("Use SceneManager.UnloadSceneAsync.")]
-        public static bool UnloadScene(string sceneName) { return UnloadSceneAsync(sceneName) != null; }
     }
 }

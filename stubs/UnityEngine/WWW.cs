@@ -1,10 +1,9 @@
-// Plain stand-in for Unity's WWW and WWWForm, used by UniRx's ObservableWWW: a WWW really fetches its URL over
+// Plain stand-in for Unity's WWW and WWWForm (an empty form: nothing adds fields), used by UniRx's ObservableWWW: a WWW really fetches its URL over
 // HTTP with System.Net.Http.HttpClient (which honours the HTTP(S)_PROXY/NO_PROXY environment variables) on a
 // background task; the frame loop only reads isDone, and runs in real time while a request is out. A failure or a non-2xx status sets error in Unity's form
 // ("404 Not Found"). Also the AssetBundle and Hash128 types that ObservableWWW names; no bundle is ever loaded.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -27,7 +26,6 @@ namespace UnityEngine
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (postData != null) request.Content = new ByteArrayContent(postData);
             if (postData != null && (headers == null || !headers.Keys.Any(k => k.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))))
@@ -61,11 +59,9 @@ namespace UnityEngine
             finally { m_Done = true; Interlocked.Decrement(ref s_InFlight); }
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return m_Done; } }
         public override bool keepWaiting { get { return !m_Done; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
-        public float uploadProgress { get { return m_Done ? 1f : 0f; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
         public string text { get { return m_Done ? new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF') : ""; } }
@@ -83,60 +79,15 @@ namespace UnityEngine
 
     public class WWWForm
     {
-        readonly List<KeyValuePair<string, byte[]>> m_Fields = new List<KeyValuePair<string, byte[]>>();
-        readonly List<string> m_FileNames = new List<string>(), m_Types = new List<string>();
-        readonly string m_Boundary = Guid.NewGuid().ToString("N");
-        bool m_Multipart;
-
-        public void AddField(string fieldName, string value) { Add(fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-        {
-            m_Multipart = true;
-            Add(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream");
-        }
-        void Add(string name, byte[] data, string fileName, string type)
-        {
-            m_Fields.Add(new KeyValuePair<string, byte[]>(name, data)); m_FileNames.Add(fileName); m_Types.Add(type);
-        }
-
         public Dictionary<string, string> headers
         {
-            get
-            {
-                return new Dictionary<string, string> {
-                    { "Content-Type", m_Multipart ? "multipart/form-data; boundary=\"" + m_Boundary + "\"" : "application/x-www-form-urlencoded" } };
-            }
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
         }
 
-        public byte[] data
-        {
-            get
-            {
-                if (!m_Multipart)
-                    return Encoding.UTF8.GetBytes(string.Join("&", m_Fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(Encoding.UTF8.GetString(f.Value)))));
-                var body = new MemoryStream();
-                Action<string> write = s => { var b = Encoding.UTF8.GetBytes(s); body.Write(b, 0, b.Length); };
-                for (int i = 0; i < m_Fields.Count; i++)
-                {
-                    write("--" + m_Boundary + "\r\n");
-                    write("Content-Type: " + (m_Types[i] ?? "text/plain; charset=\"utf-8\"") + "\r\n");
-                    write("Content-disposition: form-data; name=\"" + m_Fields[i].Key + "\"" + (m_FileNames[i] != null ? "; filename=\"" + m_FileNames[i] + "\"" : "") + "\r\n\r\n");
-                    body.Write(m_Fields[i].Value, 0, m_Fields[i].Value.Length);
-                    write("\r\n");
-                }
-                write("--" + m_Boundary + "--\r\n");
-                return body.ToArray();
-            }
-        }
+        public byte[] data { get { return new byte[0]; } }
     }
 
     public sealed class AssetBundle : Object { }
 
-    public struct Hash128
-    {
-        readonly uint m_U0, m_U1, m_U2, m_U3;
-        public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3) { m_U0 = u32_0; m_U1 = u32_1; m_U2 = u32_2; m_U3 = u32_3; }
-        public override string ToString() { return m_U0.ToString("x8") + m_U1.ToString("x8") + m_U2.ToString("x8") + m_U3.ToString("x8"); }
-    }
+    public struct Hash128 { }
 }
