@@ -21,7 +21,7 @@ namespace DG.Tweening
         /// <summary>The running tweens with this id, or null when there are none.</summary>
         public static List<Tween> TweensById(object id)
         {
-            if (s_component == null) s_active.Clear();   // the engine was reset: its tweens are gone
+            ClearIfNoUpdater();
             var list = s_active.FindAll(t => t.active && Equals(t.id, id));
             return list.Count > 0 ? list : null;
         }
@@ -35,12 +35,19 @@ namespace DG.Tweening
             return list.Count;
         }
 
+        // No updater means a new engine world (first use, or the engine was reset and destroyed the updater with its
+        // tweens): the list starts afresh. True in that case.
+        static bool ClearIfNoUpdater()
+        {
+            if (s_component != null) return false;
+            s_active.Clear();
+            return true;
+        }
+
         internal static void Register(Tween t)
         {
-            if (s_component == null)
+            if (ClearIfNoUpdater())
             {
-                // A new engine world (first use, or the old updater was destroyed): start afresh.
-                s_active.Clear();
                 var go = new GameObject("[DOTween]");
                 s_component = go.AddComponent<DOTweenComponent>();
                 UnityEngine.Object.DontDestroyOnLoad(go);

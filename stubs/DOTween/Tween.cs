@@ -67,10 +67,10 @@ namespace DG.Tweening
             else ApplyAt(_elapsed - loopsDone * duration);
         }
 
+        // Only ever reached while active and not sequenced, so Kill always stops it.
         void Finish()
         {
-            active = false;
-            DOTween.Unregister(this);
+            Kill();
             if (onComplete != null) onComplete();
         }
 

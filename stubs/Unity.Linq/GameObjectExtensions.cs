@@ -3,6 +3,7 @@
 // and a non-generic ForEach (a generic one would clash with Tulip.Extensions.ForEach<T>).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Unity.Linq
@@ -16,11 +17,7 @@ namespace Unity.Linq
         static IEnumerable<GameObject> Walk(GameObject origin, bool self)
         {
             if (origin == null) yield break;
-            if (self) yield return origin;
-            var t = origin.transform;
-            for (int i = 0; i < t.childCount; i++)
-                foreach (var g in Walk(t.GetChild(i).gameObject, true))
-                    yield return g;
+            foreach (var g in self ? origin.Hierarchy() : origin.Hierarchy().Skip(1)) yield return g;
         }
 
         /// <summary>The component T of each object that has one.</summary>

@@ -116,10 +116,14 @@ namespace UnityEngine
         // Objects --------------------------------------------------------------------------------------------
         internal static void Register(GameObject g) { s_Objects.Add(g); g.m_Scene = ActiveSceneData(); }
 
+        /// <summary>What Unity's look-ups find: the live objects of the loaded scenes that are active in the hierarchy.</summary>
         internal static IEnumerable<GameObject> LiveGameObjects()
         {
-            return s_Objects.Where(g => !g.m_Destroyed && !g.m_Destroying && !g.m_IsAsset && g.transform.root.gameObject.m_Scene != null).ToList();
+            return s_Objects.Where(g => Live(g) && g.transform.root.gameObject.m_Scene != null && g.activeInHierarchy).ToList();
         }
+
+        // Neither destroyed nor being destroyed, and not an asset (a registered prefab).
+        static bool Live(GameObject g) { return !g.m_Destroyed && !g.m_Destroying && !g.m_IsAsset; }
 
         internal static SceneData ActiveSceneData()
         {
@@ -187,35 +191,31 @@ namespace UnityEngine
             if (obj is GameObject g)
             {
                 var all = g.Hierarchy().ToList();
-                // As in Unity, an object being destroyed is no longer found, already in its OnDisable/OnDestroy.
-                foreach (var x in all) { x.m_Destroying = true; foreach (var c in x.m_Components) c.m_Destroying = true; }
-                foreach (var b in all.SelectMany(x => x.m_Components).OfType<Behaviour>().ToList()) b.Disabled();
-                foreach (var b in all.SelectMany(x => x.m_Components).OfType<Behaviour>().ToList())
-                    if (b.m_Awoken && !b.m_Destroyed) Message(b, "OnDestroy");
-                foreach (var x in all)
-                {
-                    foreach (var c in x.m_Components) { c.m_Destroyed = true; if (c is Behaviour b) s_Behaviours.Remove(b); }
-                    x.m_Destroyed = true;
-                    s_Objects.Remove(x);
-                }
+                foreach (var x in all) x.m_Destroying = true;
+                DestroyComponents(() => all.SelectMany(x => x.m_Components));
+                foreach (var x in all) { x.m_Destroyed = true; s_Objects.Remove(x); }
                 if (g.transform.m_Parent != null) g.transform.m_Parent.m_Children.Remove(g.transform);
                 s_Coroutines.RemoveAll(c => c.m_Owner == null || c.m_Owner.m_Destroyed);
             }
             else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
             else if (obj is Component c)
             {
-                c.m_Destroying = true;
-                if (c is Behaviour b)
-                {
-                    b.Disabled();
-                    if (b.m_Awoken) Message(b, "OnDestroy");
-                    s_Behaviours.Remove(b);
-                    if (b is MonoBehaviour mb) StopCoroutines(mb);
-                }
-                c.m_Destroyed = true;
+                DestroyComponents(() => new[] { c });
+                if (c is MonoBehaviour mb) StopCoroutines(mb);
                 c.gameObject.m_Components.Remove(c);
             }
             else obj.m_Destroyed = true;
+        }
+
+        // Unity's destroy sequence for components: marked as being destroyed (as in Unity, no longer found, already in
+        // their OnDisable/OnDestroy), then OnDisable, OnDestroy, and gone. The list is read again at each step.
+        static void DestroyComponents(Func<IEnumerable<Component>> components)
+        {
+            foreach (var c in components()) c.m_Destroying = true;
+            foreach (var b in components().OfType<Behaviour>().ToList()) b.Disabled();
+            foreach (var b in components().OfType<Behaviour>().ToList())
+                if (b.m_Awoken && !b.m_Destroyed) Message(b, "OnDestroy");
+            foreach (var c in components().ToList()) { c.m_Destroyed = true; if (c is Behaviour b) s_Behaviours.Remove(b); }
         }
 
         static void RunDestroys()
@@ -334,7 +334,7 @@ namespace UnityEngine
         }
         internal static void StopCoroutines(MonoBehaviour owner)
         {
-            if (owner == null) return;
+            if (ReferenceEquals(owner, null)) return;
             foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner).ToList()) Finish(co);
         }
         static void Finish(Coroutine co) { co.m_Done = true; s_Coroutines.Remove(co); }
@@ -427,7 +427,7 @@ namespace UnityEngine
 
         internal static GameObject[] RootsOf(SceneData scene)
         {
-            return s_Objects.Where(g => !g.m_Destroyed && !g.m_Destroying && !g.m_IsAsset && g.transform.parent == null && g.m_Scene == scene).ToArray();
+            return s_Objects.Where(g => Live(g) && g.transform.parent == null && g.m_Scene == scene).ToArray();
         }
     }
 }

@@ -42,11 +42,18 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
+            ChangeActivation(() => m_ActiveSelf = value);
+        }
+
+        /// <summary>Makes the change (activeSelf or the parent), then activates or deactivates the objects of this
+        /// hierarchy whose activeInHierarchy it turned, in hierarchy order.</summary>
+        internal void ChangeActivation(Action change)
+        {
             var before = Hierarchy().Where(g => g.activeInHierarchy).ToList();
-            m_ActiveSelf = value;
+            change();
             var after = Hierarchy().Where(g => g.activeInHierarchy).ToList();
-            if (value) foreach (var g in after.Except(before).ToList()) g.Activated();
-            else foreach (var g in before.Except(after).ToList()) g.Deactivated();
+            foreach (var g in after.Except(before).ToList()) g.Activated();
+            foreach (var g in before.Except(after).ToList()) g.Deactivated();
         }
 
         internal IEnumerable<GameObject> Hierarchy()
@@ -136,13 +143,7 @@ namespace UnityEngine
 
         // Look-ups -------------------------------------------------------------------------------------------
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return Engine.LiveGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.LiveGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-        }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.LiveGameObjects().Where(g => g.tag == tag).ToArray(); }
     }
 }

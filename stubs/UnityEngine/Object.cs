@@ -58,7 +58,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Engine.LiveGameObjects().Where(g => g.activeInHierarchy)
+            return Engine.LiveGameObjects()
                 .SelectMany(g => type == typeof(GameObject) ? new Object[] { g } : g.m_Components.Where(c => !c.m_Destroyed && !c.m_Destroying && type.IsInstanceOfType(c)).Cast<Object>())
                 .ToArray();
         }

@@ -30,18 +30,16 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             var pos = position; var rot = rotation; var scale = lossyScale;
-            bool wasActive = gameObject.activeInHierarchy;
-            SetParentLocal(p);
-            if (worldPositionStays)
+            gameObject.ChangeActivation(() =>
             {
-                position = pos; rotation = rot;
-                var ps = m_Parent != null ? m_Parent.lossyScale : Vector3.one;
-                m_LocalScale = new Vector3(ps.x != 0 ? scale.x / ps.x : 0, ps.y != 0 ? scale.y / ps.y : 0, ps.z != 0 ? scale.z / ps.z : 0);
-            }
-            bool isActive = gameObject.activeInHierarchy;
-            if (wasActive != isActive)
-                foreach (var g in gameObject.Hierarchy().ToList())
-                    if (g.activeInHierarchy == isActive) { if (isActive) g.Activated(); else g.Deactivated(); }
+                SetParentLocal(p);
+                if (worldPositionStays)
+                {
+                    position = pos; rotation = rot;
+                    var ps = m_Parent != null ? m_Parent.lossyScale : Vector3.one;
+                    m_LocalScale = new Vector3(ps.x != 0 ? scale.x / ps.x : 0, ps.y != 0 ? scale.y / ps.y : 0, ps.z != 0 ? scale.z / ps.z : 0);
+                }
+            });
         }
 
         internal void SetParentLocal(Transform p)
