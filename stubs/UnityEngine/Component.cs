@@ -1,6 +1,5 @@
 // Plain stand-in for Unity's Component, Behaviour and MonoBehaviour (messages found by name, coroutines),
 // and the yield instructions that coroutines wait on.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@
 // what is set and report bounds from their transform (a sprite's bounds scaled by lossyScale, centred at the
 // position); a camera maps screen and viewport points to the world from its transform and Screen's size; Screen is
 // 1080x1920 (portrait) unless the host calls Screen.SetResolution.
-using System.Linq;
 
 namespace UnityEngine
 {

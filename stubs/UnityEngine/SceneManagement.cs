@@ -1,7 +1,6 @@
 // Plain stand-in for UnityEngine.SceneManagement: a scene is made by the builder that the host registered
 // for its name (Engine.RegisterScene); the objects made meanwhile are its roots. A scene with no builder
 // logs Unity's "not in the build" error and gives null.
-using System;
 using System.Linq;
 
 namespace UnityEngine.SceneManagement
