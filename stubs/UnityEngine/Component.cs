@@ -50,8 +50,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
     }
 
     public class YieldInstruction { }

@@ -328,10 +328,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, object routine)
-        {
-            foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner && (c == routine || c.m_Routine == routine)).ToList()) Finish(co);
-        }
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             if (ReferenceEquals(owner, null)) return;
