@@ -29,7 +29,6 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> s_TimedDestroys = new List<KeyValuePair<Object, float>>();
         static readonly List<Object> s_PendingDestroys = new List<Object>();
         static readonly List<Action> s_NextFrame = new List<Action>();
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         internal static readonly List<SceneData> s_Scenes = new List<SceneData>();
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
@@ -38,8 +37,6 @@ namespace UnityEngine
         static SceneData s_DontDestroy, s_Active, s_Building;
         static int s_DeferDepth, s_SceneHandles;
         static float s_FixedAccumulator;
-
-        class InvokeEntry { internal MonoBehaviour target; internal string method; internal float time, repeat; }
 
         /// <summary>Raised by Reset, after every object is gone, so stand-ins with static state can clear it.</summary>
         public static event Action OnReset;
@@ -76,7 +73,6 @@ namespace UnityEngine
             RunFixedUpdates();
             Time.s_InFixed = false;
             Broadcast("Update");
-            RunInvokes();
             ResumeCoroutines(w => !(w is WaitForEndOfFrame || w is WaitForFixedUpdate)); // any other value waits one frame, as in Unity
             Broadcast("LateUpdate");
             ResumeCoroutines(w => w is WaitForEndOfFrame);
@@ -91,13 +87,13 @@ namespace UnityEngine
             for (float t = 0; t < maxSeconds; t += FrameTime) { if (condition()) return true; Step(); }
             return condition();
         }
-        /// <summary>True while a scene load or unload, a coroutine (but UniRx's endless micro-coroutine runners), a timed
-        /// destroy or an Invoke is waiting.</summary>
+        /// <summary>True while a scene load or unload, a coroutine (but UniRx's endless micro-coroutine runners) or a
+        /// timed destroy is waiting.</summary>
         public static bool Pending
         {
             get
             {
-                return s_NextFrame.Count > 0 || s_TimedDestroys.Count > 0 || s_Invokes.Count > 0
+                return s_NextFrame.Count > 0 || s_TimedDestroys.Count > 0
                     || s_Coroutines.Any(c => !c.m_Done && !c.m_Routine.GetType().Name.Contains("MicroCoroutine"));
             }
         }
@@ -107,7 +103,7 @@ namespace UnityEngine
         {
             foreach (var g in s_Objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
             s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_TimedDestroys.Clear(); s_PendingDestroys.Clear();
-            s_NextFrame.Clear(); s_Invokes.Clear(); s_Scenes.Clear(); s_Builders.Clear(); s_Assets.Clear(); s_AwakeQueue.Clear();
+            s_NextFrame.Clear(); s_Scenes.Clear(); s_Builders.Clear(); s_Assets.Clear(); s_AwakeQueue.Clear();
             s_DontDestroy = s_Active = s_Building = null; s_DeferDepth = 0; s_FixedAccumulator = 0;
             Resources.ClearCache();
             Time.ResetTime();
@@ -120,10 +116,14 @@ namespace UnityEngine
         // Objects --------------------------------------------------------------------------------------------
         internal static void Register(GameObject g) { s_Objects.Add(g); g.m_Scene = ActiveSceneData(); }
 
+        /// <summary>What Unity's look-ups find: the live objects of the loaded scenes that are active in the hierarchy.</summary>
         internal static IEnumerable<GameObject> LiveGameObjects()
         {
-            return s_Objects.Where(g => !g.m_Destroyed && !g.m_Destroying && !g.m_IsAsset && g.transform.root.gameObject.m_Scene != null).ToList();
+            return s_Objects.Where(g => Live(g) && g.transform.root.gameObject.m_Scene != null && g.activeInHierarchy).ToList();
         }
+
+        // Neither destroyed nor being destroyed, and not an asset (a registered prefab).
+        static bool Live(GameObject g) { return !g.m_Destroyed && !g.m_Destroying && !g.m_IsAsset; }
 
         internal static SceneData ActiveSceneData()
         {
@@ -191,35 +191,31 @@ namespace UnityEngine
             if (obj is GameObject g)
             {
                 var all = g.Hierarchy().ToList();
-                // As in Unity, an object being destroyed is no longer found, already in its OnDisable/OnDestroy.
-                foreach (var x in all) { x.m_Destroying = true; foreach (var c in x.m_Components) c.m_Destroying = true; }
-                foreach (var b in all.SelectMany(x => x.m_Components).OfType<Behaviour>().ToList()) b.Disabled();
-                foreach (var b in all.SelectMany(x => x.m_Components).OfType<Behaviour>().ToList())
-                    if (b.m_Awoken && !b.m_Destroyed) Message(b, "OnDestroy");
-                foreach (var x in all)
-                {
-                    foreach (var c in x.m_Components) { c.m_Destroyed = true; if (c is Behaviour b) s_Behaviours.Remove(b); }
-                    x.m_Destroyed = true;
-                    s_Objects.Remove(x);
-                }
+                foreach (var x in all) x.m_Destroying = true;
+                DestroyComponents(() => all.SelectMany(x => x.m_Components));
+                foreach (var x in all) { x.m_Destroyed = true; s_Objects.Remove(x); }
                 if (g.transform.m_Parent != null) g.transform.m_Parent.m_Children.Remove(g.transform);
                 s_Coroutines.RemoveAll(c => c.m_Owner == null || c.m_Owner.m_Destroyed);
             }
             else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
             else if (obj is Component c)
             {
-                c.m_Destroying = true;
-                if (c is Behaviour b)
-                {
-                    b.Disabled();
-                    if (b.m_Awoken) Message(b, "OnDestroy");
-                    s_Behaviours.Remove(b);
-                    if (b is MonoBehaviour mb) StopCoroutines(mb);
-                }
-                c.m_Destroyed = true;
+                DestroyComponents(() => new[] { c });
+                if (c is MonoBehaviour mb) StopCoroutines(mb);
                 c.gameObject.m_Components.Remove(c);
             }
             else obj.m_Destroyed = true;
+        }
+
+        // Unity's destroy sequence for components: marked as being destroyed (as in Unity, no longer found, already in
+        // their OnDisable/OnDestroy), then OnDisable, OnDestroy, and gone. The list is read again at each step.
+        static void DestroyComponents(Func<IEnumerable<Component>> components)
+        {
+            foreach (var c in components()) c.m_Destroying = true;
+            foreach (var b in components().OfType<Behaviour>().ToList()) b.Disabled();
+            foreach (var b in components().OfType<Behaviour>().ToList())
+                if (b.m_Awoken && !b.m_Destroyed) Message(b, "OnDestroy");
+            foreach (var c in components().ToList()) { c.m_Destroyed = true; if (c is Behaviour b) s_Behaviours.Remove(b); }
         }
 
         static void RunDestroys()
@@ -316,22 +312,6 @@ namespace UnityEngine
             }
         }
 
-        // Invoke ---------------------------------------------------------------------------------------------
-        internal static void InvokeLater(MonoBehaviour mb, string method, float time, float repeat)
-        {
-            s_Invokes.Add(new InvokeEntry { target = mb, method = method, time = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour mb, string method) { s_Invokes.RemoveAll(e => e.target == mb && (method == null || e.method == method)); }
-        static void RunInvokes()
-        {
-            foreach (var e in s_Invokes.Where(e => Time.time >= e.time).ToList())
-            {
-                if (e.target == null) { s_Invokes.Remove(e); continue; }
-                if (e.repeat > 0) e.time += e.repeat; else s_Invokes.Remove(e);
-                if (e.target.isActiveAndEnabled) Invoke(e.target, e.method, null, false);
-            }
-        }
-
         // Coroutines -----------------------------------------------------------------------------------------
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -348,13 +328,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, object routine)
-        {
-            foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner && (c == routine || c.m_Routine == routine)).ToList()) Finish(co);
-        }
         internal static void StopCoroutines(MonoBehaviour owner)
         {
-            if (owner == null) return;
+            if (ReferenceEquals(owner, null)) return;
             foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner).ToList()) Finish(co);
         }
         static void Finish(Coroutine co) { co.m_Done = true; s_Coroutines.Remove(co); }
@@ -447,7 +423,7 @@ namespace UnityEngine
 
         internal static GameObject[] RootsOf(SceneData scene)
         {
-            return s_Objects.Where(g => !g.m_Destroyed && !g.m_Destroying && !g.m_IsAsset && g.transform.parent == null && g.m_Scene == scene).ToArray();
+            return s_Objects.Where(g => Live(g) && g.transform.parent == null && g.m_Scene == scene).ToArray();
         }
     }
 }
