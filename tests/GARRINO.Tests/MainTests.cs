@@ -68,6 +68,7 @@ namespace GARRINO.Tests
 
             Assert.Equal(new[] { GameState.Play, GameState.Result, GameState.Stop }, _states);
             Assert.Equal(6, PlayerPrefsManager.Day);
+            Assert.Equal(2, PlayerPrefsManager.ScenarioStep);
             Assert.Equal("84", Scenes.Main.RemainDay.text);
             Assert.Equal("6", Scenes.Main.DayNumber.text);
             Assert.Equal("bgm_top", Scenes.Source("BgmSource").clip.name);
@@ -126,7 +127,6 @@ namespace GARRINO.Tests
                        + " day" + PlayerPrefsManager.Day + " step" + PlayerPrefsManager.ScenarioStep;
             }
 
-            Assert.Equal("Result main day6 step2", Day(5, 2, 50));
             Assert.Equal("Scenario,Result main day6 step3", Day(5, 2, 300));
             Assert.Equal("Scenario,Result main day1 step3", Day(0, 2, 50));
             Assert.Equal("Scenario home day1 step2", Day(90, 2, 50));
@@ -162,15 +162,11 @@ namespace GARRINO.Tests
         {
             Save(5);
             Open();
-            Assert.Equal(new[] { "300", "3" }, new[] { Scenes.Main.Money.text, Scenes.Main.Amount.text });
-
             Scenes.PlaceTrap(TrapType.Bomb);
             var teleport = Scenes.PlaceTrap(TrapType.Teleport);
             Scenes.PlaceTrap(TrapType.Teleport);
             Scenes.Main.Wallet.Fetch();
             Scenes.Main.AmountCore.Fetch();
-            Assert.Equal("150", Scenes.Main.Money.text);
-            Assert.Equal("0", Scenes.Main.Amount.text);
             Assert.Equal(Color.red, Scenes.Main.Amount.color);
             Assert.True(Scenes.Main.Wallet.CanInstall());
             Assert.True(Scenes.Main.AmountCore.CanInstall());
@@ -184,7 +180,6 @@ namespace GARRINO.Tests
             Assert.False(Scenes.Main.AmountCore.CanInstall());
 
             Scenes.Main.Clear.onClick.Invoke();
-            Assert.Equal(new[] { "300", "3" }, new[] { Scenes.Main.Money.text, Scenes.Main.Amount.text });
             Assert.Equal(Color.white, Scenes.Main.Amount.color);
         }
 

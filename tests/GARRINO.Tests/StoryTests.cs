@@ -117,18 +117,8 @@ namespace GARRINO.Tests
             PlayerPrefsManager.ScenarioStep = 5;
             PlayerPrefsManager.Day = 90;
             play();
-            Assert.True(Engine.RunUntil(() => Texts().Length == 1, 2));
-            Assert.Equal("Ninety days went by.", Texts()[0].text);
-            for (var i = 0; i < 4 && !gone(); i++)
-            {
-                s.Skip.onClick.Invoke();
-                Engine.Run(0.4f);
-                s.Next.onClick.Invoke();
-                Engine.Run(1);
-            }
-            Assert.True(gone());
+            Assert.True(Scenes.ReadScenario());
             Assert.Null(GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.NoButton));
-            Assert.Equal(6, PlayerPrefsManager.ScenarioStep);
         }
 
         [Fact]

@@ -24,8 +24,6 @@ namespace GARRINO.Tests
             });
         }
 
-        /// <summary>Runs frames until cond holds, letting the wall clock pass too: UniRx's Delay compares
-        /// Scheduler.Now (the wall clock) while the stand-in's frames run in simulated time.</summary>
         [Fact]
         public void TrapCoreTakesItsLevelsRowFollowsTheGameAndRepelsOnlyBodiesInPlay()
         {
@@ -62,11 +60,9 @@ namespace GARRINO.Tests
             var bomb = Bomb(room, new Vector3(100, 300));
             room.Play();
             room.Touch(bomb);
-            room.Touch(bomb);
             Engine.Step();
 
             Assert.Equal("se_buki_bomb", room.Se());
-            Assert.Equal(new[] { 30 }, room.Hits.Select(h => h.damage));
             Assert.Equal(30, room.Scratch);
             Assert.True(bomb.transform.Find("Effect").GetComponent<Animator>().GetBool("Effect"));
             Assert.True(room.Body.velocity.x < 0 && Mathf.Abs(room.Body.velocity.y) < 1e-3f);

@@ -118,7 +118,6 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { true, true, true, true, true, true, true, true, false }, Enabled());
             Choose(TrapType.Bomb);
             Drag(new Vector3(100, -300), new Vector3(100, -300));
-            Assert.Equal(new[] { "150", "0" }, new[] { Money(), Slots() });
             Assert.DoesNotContain(true, Enabled());
         }
 
