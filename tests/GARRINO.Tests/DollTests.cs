@@ -42,7 +42,7 @@ namespace GARRINO.Tests
             var doll = Scenes.LoadDoll();
             Assert.Null(doll.Body);
             doll.Appear.Animate();
-            Assert.Equal("se_appear", ((AudioSource)Get(AudioManager.Instance, "_seSource")).lastPlayedClip.name);
+            Assert.Equal("se_appear", Scenes.LastSE());
             Assert.Equal(1f, doll.Appear.GetComponent<SpriteRenderer>().color.a);
             Assert.True(doll.Appear.GetComponent<Animator>().GetBool("Play"));
 

@@ -42,7 +42,7 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { "Lv.2", "200", "50" }, new[] { Shown(money, "Level"), Shown(money, "Cost"), PointText() });
             Assert.True(Disabled(money) && Disabled(bomb));
             Assert.False(Disabled(amount));
-            Assert.Equal("se_powerup", SeSource().lastPlayedClip.name);
+            Assert.Equal("se_powerup", Scenes.LastSE());
 
             Engine.Run(1);
             Scenes.Tap(money);
@@ -54,7 +54,7 @@ namespace GARRINO.Tests
             GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.BackButton).GetComponent<Button>().onClick.Invoke();
             Engine.Run(0.15f);
             Assert.True(loadedAtPop);
-            Assert.Equal("se_button2", SeSource().lastPlayedClip.name);
+            Assert.Equal("se_button2", Scenes.LastSE());
             Assert.InRange(GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.Point).GetComponent<Text>().color.a, 0.1f, 0.9f);
             Engine.Run(1);
             Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
@@ -73,11 +73,6 @@ namespace GARRINO.Tests
             Scenes.Tap(money);
             Assert.Equal(5000, PlayerPrefsManager.Point);
             Assert.Equal(10, PlayerPrefsManager.MoneyLevel);
-        }
-
-        static AudioSource SeSource()
-        {
-            return GARRINO.Core.AudioManager.Instance.GetComponentsInChildren<AudioSource>().First(s => s.gameObject.name == "SeSource");
         }
 
         [Fact]

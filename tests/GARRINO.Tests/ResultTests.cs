@@ -53,7 +53,7 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { "10", "50", "100" }, new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint }.Select(Scenes.ResultCounter));
 
             Engine.Run(3);
-            Assert.Equal("bgm_result", Scenes.Source("BgmSource").lastPlayedClip.name);
+            Assert.Equal("bgm_result", Scenes.LastSE("BgmSource"));
             Assert.True(Scenes.Source("BgmSource").isPlaying);
             Assert.Equal(new[] { "0", "0", "160" }, new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint }.Select(Scenes.ResultCounter));
 
@@ -132,19 +132,15 @@ namespace GARRINO.Tests
             Engine.Run(2);
             Click(Tag.UI.Result.TwitterButton);
             Engine.Run(1);
-            try
-            {
-                Click(Tag.UI.Tutorial.YesButton);
-                Engine.Run(1);
-                Assert.Equal(10, PlayerPrefsManager.Point);
-                Assert.False(PlayerPrefsManager.DoneTwitter);
-                Assert.Single(PopUpTexts());
+            Click(Tag.UI.Tutorial.YesButton);
+            Engine.Run(1);
+            Assert.Equal(10, PlayerPrefsManager.Point);
+            Assert.False(PlayerPrefsManager.DoneTwitter);
+            Assert.Single(PopUpTexts());
 
-                SocialWorker.NextResult = SocialWorkerResult.Success;
-                Click(Tag.UI.Tutorial.YesButton);
-                Engine.Run(2);
-            }
-            finally { SocialWorker.NextResult = SocialWorkerResult.NotAvailable; }
+            SocialWorker.NextResult = SocialWorkerResult.Success;
+            Click(Tag.UI.Tutorial.YesButton);
+            Engine.Run(2);
             Assert.Contains("SocialWorker.PostTwitter(" + AdSelector.ShareMessage() + ", , ) -> Success", Log);
             Assert.Equal(10 + 29, PlayerPrefsManager.Point);
             Assert.True(PlayerPrefsManager.DoneTwitter);

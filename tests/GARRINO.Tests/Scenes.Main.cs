@@ -213,12 +213,10 @@ namespace GARRINO.Tests
 
         internal static bool IsLoaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
 
-        internal static AudioSource Source(string name)
-        {
-            return SingletonMonoBehaviour<AudioManager>.Instance.transform.Cast<Transform>().First(t => t.name == name).GetComponent<AudioSource>();
-        }
+        internal static AudioSource Source(string name) { return AudioManager.Instance.transform.Find(name).GetComponent<AudioSource>(); }
 
-        internal static string LastSE() { var clip = Source("SeSource").lastPlayedClip; return clip == null ? null : clip.name; }
+        /// <summary>Name of the clip that AudioManager's source last played ("SeSource" for most effects).</summary>
+        internal static string LastSE(string source = "SeSource") { var clip = Source(source).lastPlayedClip; return clip == null ? null : clip.name; }
 
         static void BuildResult()
         {

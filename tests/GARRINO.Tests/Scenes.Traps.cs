@@ -35,12 +35,6 @@ namespace GARRINO.Tests
         public int Damage { get { return Hits.Sum(h => h.damage); } }
         /// <summary>Blood the scratches left on the breast (DollBloodManager's upper-body total).</summary>
         public int Scratch { get { return ((List<DollDamageByType>)Scenes.Read(Doll.GetComponent<DollBloodManager>(), "_container")).First(d => d.bodyType == BodyType.UpperBody).damage; } }
-        /// <summary>Name of the clip that AudioManager's source last played ("SeSource" for most effects).</summary>
-        public string Se(string source = "SeSource")
-        {
-            var clip = AudioManager.Instance.GetComponentsInChildren<AudioSource>().First(a => a.name == source).lastPlayedClip;
-            return clip == null ? null : clip.name;
-        }
         public void Play() { State.OnNext(GameState.Play); }
         /// <summary>The engine reporting the doll's body entering the trap's trigger.</summary>
         public void Touch(GameObject trap) { trap.SendMessage("OnTriggerEnter2D", Breast.GetComponent<Collider2D>()); }

@@ -54,8 +54,7 @@ namespace GARRINO.Tests
             var line = Texts().Single();
             Assert.True(Engine.RunUntil(() => line.text == "Oh! ", 1));
             Assert.Equal("mazo_1", s.Image.sprite.name);
-            var talk = SingletonMonoBehaviour<AudioManager>.Instance.transform.Find("TalkSource").GetComponent<AudioSource>();
-            Assert.Equal("se_talk", talk.lastPlayedClip.name);
+            Assert.Equal("se_talk", Scenes.LastSE("TalkSource"));
             Engine.Run(0.2f);
             Assert.Equal("Oh! ", line.text);
             Assert.True(Engine.RunUntil(() => !s.Skip.gameObject.activeSelf, 2));

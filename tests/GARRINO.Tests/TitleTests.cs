@@ -16,7 +16,6 @@ namespace GARRINO.Tests
 {
     public class TitleTests : UnityTest
     {
-        static AudioSource Source(string name) { return AudioManager.Instance.transform.Find(name).GetComponent<AudioSource>(); }
         static string Text(GameObject root, string child) { return root.transform.Find(child).GetComponent<Text>().text; }
 
         [Fact]
@@ -36,12 +35,12 @@ namespace GARRINO.Tests
             S.RegisterMain(hook); S.RegisterLevelUp(hook); S.RegisterMission(hook);
             var title = S.Build();
             Engine.Step();
-            Assert.Equal("bgm_top", Source("BgmSource").clip.name);
+            Assert.Equal("bgm_top", Scenes.Source("BgmSource").clip.name);
             Assert.False(S.Button(title, "DebugButton").gameObject.activeSelf);
 
             var play = S.Button(title, "PlayButton");
             play.onClick.Invoke(); play.onClick.Invoke();
-            Assert.Equal("se_button", Source("SeSource").lastPlayedClip.name);
+            Assert.Equal("se_button", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => ins.Contains(SceneName.Main), 2));
             Assert.Equal("90", Text(roots[SceneName.Main], "RemainDayText"));   // MainController.Initialize ran
 

@@ -62,7 +62,7 @@ namespace GARRINO.Tests
             room.Touch(bomb);
             Engine.Step();
 
-            Assert.Equal("se_buki_bomb", room.Se());
+            Assert.Equal("se_buki_bomb", LastSE());
             Assert.Equal(30, room.Scratch);
             Assert.True(bomb.transform.Find("Effect").GetComponent<Animator>().GetBool("Effect"));
             Assert.True(room.Body.velocity.x < 0 && Mathf.Abs(room.Body.velocity.y) < 1e-3f);
@@ -84,7 +84,7 @@ namespace GARRINO.Tests
             room.Touch(spring);
             Engine.Step();
 
-            Assert.Equal("se_buki_spring", room.Se());
+            Assert.Equal("se_buki_spring", LastSE());
             Assert.Equal(new[] { 10 }, room.Hits.Select(h => h.damage));
             Assert.True(spring.GetComponent<Animator>().GetBool("FireTrigger"));
             var v = room.Body.velocity;
@@ -110,7 +110,7 @@ namespace GARRINO.Tests
             room.Play();
             room.Touch(spike);
 
-            Assert.Equal("se_buki_spike", room.Se());
+            Assert.Equal("se_buki_spike", LastSE());
             Assert.Equal(RigidbodyType2D.Static, room.Body.bodyType);
             Assert.Equal(1, animator.GetInteger("Animation"));
             Engine.Run(0.7f);
@@ -147,7 +147,7 @@ namespace GARRINO.Tests
 
             hit(saw);
             hit(saw);
-            Assert.Equal("se_buki_saw", room.Se());
+            Assert.Equal("se_buki_saw", LastSE());
             Assert.Equal(new[] { 15 }, room.Hits.Select(h => h.damage));
             Assert.Equal(15, room.Scratch);
             var blood = room.Blood.GetComponentsInChildren<SpriteRenderer>();
@@ -158,7 +158,7 @@ namespace GARRINO.Tests
             Assert.Equal(2, room.Hits.Count);
 
             hit(axe);
-            Assert.Equal("se_buki_axe", room.Se());
+            Assert.Equal("se_buki_axe", LastSE());
             Assert.Equal(40, room.Hits.Last().damage);
             Assert.Same(room.NormalSprite, room.Blood.GetComponentsInChildren<SpriteRenderer>().Last().sprite);
 
@@ -184,7 +184,7 @@ namespace GARRINO.Tests
             room.Play();
             room.Touch(floor);
 
-            Assert.Equal("se_buki_teleport", room.Se());
+            Assert.Equal("se_buki_teleport", LastSE());
             Assert.Equal(new[] { 20 }, room.Hits.Select(h => h.damage));
             Assert.Equal(new Vector3(0, 647), breast.transform.position);
             Assert.False(breast.activeInHierarchy);
@@ -220,7 +220,7 @@ namespace GARRINO.Tests
             Engine.Run(0.2f);
             Assert.Equal(1, core.Value);
             Assert.True(bow.GetComponent<Animator>().GetBool("FireTrigger"));
-            Assert.Equal("se_buki_bow", room.Se());
+            Assert.Equal("se_buki_bow", LastSE());
             var arrow = room.Root.GetComponentsInChildren<Arrow>().Single(a => a.transform.parent == room.Root.transform);
             var v = arrow.GetComponent<Rigidbody2D>().velocity;
             Assert.True(v.y > 99 && Mathf.Abs(v.x) < 1);
@@ -259,7 +259,7 @@ namespace GARRINO.Tests
             room.Touch(left);
             room.Touch(right);
 
-            Assert.Equal("se_buki_absorb", room.Se());
+            Assert.Equal("se_buki_absorb", LastSE());
             Assert.False(left.GetComponent<TrapCore>().Attackable());
             Engine.Run(0.3f);
             Assert.True(room.Body.velocity.y < 0 && Mathf.Abs(room.Body.velocity.x) < 1e-3f);
@@ -285,7 +285,7 @@ namespace GARRINO.Tests
             var fire = gun.transform.Find("Fire").GetComponent<Animator>();
             room.Play();
             Engine.Run(0.4f);
-            Assert.Equal("se_buki_firegun", room.Se());
+            Assert.Equal("se_buki_firegun", LastSE());
             Assert.Equal(new[] { 12, 12, 12 }, room.Hits.Select(h => h.damage));
             Assert.Equal(1, fire.GetInteger("Animation"));
             Assert.Equal(36, (int)Get(room.Doll.GetComponent<GARRINO.Doll.DollBurnManager>(), "_damage"));
@@ -316,7 +316,7 @@ namespace GARRINO.Tests
             Engine.Run(0.5f);
 
             Assert.Equal(1, gun.transform.Find("Pipe").GetComponent<Animator>().GetInteger("Animation"));
-            Assert.Equal("se_buki_machinegun", room.Se("MachineGunSource"));
+            Assert.Equal("se_buki_machinegun", LastSE("MachineGunSource"));
             Assert.Equal(Enumerable.Repeat(8, 5), room.Hits.Select(h => h.damage));
             Assert.Equal(40, room.Scratch);
             Assert.Equal(new Vector3(0, 280), room.Blood.GetComponentsInChildren<SpriteRenderer>().Last().transform.position);
@@ -352,7 +352,7 @@ namespace GARRINO.Tests
             Assert.Empty(room.Hits);
             Assert.True(Engine.RunUntil(() => { alphas.Add(center1.color.a); return room.Hits.Any(); }, 0.5f));
 
-            Assert.Equal("se_buki_gun", room.Se());
+            Assert.Equal("se_buki_gun", LastSE());
             Assert.Contains(alphas, a => a > 0 && a < 1);
             Assert.Equal(50, room.Hits.Single().damage);
             Assert.Equal(new Vector3(0, 280), end.position);
@@ -396,7 +396,7 @@ namespace GARRINO.Tests
             rocket.SendMessage("OnTriggerEnter2D", room.Breast.GetComponent<Collider2D>());
             Engine.Step();
             Engine.Step();
-            Assert.Equal("se_buki_rocket", room.Se());
+            Assert.Equal("se_buki_rocket", LastSE());
             Assert.Equal(new[] { 120 }, room.Hits.Select(h => h.damage));
             Assert.Equal(120, room.Scratch);
             Assert.True(rocket.transform.Find("Effect").GetComponent<Animator>().GetBool("Effect"));

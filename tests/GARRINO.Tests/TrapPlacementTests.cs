@@ -56,7 +56,6 @@ namespace GARRINO.Tests
         static GameObject[] Traps() { return GameObject.FindGameObjectsWithTag(Tag.Trap.Core); }
         static string Money() { return GameObject.FindWithTag(Tag.UI.Main.MoneyText).GetComponent<Text>().text; }
         static string Slots() { return GameObject.FindWithTag(Tag.UI.Main.AmountText).GetComponent<Text>().text; }
-        static string LastSE() { return SingletonMonoBehaviour<AudioManager>.Instance.GetComponentsInChildren<AudioSource>().First(a => a.name == "SeSource").lastPlayedClip?.name; }
         static Vector2 At(GameObject trap) { var p = trap.transform.position; return new Vector2(Mathf.Round(p.x), Mathf.Round(p.y)); }
         static Color Outline(GameObject trap) { return trap.transform.Find("AreaSprite").GetComponent<SpriteRenderer>().color; }
         /// <summary>Bomb..Teleport, the buttons unlocked at 1000 damage: which take clicks.</summary>
@@ -76,14 +75,8 @@ namespace GARRINO.Tests
             Assert.Equal(Consts.s_visibleColor, Part(TrapType.RocketLauncher, "_key").color);
             Assert.False(Button(TrapType.RocketLauncher)._button.enabled);
 
-            var gun = Button(TrapType.Gun).gameObject;
-            ExecuteEvents.Execute(gun, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-            Input.SetTouches(new Touch { phase = UnityEngine.TouchPhase.Began, position = new Vector2(600, 100) });
-            Engine.Step();
-            Input.SetTouches(new Touch { phase = UnityEngine.TouchPhase.Ended, position = new Vector2(610, 100) });
-            Engine.Step();
-            Input.SetTouches();
-            Assert.Equal("se_bukiselect", LastSE());
+            Scenes.Tap(Button(TrapType.Gun).gameObject);
+            Assert.Equal("se_bukiselect", Scenes.LastSE());
             Assert.Equal(Consts.s_visibleColor, Part(TrapType.Gun, "_frame").color);
 
             Drag(new Vector3(330, 100), new Vector3(330, 100));
@@ -131,7 +124,7 @@ namespace GARRINO.Tests
             var bomb = Traps().Single();
             Assert.Equal(Green, during);
             Assert.Equal(new Vector2(-200, -335), At(bomb));
-            Assert.Equal("se_put", LastSE());
+            Assert.Equal("se_put", Scenes.LastSE());
             Assert.Equal(new[] { "250", "2" }, new[] { Money(), Slots() });
 
             Drag(new Vector3(100, -300), new Vector3(-170, -300), () => during = Outline(Traps().Single(t => t != bomb)));
@@ -192,7 +185,7 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { "3", "150", "0" }, new[] { Traps().Length.ToString(), Money(), Slots() });
 
             GameObject.FindWithTag(Tag.UI.Main.ClearButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Assert.Equal("se_dustbox", LastSE());
+            Assert.Equal("se_dustbox", Scenes.LastSE());
             Engine.Run(0.6f);
             Assert.Empty(Traps());
             Assert.Equal(new[] { "300", "3" }, new[] { Money(), Slots() });

@@ -15,8 +15,6 @@ namespace GARRINO.Tests
 {
     public class TutorialTests : UnityTest
     {
-        static string LastSE() { return SingletonMonoBehaviour<AudioManager>.Instance.transform.Find("SeSource").GetComponent<AudioSource>().lastPlayedClip.name; }
-
         static RectTransform MainNode(string name, string tag, Vector3 position, Vector2 size)
         {
             var r = Scenes.StoryNode<RectTransform>(name, null, tag);
@@ -65,7 +63,7 @@ namespace GARRINO.Tests
             TutorialScene.Tap(t.Sphere);
             Assert.Equal(TrapType.Bomb, prepared);
             Assert.Equal(TrapType.Bomb, Get(traps, "_currentTrapType"));
-            Assert.Equal("se_bukiselect", LastSE());
+            Assert.Equal("se_bukiselect", Scenes.LastSE());
             Assert.False(TutorialScene.Shown(t.Arrow) || t.Sphere.gameObject.activeSelf);
 
             // "Place two bombs": the finger shows where, taps reach the room, and the installer reports each bomb.
@@ -91,7 +89,7 @@ namespace GARRINO.Tests
             Assert.False(playing);
             TutorialScene.Tap(t.Sphere);
             Assert.True(playing);
-            Assert.Equal("se_play", LastSE());
+            Assert.Equal("se_play", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => !Scenes.TutorialLoaded, 1));
         }
 
@@ -132,7 +130,7 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(340, 560, 0), t.Sphere.transform.position);
             TutorialScene.Tap(t.Sphere);
             Assert.Equal(1, cleared);
-            Assert.Equal("se_dustbox", LastSE());
+            Assert.Equal("se_dustbox", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => t.Message != null, 1.5f));
             Assert.StartsWith("配置を工夫しながら", t.Message);
             t.Dismiss();
@@ -185,7 +183,7 @@ namespace GARRINO.Tests
             Assert.False(t.Veil.targetGraphic.raycastTarget);
             Assert.False(Loaded(SceneName.LevelUp));
             TutorialScene.Tap(t.Sphere);
-            Assert.Equal("se_button", LastSE());
+            Assert.Equal("se_button", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => Loaded(SceneName.LevelUp), 1));
             // The upgrade screen then starts the next chapter in a fresh Tutorial scene.
             Assert.True(Engine.RunUntil(() => t.Message != null && t.Message.StartsWith("置ける武器の"), 2));
@@ -210,7 +208,7 @@ namespace GARRINO.Tests
             TutorialScene.Tap(t.Cube);
             Assert.Equal(2, PlayerPrefsManager.MoneyLevel);
             Assert.Equal(60, PlayerPrefsManager.Point);
-            Assert.Equal("se_powerup", LastSE());
+            Assert.Equal("se_powerup", Scenes.LastSE());
             Assert.Equal(new Vector3(150, 270, 0), t.Cube.transform.position);
             TutorialScene.Tap(t.Cube);
             Assert.Equal(2, PlayerPrefsManager.AmountLevel);
@@ -222,7 +220,7 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(-300, 570, 0), t.Sphere.transform.position);
             Assert.Equal(new Vector3(-300, 470, 0), TutorialScene.At(t.Arrow));
             TutorialScene.Tap(t.Sphere);
-            Assert.Equal("se_button2", LastSE());
+            Assert.Equal("se_button2", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => !Loaded(SceneName.LevelUp), 2));
             Assert.Equal(10, PlayerPrefsManager.Point);
             Assert.Equal("10", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
