@@ -25,8 +25,8 @@ namespace GARRINO.Tests
             public DollCore Core;
             public DollAppearanceAnimator Appear;
             public BloodPresenter Blood;
-            public readonly Sprite[] BloodSprites = { DollSprite(), DollSprite() }, BurnSprites = { DollSprite(), DollSprite() };
-            public readonly List<Sprite> NormalBlood = new List<Sprite> { DollSprite() }, CircleBlood = new List<Sprite> { DollSprite() };
+            public readonly Sprite[] BloodSprites = { NamedSprite(), NamedSprite() }, BurnSprites = { NamedSprite(), NamedSprite() };
+            public readonly List<Sprite> NormalBlood = new List<Sprite> { NamedSprite() }, CircleBlood = new List<Sprite> { NamedSprite() };
             public readonly List<int> Totals = new List<int>();
             public readonly List<HitParameter> Hits = new List<HitParameter>();
             public readonly List<Vector3> Positions = new List<Vector3>();
@@ -48,8 +48,6 @@ namespace GARRINO.Tests
                 Send(GameState.Play);
             }
         }
-
-        static Sprite DollSprite() { return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); }
 
         static GameObject DollNode(string name, Transform parent, Vector2 at, params Type[] components)
         {

@@ -26,7 +26,7 @@ namespace GARRINO.Tests
             Field(p, "_bg", go.GetComponent<Image>());
             Field(p, "_icon", icon.GetComponent<Image>());
             Field(p, "_spriteMap", Enum.GetValues(typeof(LevelUpButtonType)).Cast<LevelUpButtonType>()
-                .Select(t => new LevelUpButtonTypeSpritePair { type = t, sprite = RSprite(t.ToString()) }).ToList());
+                .Select(t => new LevelUpButtonTypeSpritePair { type = t, sprite = NamedSprite(t.ToString()) }).ToList());
             return go;
         }
 
@@ -53,8 +53,8 @@ namespace GARRINO.Tests
                 Field(c, "_amountButtonPresenter", LevelUpButton("Amount", content.transform, Tag.UI.LevelUp.AmountButton).GetComponent<LevelUpButtonPresenter>());
                 Field(c, "_buttonPrefab", prefab);
                 Field(c, "_weaponRoot", UiNode("Weapons", content.transform, null).transform);
-                Field(c, "_onSprite", RSprite("on"));
-                Field(c, "_offSprite", RSprite("off"));
+                Field(c, "_onSprite", NamedSprite("on"));
+                Field(c, "_offSprite", NamedSprite("off"));
                 Field(c, "canvasRoot", UiNode("Canvas", t, null).transform);
             });
 

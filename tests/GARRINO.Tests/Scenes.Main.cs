@@ -42,13 +42,6 @@ namespace GARRINO.Tests
         internal static readonly List<string> Loaded = new List<string>();
         internal static readonly Sprite[] Digits = Enumerable.Range(0, 10).Select(i => NamedSprite("digit_" + i)).ToArray();
 
-        internal static Sprite NamedSprite(string name)
-        {
-            var s = Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), Vector2.zero);
-            s.name = name;
-            return s;
-        }
-
         static T Ui<T>(string name, Transform parent, string tag = null) where T : Component
         {
             var go = new GameObject(name, typeof(RectTransform));

@@ -20,18 +20,11 @@ namespace GARRINO.Tests
             AudioManager.Instance.ToString();
         }
 
-        internal static Sprite RSprite(string name)
-        {
-            var s = Sprite.Create(null, new Rect(), Vector2.zero);
-            s.name = name;
-            return s;
-        }
-
         /// <summary>A digit-image counter: NumberPresenter slots left to right, sprite i named "i".</summary>
         static GameObject RCounter(string tag, Transform parent, params Type[] types)
         {
             var go = UiNode(tag, parent, tag, types);
-            var digits = Enumerable.Range(0, 10).Select(i => RSprite(i.ToString())).ToArray();
+            var digits = Enumerable.Range(0, 10).Select(i => NamedSprite(i.ToString())).ToArray();
             for (int i = 0; i < 5; i++)
             {
                 var d = UiNode("Digit" + i, go.transform, null, typeof(Image), typeof(NumberPresenter));

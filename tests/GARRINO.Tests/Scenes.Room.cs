@@ -28,7 +28,7 @@ namespace GARRINO.Tests
         public static void TrapRoom()
         {
             Screen.SetResolution(750, 1334, true);
-            var unit = RoomSprite(1, 1);
+            var unit = NamedSprite();
 
             var camera = Node("FieldCamera", null, Tag.Camera.FieldCamera).AddComponent<Camera>();
             camera.orthographic = true;
@@ -103,9 +103,9 @@ namespace GARRINO.Tests
         {
             var go = new GameObject(type.ToString()) { tag = Tag.Trap.Core };
             var body = go.AddComponent<SpriteRenderer>();
-            body.sprite = RoomSprite(60, 60);
+            body.sprite = NamedSprite(units: 60);
             var outline = new GameObject("AreaSprite").AddComponent<SpriteRenderer>();
-            outline.sprite = RoomSprite(1, 1);
+            outline.sprite = NamedSprite();
             outline.transform.SetParent(go.transform, false);
             Field(go.AddComponent<TrapCore>(), "_type", type);
             Field(go.AddComponent<TrapAreaDrawer>(), "_renderers", new List<SpriteRenderer> { body });
@@ -138,7 +138,6 @@ namespace GARRINO.Tests
             return go;
         }
 
-        static Sprite RoomSprite(int width, int height) { return Sprite.Create(new Texture2D(width * 100, height * 100), new Rect(0, 0, width * 100, height * 100), new Vector2(0.5f, 0.5f)); }
 
 
     }

@@ -42,6 +42,14 @@ namespace GARRINO.Tests
             return Node(name, parent, tag, new[] { typeof(RectTransform) }.Concat(components).ToArray());
         }
 
+        /// <summary>A named sprite `units` world units square (100 pixels a unit), pivoted at its centre.</summary>
+        public static Sprite NamedSprite(string name = null, int units = 1)
+        {
+            var s = Sprite.Create(new Texture2D(units * 100, units * 100), new Rect(0, 0, units * 100, units * 100), Vector2.one / 2);
+            s.name = name;
+            return s;
+        }
+
         /// <summary>Sets a serialized field of a component, as the scene file does.</summary>
         public static T Field<T>(T target, string field, object value)
         {

@@ -26,8 +26,6 @@ namespace GARRINO.Tests
                 return Go(parent, name, tag, typeof(T)).GetComponent<T>();
             }
 
-            internal static Sprite Sprite() { return UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero); }
-
             internal static void LoadMasterData()
             {
                 SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
@@ -43,8 +41,8 @@ namespace GARRINO.Tests
                     foreach (var tag in new[] { Tag.UI.Title.PlayButton, Tag.UI.Title.LevelUpButton, Tag.UI.Title.MissionButton, Tag.UI.Title.DebugButton })
                         Go(root.transform, tag.Substring(9), tag, typeof(Image), typeof(Button));
                     var sound = Go(root.transform, "SoundButton", Tag.UI.Title.SoundButton, typeof(Image), typeof(Button), typeof(SoundButton));
-                    Field(sound.GetComponent<SoundButton>(), "_onSprite", on ?? Sprite());
-                    Field(sound.GetComponent<SoundButton>(), "_offSprite", off ?? Sprite());
+                    Field(sound.GetComponent<SoundButton>(), "_onSprite", on ?? NamedSprite());
+                    Field(sound.GetComponent<SoundButton>(), "_offSprite", off ?? NamedSprite());
                     Go(root.transform, "PrivacyPolicyButton", null, typeof(Image), typeof(Button), typeof(PrivacyPolicyButton));
                 });
                 return root;
@@ -111,7 +109,7 @@ namespace GARRINO.Tests
                 Field(p, "_bg", Ui<Image>(p.transform, "Bg"));
                 Field(p, "_icon", Ui<Image>(p.transform, "Icon"));
                 Field(p, "_spriteMap", Enum.GetValues(typeof(LevelUpButtonType)).Cast<LevelUpButtonType>()
-                    .Select(type => new LevelUpButtonTypeSpritePair { type = type, sprite = Sprite() }).ToList());
+                    .Select(type => new LevelUpButtonTypeSpritePair { type = type, sprite = NamedSprite() }).ToList());
                 Ui<Text>(p.transform, "Level"); Ui<Text>(p.transform, "Cost"); Ui<Image>(p.transform, "Key"); Ui<Image>(p.transform, "Disable");
                 return p;
             }

@@ -72,7 +72,7 @@ namespace GARRINO.Tests
                 foreach (var f in new[] { "_verticalWidth", "_roofFloorThickness", "_leftRightThickness" }) Scenes.Field(drawer, f, f == "_verticalWidth" ? 750f : 40f);
                 Scenes.Field(drawer, "_wallHeight", 1334f);
                 foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall", "CenterBack", "LeftBack", "RightBack" })
-                    Scenes.TrapChild(area, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Scenes.TrapSprite(100);
+                    Scenes.TrapChild(area, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Scenes.NamedSprite();
                 var physics = new GameObject("Physics") { tag = Tag.Room.Physics };
                 Scenes.Field(physics.AddComponent<GARRINO.Room.PhysicsWallLocator>(), "_thickness", 40f);
                 foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall" }) Scenes.TrapChild(physics, n, typeof(BoxCollider2D));
@@ -83,8 +83,6 @@ namespace GARRINO.Tests
 
     internal static partial class Scenes
     {
-        internal static Sprite TrapSprite(int px) { return Sprite.Create(new Texture2D(px, px), new Rect(0, 0, px, px), Vector2.one / 2); }
-
         /// <summary>A child with the given name and components.</summary>
         internal static GameObject TrapChild(GameObject parent, string name, params Type[] components)
         {
@@ -109,7 +107,7 @@ namespace GARRINO.Tests
         {
             SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
             CommonController.Instance.GetMissionCore().OnCompleteObservable().Subscribe();
-            var room = new TrapRoom { NormalSprite = TrapSprite(10), CircleSprite = TrapSprite(20) };
+            var room = new TrapRoom { NormalSprite = NamedSprite(), CircleSprite = NamedSprite() };
             DollAppearanceAnimator appear = null;
             Engine.Build(() =>
             {

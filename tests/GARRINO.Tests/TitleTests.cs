@@ -58,7 +58,7 @@ namespace GARRINO.Tests
         [Fact]
         public void SoundButtonMutesEverySourceAndSavesThenRestores()
         {
-            Sprite on = S.Sprite(), off = S.Sprite();
+            Sprite on = Scenes.NamedSprite(), off = Scenes.NamedSprite();
             var image = S.Build(on, off).transform.Find("SoundButton").GetComponent<Image>();
             Engine.Step();
             var sources = AudioManager.Instance.GetComponentsInChildren<AudioSource>();

@@ -203,7 +203,7 @@ namespace GARRINO.Tests
                 var arrow = new GameObject("Arrow");
                 arrow.AddComponent<BoxCollider2D>();
                 arrow.AddComponent<Rigidbody2D>();
-                arrow.AddComponent<SpriteRenderer>().sprite = TrapSprite(100);
+                arrow.AddComponent<SpriteRenderer>().sprite = NamedSprite();
                 Field(Field(arrow.AddComponent<Arrow>(), "_magnification", 2f), "_blowMagnification", 3f);
                 Engine.RegisterAsset("Prefabs/Arrow", arrow);
             });
@@ -338,7 +338,7 @@ namespace GARRINO.Tests
                 TrapChild(t, "LaserStart");
                 var laser = TrapChild(t, "Laser");
                 TrapChild(laser, "Ass", typeof(SpriteRenderer));
-                System.Func<string, SpriteRenderer> part = n => { var r = TrapChild(laser, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); r.sprite = TrapSprite(100); return r; };
+                System.Func<string, SpriteRenderer> part = n => { var r = TrapChild(laser, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); r.sprite = NamedSprite(); return r; };
                 var l = laser.AddComponent<Laser>();
                 foreach (var f in new[] { "_centers", "_tops", "_bottoms" }) Field(l, f, new List<SpriteRenderer> { part(f) });
                 Field(Field(l, "_center1", part("Center1")), "_center2", part("Center2"));
