@@ -42,14 +42,6 @@ namespace GARRINO.Tests
         internal static readonly List<string> Loaded = new List<string>();
         internal static readonly Sprite[] Digits = Enumerable.Range(0, 10).Select(i => NamedSprite("digit_" + i)).ToArray();
 
-        static T Ui<T>(string name, Transform parent, string tag = null) where T : Component
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(parent);
-            if (tag != null) go.tag = tag;
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
         static T Add<T>(Component c) where T : Component { return c.gameObject.AddComponent<T>(); }
 
         /// <summary>Digit images under a counter, left to right.</summary>
@@ -57,7 +49,7 @@ namespace GARRINO.Tests
         {
             return Enumerable.Range(0, count).Select(i =>
             {
-                var img = Ui<Image>("Digit" + i, parent);
+                var img = UiNode<Image>("Digit" + i, parent);
                 img.transform.localPosition = new Vector3(i * 30, 0, 0);
                 Field(img.gameObject.AddComponent<NumberPresenter>(), "_sprites", Digits);
                 return img;
@@ -87,84 +79,72 @@ namespace GARRINO.Tests
             root.AddComponent<MainController>();
             // Start order: the timer sets the game speed before the play button keeps it for resuming;
             // the counters ask for the wallet's, amount's and doll's streams before those publish.
-            var timer = Part<GameTimeManager>("GameTimeManager", root, Tag.Core.GameTimeManager);
+            var timer = Node("GameTimeManager", root.transform, Tag.Core.GameTimeManager).AddComponent<GameTimeManager>();
             Field(timer, "_timeWithoutDamage", new FloatReactiveProperty());
             Field(timer, "_maxTimeWithoutDamage", maxTimeWithoutDamage);
             Field(timer, "_timeScale", timeScale);
-            var canvas = Ui<CanvasScaler>("Canvas", root.transform, Tag.UI.Main.Root);
+            var canvas = UiNode<CanvasScaler>("Canvas", root.transform, Tag.UI.Main.Root);
             canvas.referenceResolution = new Vector2(1080, 1920);
             var ui = canvas.transform;
 
-            m.Day = Ui<DayPresenter>("DayBanner", ui, Tag.UI.Main.Day);
-            m.Banner = Ui<RectTransform>("Banner", m.Day.transform);
-            m.DayNumber = Ui<Text>("Number", m.Banner);
-            Field(m.Day, "_root", m.Banner); Field(m.Day, "_number", m.DayNumber); Field(m.Day, "_suffix", Ui<Text>("Suffix", m.Banner));
+            m.Day = UiNode<DayPresenter>("DayBanner", ui, Tag.UI.Main.Day);
+            m.Banner = UiNode<RectTransform>("Banner", m.Day.transform);
+            m.DayNumber = UiNode<Text>("Number", m.Banner);
+            Field(m.Day, "_root", m.Banner); Field(m.Day, "_number", m.DayNumber); Field(m.Day, "_suffix", UiNode<Text>("Suffix", m.Banner));
             Field(m.Day, "_duration", 0.5f); Field(m.Day, "_stayInterval", 1f);
 
-            m.RemainDay = Ui<Text>("RemainDay", ui, Tag.UI.Main.RemainDay);
+            m.RemainDay = UiNode<Text>("RemainDay", ui, Tag.UI.Main.RemainDay);
             Field(Add<RemainDayPresenter>(m.RemainDay), "_dayText", m.RemainDay);
-            m.Point = Ui<Text>("Point", ui, Tag.UI.Main.Point);
+            m.Point = UiNode<Text>("Point", ui, Tag.UI.Main.Point);
             Field(Add<PointPresenter>(m.Point), "_pointText", m.Point);
 
             var window = new GameObject("MissionWindow", typeof(RectTransform));
-            Ui<Text>("Text", window.transform);
+            UiNode<Text>("Text", window.transform);
             Engine.RegisterAsset("Prefabs/MissionWindow", window);
-            Field(Ui<MissionWindowRoot>("Missions", ui), "_prefab", window);
+            Field(UiNode<MissionWindowRoot>("Missions", ui), "_prefab", window);
 
-            m.DamageSlider = Ui<Slider>("DamageSlider", ui);
+            m.DamageSlider = UiNode<Slider>("DamageSlider", ui);
             m.DamageSlider.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 40);
             Add<DamageSliderPresenter>(m.DamageSlider);
-            m.NewIcon = Ui<Image>("NewIcon", m.DamageSlider.transform, Tag.UI.Main.NewIcon);
+            m.NewIcon = UiNode<Image>("NewIcon", m.DamageSlider.transform, Tag.UI.Main.NewIcon);
             m.NewIcon.rectTransform.sizeDelta = new Vector2(40, 40);
             Add<NewIconPresenter>(m.NewIcon);
 
-            var damage = Ui<ImageNumberAnimator>("DamageNumber", ui);
+            var damage = UiNode<ImageNumberAnimator>("DamageNumber", ui);
             m.DamageDigits = DigitRow(damage.transform, 5);
             Add<DamageImageNumberPresenter>(damage);
 
-            m.Money = Ui<Text>("Money", ui, Tag.UI.Main.MoneyText);
+            m.Money = UiNode<Text>("Money", ui, Tag.UI.Main.MoneyText);
             Field(Add<WalletPresenter>(m.Money), "_text", m.Money);
-            m.Amount = Ui<Text>("Amount", ui, Tag.UI.Main.AmountText);
+            m.Amount = UiNode<Text>("Amount", ui, Tag.UI.Main.AmountText);
             Add<AmountPresenter>(m.Amount);
 
-            m.Clear = Ui<Button>("ClearButton", ui, Tag.UI.Main.ClearButton);
+            m.Clear = UiNode<Button>("ClearButton", ui, Tag.UI.Main.ClearButton);
             Add<Image>(m.Clear);
             var clear = Add<ClearPresenter>(m.Clear);
             Field(clear, "_onSprite", NamedSprite("clear_on")); Field(clear, "_offSprite", NamedSprite("clear_off"));
 
-            m.Play = Ui<Button>("PlayButton", ui, Tag.UI.Main.PlayButton);
+            m.Play = UiNode<Button>("PlayButton", ui, Tag.UI.Main.PlayButton);
             Add<Image>(m.Play).material = new Material((Shader)null);
             Add<WhiteOutPlayButton>(m.Play);
             var play = Add<PlayPresenter>(m.Play);
-            Field(play, "_fg", Ui<Image>("Fg", m.Play.transform)); Field(play, "_triangleSprite", NamedSprite("triangle")); Field(play, "_rodSprite", NamedSprite("rod"));
+            Field(play, "_fg", UiNode<Image>("Fg", m.Play.transform)); Field(play, "_triangleSprite", NamedSprite("triangle")); Field(play, "_rodSprite", NamedSprite("rod"));
 
-            m.StopImage = Add<Image>(Ui<Button>("StopButton", ui));
+            m.StopImage = Add<Image>(UiNode<Button>("StopButton", ui));
             Add<StopButton>(m.StopImage);
 
-            m.Home = Ui<Button>("HomeButton", ui);
+            m.Home = UiNode<Button>("HomeButton", ui);
             m.HomeImage = Add<Image>(m.Home);
             Add<WhiteOutButton>(m.Home);
             var home = Add<HomePresenter>(m.Home);
             Field(home, "_button", m.Home); Field(home, "_img", m.HomeImage); Field(home, "_fader", m.Fader);
             Field(home, "_onSprite", NamedSprite("home_on")); Field(home, "_offSprite", NamedSprite("home_off"));
 
-            var appear = new GameObject("DollAppearance") { tag = Tag.Doll.AppearanceAnimator };
-            appear.transform.SetParent(root.transform);
-            appear.AddComponent<SpriteRenderer>(); appear.AddComponent<Animator>(); appear.AddComponent<DollAppearanceAnimator>();
-            var dollGo = new GameObject("Doll") { tag = Tag.Doll.Core };
-            dollGo.transform.SetParent(root.transform);
-            m.Doll = dollGo.AddComponent<DollCore>();
-            dollGo.AddComponent<DollBloodManager>(); dollGo.AddComponent<DollBurnManager>();
+            Node("DollAppearance", root.transform, Tag.Doll.AppearanceAnimator, typeof(SpriteRenderer), typeof(Animator), typeof(DollAppearanceAnimator));
+            m.Doll = Node("Doll", root.transform, Tag.Doll.Core, typeof(DollCore), typeof(DollBloodManager), typeof(DollBurnManager)).GetComponent<DollCore>();
 
-            m.Wallet = Part<Wallet>("Wallet", root, Tag.Core.Wallet);
-            m.AmountCore = Part<GARRINO.Core.Amount>("Amount", root, Tag.Core.Amount);
-        }
-
-        static T Part<T>(string name, GameObject root, string tag) where T : Component
-        {
-            var go = new GameObject(name) { tag = tag };
-            go.transform.SetParent(root.transform);
-            return go.AddComponent<T>();
+            m.Wallet = Node("Wallet", root.transform, Tag.Core.Wallet).AddComponent<Wallet>();
+            m.AmountCore = Node("Amount", root.transform, Tag.Core.Amount).AddComponent<GARRINO.Core.Amount>();
         }
 
         /// <summary>Opens Main as the title's play button does and runs until its fade-in is over.</summary>
@@ -217,22 +197,22 @@ namespace GARRINO.Tests
             root.AddComponent<Fader>();
             root.AddComponent<ResultController>();
             var t = root.transform;
-            Ui<Text>("Day", t, Tag.UI.Result.Day);
-            Ui<Text>("Damage", t, Tag.UI.Result.Damage);
+            UiNode<Text>("Day", t, Tag.UI.Result.Day);
+            UiNode<Text>("Damage", t, Tag.UI.Result.Damage);
             foreach (var tag in new[] { Tag.UI.Result.NextButton, Tag.UI.Result.MissionButton, Tag.UI.Result.UpgradeButton })
-                Add<Image>(Ui<Button>(tag, t, tag));
-            Ui<Image>("MissionNew", t, Tag.UI.Result.MissionNewIcon);
-            Ui<Image>("UpgradeNew", t, Tag.UI.Result.UpgradeNewIcon);
-            Ui<PopUpPresenterManager>("PopUps", t, Tag.UI.Result.Root);
+                Add<Image>(UiNode<Button>(tag, t, tag));
+            UiNode<Image>("MissionNew", t, Tag.UI.Result.MissionNewIcon);
+            UiNode<Image>("UpgradeNew", t, Tag.UI.Result.UpgradeNewIcon);
+            UiNode<PopUpPresenterManager>("PopUps", t, Tag.UI.Result.Root);
             foreach (var tag in new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint })
             {
-                var counter = Ui<ImageNumberAnimator>(tag, t, tag);
+                var counter = UiNode<ImageNumberAnimator>(tag, t, tag);
                 DigitRow(counter.transform, 6);
                 if (tag != Tag.UI.Result.TotalPoint) Add<PointMover>(counter);
             }
-            var movie = Ui<Button>("Movie", t, Tag.UI.Result.MovieButton);
-            Field(Add<PresentButtonAnimator>(movie), "_effect", Ui<Image>("Effect", movie.transform));
-            Add<Image>(Ui<Button>("Twitter", t, Tag.UI.Result.TwitterButton));
+            var movie = UiNode<Button>("Movie", t, Tag.UI.Result.MovieButton);
+            Field(Add<PresentButtonAnimator>(movie), "_effect", UiNode<Image>("Effect", movie.transform));
+            Add<Image>(UiNode<Button>("Twitter", t, Tag.UI.Result.TwitterButton));
         }
 
         static void BuildScenario()
@@ -240,16 +220,16 @@ namespace GARRINO.Tests
             var root = new GameObject("Scenario", typeof(RectTransform));
             root.AddComponent<Fader>();
             var controller = root.AddComponent<ScenarioController>();
-            var canvas = Ui<Canvas>("Canvas", root.transform);
-            Ui<Image>("Image", canvas.transform, Tag.UI.Scenario.ScenarioImage);
+            var canvas = UiNode<Canvas>("Canvas", root.transform);
+            UiNode<Image>("Image", canvas.transform, Tag.UI.Scenario.ScenarioImage);
             var text = new GameObject("Text", typeof(RectTransform)) { tag = Tag.UI.Scenario.Text };
             Engine.RegisterAsset("Prefabs/ScenarioText", text);
             Field(controller, "_textPrefab", text.AddComponent<Text>());
             Field(controller, "_canvas", canvas);
             Field(controller, "_baseDuration", 0.02f);
-            Field(controller, "_scenarioButton", Ui<Button>("Next", canvas.transform));
-            Field(controller, "_skipButton", Ui<Button>("Skip", canvas.transform));
-            var triangle = Ui<Image>("Triangle", canvas.transform);
+            Field(controller, "_scenarioButton", UiNode<Button>("Next", canvas.transform));
+            Field(controller, "_skipButton", UiNode<Button>("Skip", canvas.transform));
+            var triangle = UiNode<Image>("Triangle", canvas.transform);
             Field(controller, "_triangle", Add<TrianglePresenter>(triangle));
         }
 

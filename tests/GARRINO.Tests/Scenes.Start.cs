@@ -28,7 +28,7 @@ namespace GARRINO.Tests
         }
 
         /// <summary>An object with the given components, tagged and placed under parent (keeping its local values).</summary>
-        public static GameObject Node(string name, Transform parent, string tag, params System.Type[] components)
+        public static GameObject Node(string name, Transform parent, string tag = null, params System.Type[] components)
         {
             var go = new GameObject(name, components);
             if (tag != null) go.tag = tag;
@@ -37,9 +37,16 @@ namespace GARRINO.Tests
         }
 
         /// <summary>A UI object: a Node with a RectTransform.</summary>
-        public static GameObject UiNode(string name, Transform parent, string tag, params System.Type[] components)
+        public static GameObject UiNode(string name, Transform parent, string tag = null, params System.Type[] components)
         {
             return Node(name, parent, tag, new[] { typeof(RectTransform) }.Concat(components).ToArray());
+        }
+
+        /// <summary>A UiNode's component T (the one a RectTransform or Graphic requirement made, else added).</summary>
+        public static T UiNode<T>(string name, Transform parent, string tag = null) where T : Component
+        {
+            var go = UiNode(name, parent, tag);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
 
         /// <summary>A named sprite `units` world units square (100 pixels a unit), pivoted at its centre.</summary>

@@ -19,13 +19,6 @@ namespace GARRINO.Tests
         /// <summary>The title scene and the scenes its menu and debug screen open, as their scene files hold them.</summary>
         internal static class Title
         {
-            internal static GameObject Go(Transform parent, string name, string tag = null, params Type[] types) { return Node(name, parent, tag, types); }
-
-            internal static T Ui<T>(Transform parent, string name, string tag = null) where T : Component
-            {
-                return Go(parent, name, tag, typeof(T)).GetComponent<T>();
-            }
-
             internal static void LoadMasterData()
             {
                 SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
@@ -37,13 +30,13 @@ namespace GARRINO.Tests
                 GameObject root = null;
                 Engine.Build(() =>
                 {
-                    root = Go(null, "Title", null, typeof(Fader), typeof(TitleController));
+                    root = Node("Title", null, null, typeof(Fader), typeof(TitleController));
                     foreach (var tag in new[] { Tag.UI.Title.PlayButton, Tag.UI.Title.LevelUpButton, Tag.UI.Title.MissionButton, Tag.UI.Title.DebugButton })
-                        Go(root.transform, tag.Substring(9), tag, typeof(Image), typeof(Button));
-                    var sound = Go(root.transform, "SoundButton", Tag.UI.Title.SoundButton, typeof(Image), typeof(Button), typeof(SoundButton));
+                        Node(tag.Substring(9), root.transform, tag, typeof(Image), typeof(Button));
+                    var sound = Node("SoundButton", root.transform, Tag.UI.Title.SoundButton, typeof(Image), typeof(Button), typeof(SoundButton));
                     Field(sound.GetComponent<SoundButton>(), "_onSprite", on ?? NamedSprite());
                     Field(sound.GetComponent<SoundButton>(), "_offSprite", off ?? NamedSprite());
-                    Go(root.transform, "PrivacyPolicyButton", null, typeof(Image), typeof(Button), typeof(PrivacyPolicyButton));
+                    Node("PrivacyPolicyButton", root.transform, null, typeof(Image), typeof(Button), typeof(PrivacyPolicyButton));
                 });
                 return root;
             }
@@ -55,8 +48,8 @@ namespace GARRINO.Tests
             {
                 Engine.RegisterScene(scene, () =>
                 {
-                    var root = Go(null, scene, null, new[] { typeof(Fader) }.Concat(types).ToArray());
-                    Ui<Image>(root.transform, "Background");
+                    var root = Node(scene, null, null, new[] { typeof(Fader) }.Concat(types).ToArray());
+                    UiNode<Image>("Background", root.transform);
                     fill?.Invoke(root);
                     onBuilt?.Invoke(root);
                 });
@@ -68,18 +61,18 @@ namespace GARRINO.Tests
                 Register(SceneName.Main, root =>
                 {
                     var t = root.transform;
-                    Field(Go(t, "RemainDay", Tag.UI.Main.RemainDay, typeof(RemainDayPresenter)).GetComponent<RemainDayPresenter>(), "_dayText", Ui<Text>(t, "RemainDayText"));
-                    Field(Go(t, "Point", Tag.UI.Main.Point, typeof(PointPresenter)).GetComponent<PointPresenter>(), "_pointText", Ui<Text>(t, "PointText"));
-                    Go(Ui<Image>(t, "DamageSlider").transform, "NewIcon", Tag.UI.Main.NewIcon, typeof(Image), typeof(NewIconPresenter));
-                    Go(t, "Doll", Tag.Doll.Core, typeof(DollDouble));
-                    Go(t, "GameTime", Tag.Core.GameTimeManager, typeof(GameTimeDouble));
-                    Go(t, "Canvas", Tag.UI.Main.Root, typeof(CanvasScaler));
-                    var day = Go(t, "Day", Tag.UI.Main.Day, typeof(DayPresenter)).GetComponent<DayPresenter>();
-                    Field(day, "_number", Ui<Text>(t, "DayNumber"));
-                    Field(day, "_suffix", Ui<Text>(t, "DaySuffix"));
-                    Field(day, "_root", Ui<Image>(t, "DayRoot").rectTransform);
+                    Field(Node("RemainDay", t, Tag.UI.Main.RemainDay, typeof(RemainDayPresenter)).GetComponent<RemainDayPresenter>(), "_dayText", UiNode<Text>("RemainDayText", t));
+                    Field(Node("Point", t, Tag.UI.Main.Point, typeof(PointPresenter)).GetComponent<PointPresenter>(), "_pointText", UiNode<Text>("PointText", t));
+                    Node("NewIcon", UiNode<Image>("DamageSlider", t).transform, Tag.UI.Main.NewIcon, typeof(Image), typeof(NewIconPresenter));
+                    Node("Doll", t, Tag.Doll.Core, typeof(DollDouble));
+                    Node("GameTime", t, Tag.Core.GameTimeManager, typeof(GameTimeDouble));
+                    Node("Canvas", t, Tag.UI.Main.Root, typeof(CanvasScaler));
+                    var day = Node("Day", t, Tag.UI.Main.Day, typeof(DayPresenter)).GetComponent<DayPresenter>();
+                    Field(day, "_number", UiNode<Text>("DayNumber", t));
+                    Field(day, "_suffix", UiNode<Text>("DaySuffix", t));
+                    Field(day, "_root", UiNode<Image>("DayRoot", t).rectTransform);
                     Field(day, "_duration", 0.2f);
-                    Go(t, "Appearance", Tag.Doll.AppearanceAnimator, typeof(SpriteRenderer), typeof(Animator), typeof(DollAppearanceAnimator));
+                    Node("Appearance", t, Tag.Doll.AppearanceAnimator, typeof(SpriteRenderer), typeof(Animator), typeof(DollAppearanceAnimator));
                 }, onBuilt, typeof(MainController));
             }
 
@@ -92,31 +85,31 @@ namespace GARRINO.Tests
                 {
                     var t = root.transform;
                     var c = root.GetComponent<LevelUpController>();
-                    Ui<Button>(t, "Back", Tag.UI.LevelUp.BackButton);
-                    Ui<Text>(t, "Point", Tag.UI.LevelUp.Point);
-                    Go(t, "PurchaseGrid", Tag.UI.LevelUp.PurchaseGrid);
+                    UiNode<Button>("Back", t, Tag.UI.LevelUp.BackButton);
+                    UiNode<Text>("Point", t, Tag.UI.LevelUp.Point);
+                    Node("PurchaseGrid", t, Tag.UI.LevelUp.PurchaseGrid);
                     Field(c, "_moneyButtonPresenter", LevelUpButton(t, "Money"));
                     Field(c, "_amountButtonPresenter", LevelUpButton(t, "Amount"));
                     Field(c, "_buttonPrefab", prefab.gameObject);
-                    Field(c, "_weaponRoot", Go(t, "Weapons").transform);
+                    Field(c, "_weaponRoot", Node("Weapons", t).transform);
                     Field(c, "canvasRoot", t);
                 }, onBuilt, typeof(LevelUpController));
             }
 
             static LevelUpButtonPresenter LevelUpButton(Transform parent, string name)
             {
-                var p = Go(parent, name, null, typeof(LevelUpButtonPresenter)).GetComponent<LevelUpButtonPresenter>();
-                Field(p, "_bg", Ui<Image>(p.transform, "Bg"));
-                Field(p, "_icon", Ui<Image>(p.transform, "Icon"));
+                var p = Node(name, parent, null, typeof(LevelUpButtonPresenter)).GetComponent<LevelUpButtonPresenter>();
+                Field(p, "_bg", UiNode<Image>("Bg", p.transform));
+                Field(p, "_icon", UiNode<Image>("Icon", p.transform));
                 Field(p, "_spriteMap", Enum.GetValues(typeof(LevelUpButtonType)).Cast<LevelUpButtonType>()
                     .Select(type => new LevelUpButtonTypeSpritePair { type = type, sprite = NamedSprite() }).ToList());
-                Ui<Text>(p.transform, "Level"); Ui<Text>(p.transform, "Cost"); Ui<Image>(p.transform, "Key"); Ui<Image>(p.transform, "Disable");
+                UiNode<Text>("Level", p.transform); UiNode<Text>("Cost", p.transform); UiNode<Image>("Key", p.transform); UiNode<Image>("Disable", p.transform);
                 return p;
             }
 
             internal static void RegisterMission(Action<GameObject> onBuilt)
             {
-                Register(SceneName.Mission, root => Ui<Button>(root.transform, "Back", Tag.UI.Mission.BackButton), onBuilt, typeof(MissionController));
+                Register(SceneName.Mission, root => UiNode<Button>("Back", root.transform, Tag.UI.Mission.BackButton), onBuilt, typeof(MissionController));
             }
 
             /// <summary>Scenario as the debug screen needs it: a root with its transit.</summary>
@@ -127,11 +120,11 @@ namespace GARRINO.Tests
             {
                 Engine.RegisterScene(SceneName.Debug, () =>
                 {
-                    var c = Go(null, "Debug", null, typeof(DebugController)).GetComponent<DebugController>();
+                    var c = Node("Debug", null, null, typeof(DebugController)).GetComponent<DebugController>();
                     foreach (var f in typeof(DebugController).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
                     {
-                        if (f.FieldType == typeof(GameObject)) { var g = Go(c.transform, f.Name); g.SetActive(false); f.SetValue(c, g); }
-                        else f.SetValue(c, Go(c.transform, f.Name, null, f.FieldType).GetComponent(f.FieldType));
+                        if (f.FieldType == typeof(GameObject)) { var g = Node(f.Name, c.transform); g.SetActive(false); f.SetValue(c, g); }
+                        else f.SetValue(c, Node(f.Name, c.transform, null, f.FieldType).GetComponent(f.FieldType));
                     }
                     onBuilt(c);
                 });

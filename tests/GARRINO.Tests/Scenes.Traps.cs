@@ -72,10 +72,10 @@ namespace GARRINO.Tests
                 foreach (var f in new[] { "_verticalWidth", "_roofFloorThickness", "_leftRightThickness" }) Scenes.Field(drawer, f, f == "_verticalWidth" ? 750f : 40f);
                 Scenes.Field(drawer, "_wallHeight", 1334f);
                 foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall", "CenterBack", "LeftBack", "RightBack" })
-                    Scenes.TrapChild(area, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Scenes.NamedSprite();
+                    Scenes.Node(n, area.transform, null, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Scenes.NamedSprite();
                 var physics = new GameObject("Physics") { tag = Tag.Room.Physics };
                 Scenes.Field(physics.AddComponent<GARRINO.Room.PhysicsWallLocator>(), "_thickness", 40f);
-                foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall" }) Scenes.TrapChild(physics, n, typeof(BoxCollider2D));
+                foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall" }) Scenes.Node(n, physics.transform, null, typeof(BoxCollider2D));
             });
             Engine.Step();
         }
@@ -83,15 +83,6 @@ namespace GARRINO.Tests
 
     internal static partial class Scenes
     {
-        /// <summary>A child with the given name and components.</summary>
-        internal static GameObject TrapChild(GameObject parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            foreach (var c in components) go.AddComponent(c);
-            return go;
-        }
-
         internal static Animator TrapAnimator(GameObject go, params (string name, float length)[] clips)
         {
             var a = go.GetComponent<Animator>() ?? go.AddComponent<Animator>();
@@ -112,7 +103,7 @@ namespace GARRINO.Tests
             Engine.Build(() =>
             {
                 var body = new GameObject("Body") { tag = Tag.Doll.BodyRoot };
-                var breast = TrapChild(body, "Breast", typeof(Rigidbody2D), typeof(PolygonCollider2D));
+                var breast = Node("Breast", body.transform, null, typeof(Rigidbody2D), typeof(PolygonCollider2D));
                 breast.tag = Tag.Doll.Body;
                 breast.layer = LayerMask.NameToLayer("Body");
                 breast.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-20, -20), new Vector2(20, -20), new Vector2(20, 20), new Vector2(-20, 20) };

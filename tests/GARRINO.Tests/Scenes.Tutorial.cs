@@ -51,15 +51,14 @@ namespace GARRINO.Tests
         /// each named and tagged as TutorialPopUp and the other pop-ups look them up.</summary>
         internal static void RegisterTutorialPopUpPrefab()
         {
-            var root = new GameObject("PopUp");
-            root.AddComponent<RectTransform>();
-            var bg = StoryNode<Image>("Background", root.transform, Tag.UI.Tutorial.Background);
-            StoryNode<Text>("Description", bg.transform, Tag.UI.Tutorial.Description);
-            var yes = StoryNode<Button>("YesButton", bg.transform, Tag.UI.Tutorial.YesButton);
-            StoryNode<Text>("YesText", yes.transform);
-            StoryNode<Button>("NoButton", bg.transform, Tag.UI.Tutorial.NoButton);
-            StoryNode<Image>("PointIcon", bg.transform, Tag.UI.Tutorial.PointIcon);
-            StoryNode<Text>("Point", bg.transform, Tag.UI.Tutorial.Point);
+            var root = UiNode("PopUp", null, null);
+            var bg = UiNode<Image>("Background", root.transform, Tag.UI.Tutorial.Background);
+            UiNode<Text>("Description", bg.transform, Tag.UI.Tutorial.Description);
+            var yes = UiNode<Button>("YesButton", bg.transform, Tag.UI.Tutorial.YesButton);
+            UiNode<Text>("YesText", yes.transform);
+            UiNode<Button>("NoButton", bg.transform, Tag.UI.Tutorial.NoButton);
+            UiNode<Image>("PointIcon", bg.transform, Tag.UI.Tutorial.PointIcon);
+            UiNode<Text>("Point", bg.transform, Tag.UI.Tutorial.Point);
             Engine.RegisterAsset(Path.Prefab.PopUp, root);
         }
 
@@ -73,10 +72,10 @@ namespace GARRINO.Tests
             {
                 t.Root = new GameObject("Tutorial") { tag = Tag.Tutorial.Root };
                 t.Root.AddComponent<TutorialPresenter>();
-                var canvas = StoryNode<Canvas>("Canvas", t.Root.transform);
-                t.Veil = StoryNode<Button>("Veil", canvas.transform, Tag.UI.Tutorial.Veil);
+                var canvas = UiNode<Canvas>("Canvas", t.Root.transform);
+                t.Veil = UiNode<Button>("Veil", canvas.transform, Tag.UI.Tutorial.Veil);
                 t.Veil.targetGraphic = t.Veil.gameObject.AddComponent<Image>();
-                t.PopUpRoot = StoryNode<RectTransform>("PopUpRoot", canvas.transform, Tag.UI.Tutorial.PopUpRoot);
+                t.PopUpRoot = UiNode<RectTransform>("PopUpRoot", canvas.transform, Tag.UI.Tutorial.PopUpRoot);
                 t.Arrow = Designator("Arrow", canvas.transform, Tag.UI.Tutorial.DownArrow);
                 t.Finger = Designator("Finger", canvas.transform, Tag.UI.Tutorial.Finger);
                 t.BlackVeil = new GameObject("BlackVeil") { tag = Tag.Tutorial.Veil }.AddComponent<SpriteRenderer>();
@@ -91,17 +90,14 @@ namespace GARRINO.Tests
 
         static TutorialDesignator Designator(string name, Transform parent, string tag)
         {
-            var d = StoryNode<TutorialDesignator>(name, parent, tag);
-            StoryNode<Image>("Image", d.transform);
+            var d = UiNode<TutorialDesignator>(name, parent, tag);
+            UiNode<Image>("Image", d.transform);
             return d;
         }
 
         static TutorialEventListener Catcher(string name, Transform parent, string tag)
         {
-            var go = new GameObject(name) { tag = tag };
-            go.AddComponent<Collider>();
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<TutorialEventListener>();
+            return Node(name, parent, tag, typeof(Collider), typeof(TutorialEventListener)).GetComponent<TutorialEventListener>();
         }
 
         /// <summary>Loads the Tutorial scene and starts a chapter, as Main, Result and LevelUp do.</summary>

@@ -146,9 +146,9 @@ namespace GARRINO.Tests
         public void FaderFadesEveryGraphicInAndOutBlockingInput()
         {
             var es = SingletonMonoBehaviour<CommonController>.Instance.GetEventSystem();
-            var root = S.Go(null, "Root", null, typeof(Fader));
-            var image = S.Ui<Image>(root.transform, "Image");
-            var sprite = S.Ui<SpriteRenderer>(S.Go(root.transform, "Group").transform, "Sprite");
+            var root = Scenes.Node("Root", null, null, typeof(Fader));
+            var image = Scenes.UiNode<Image>("Image", root.transform);
+            var sprite = Scenes.UiNode<SpriteRenderer>("Sprite", Scenes.Node("Group", root.transform).transform);
             var fader = root.GetComponent<Fader>();
             int ins = 0, outs = 0;
             fader.OnDidInAsObservable().Subscribe(_ => ins++);
@@ -175,8 +175,8 @@ namespace GARRINO.Tests
         public void TopInSliderSlidesThePanelDownAndBackUpBlockingInput()
         {
             var es = SingletonMonoBehaviour<CommonController>.Instance.GetEventSystem();
-            var root = S.Go(null, "Root", null, typeof(TopInSlider));
-            var panel = S.Ui<Image>(root.transform, "Panel").rectTransform;
+            var root = Scenes.Node("Root", null, null, typeof(TopInSlider));
+            var panel = Scenes.UiNode<Image>("Panel", root.transform).rectTransform;
             panel.sizeDelta = new Vector2(300, 200);
             Set(root.GetComponent<TopInSlider>(), "_target", panel);
             var slider = root.GetComponent<TopInSlider>();

@@ -19,7 +19,7 @@ namespace GARRINO.Tests
             {
                 t.AddComponent<TrapDetector>();
                 t.AddComponent<BoxCollider2D>().isTrigger = true;
-                var effect = TrapChild(t, "Effect", typeof(Animator));
+                var effect = Node("Effect", t.transform, null, typeof(Animator));
                 Field(Field(t.AddComponent<BombRepeller>(), "_magnification", 3f), "_effectAnimator", effect.GetComponent<Animator>());
             });
         }
@@ -133,7 +133,7 @@ namespace GARRINO.Tests
             System.Func<TrapType, SEType, PolygonCollider2D> blade = (type, se) => room.Trap(type, new Vector3(0, 250), t =>
             {
                 var rb = t.AddComponent<Rigidbody2D>();
-                var col = TrapChild(t, "Blade", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+                var col = Node("Blade", t.transform, null, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
                 Field(Field(Field(t.AddComponent<PhysicsRotator>(), "_angularVelocity", 90f), "_rb", rb), "_collider", col);
                 Field(Field(t.AddComponent<SlashRepeller>(), "_interval", 0.5f), "_seType", se);
             }).GetComponentInChildren<PolygonCollider2D>();
@@ -210,7 +210,7 @@ namespace GARRINO.Tests
             var bow = room.Trap(TrapType.Bow, Vector3.zero, t =>
             {
                 t.AddComponent<Animator>();
-                TrapChild(t, "Launcher", typeof(SpriteRenderer));
+                Node("Launcher", t.transform, null, typeof(SpriteRenderer));
                 Field(Field(t.AddComponent<ArrowLauncher>(), "range", 1000f), "interval", 0.1f);
             });
             var core = (IntReactiveProperty)Get(bow.GetComponent<TrapCore>(), "_currentAttackCount");
@@ -247,7 +247,7 @@ namespace GARRINO.Tests
             System.Func<float, GameObject> absorb = x => room.Trap(TrapType.Absorb, new Vector3(x, 0), t =>
             {
                 t.AddComponent<TrapDetector>();
-                var rotator = Field(t.AddComponent<Rotator>(), "_target", TrapChild(t, "Fan"));
+                var rotator = Field(t.AddComponent<Rotator>(), "_target", Node("Fan", t.transform));
                 Field(rotator, "_magnification", 360f);
                 var r = Field(Field(t.AddComponent<AbsorbRepeller>(), "_magnification", 3f), "_torqueMagnification", 2f);
                 Field(Field(r, "_attackDuration", 1f), "_rotater", rotator);
@@ -278,8 +278,8 @@ namespace GARRINO.Tests
             var room = AttackRoom();
             var gun = room.Trap(TrapType.FireGun, Vector3.zero, t =>
             {
-                TrapChild(t, "Launcher");
-                TrapChild(t, "Fire", typeof(Animator));
+                Node("Launcher", t.transform);
+                Node("Fire", t.transform, null, typeof(Animator));
                 Field(t.AddComponent<FireLauncher>(), "_range", 400f);
             });
             var fire = gun.transform.Find("Fire").GetComponent<Animator>();
@@ -307,9 +307,9 @@ namespace GARRINO.Tests
             var room = AttackRoom();
             var gun = room.Trap(TrapType.MachineGun, Vector3.zero, t =>
             {
-                TrapChild(t, "Launcher");
-                TrapChild(t, "Fire", typeof(Animator));
-                TrapChild(t, "Pipe", typeof(Animator));
+                Node("Launcher", t.transform);
+                Node("Fire", t.transform, null, typeof(Animator));
+                Node("Pipe", t.transform, null, typeof(Animator));
                 Field(Field(t.AddComponent<MachineGunLauncher>(), "_range", 400f), "_magnification", 3f);
             });
             room.Play();
@@ -332,13 +332,13 @@ namespace GARRINO.Tests
             var room = AttackRoom();
             var gun = room.Trap(TrapType.Gun, Vector3.zero, t =>
             {
-                TrapAnimator(TrapChild(t, "LaserBegin", typeof(Animator)), ("LaserBeginFire", 0.5f));
-                TrapAnimator(TrapChild(t, "LaserEnd", typeof(Animator)), ("LaserEndBegin", 0.3f));
-                TrapChild(t, "Launcher");
-                TrapChild(t, "LaserStart");
-                var laser = TrapChild(t, "Laser");
-                TrapChild(laser, "Ass", typeof(SpriteRenderer));
-                System.Func<string, SpriteRenderer> part = n => { var r = TrapChild(laser, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); r.sprite = NamedSprite(); return r; };
+                TrapAnimator(Node("LaserBegin", t.transform, null, typeof(Animator)), ("LaserBeginFire", 0.5f));
+                TrapAnimator(Node("LaserEnd", t.transform, null, typeof(Animator)), ("LaserEndBegin", 0.3f));
+                Node("Launcher", t.transform);
+                Node("LaserStart", t.transform);
+                var laser = Node("Laser", t.transform);
+                Node("Ass", laser.transform, null, typeof(SpriteRenderer));
+                System.Func<string, SpriteRenderer> part = n => { var r = Node(n, laser.transform, null, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); r.sprite = NamedSprite(); return r; };
                 var l = laser.AddComponent<Laser>();
                 foreach (var f in new[] { "_centers", "_tops", "_bottoms" }) Field(l, f, new List<SpriteRenderer> { part(f) });
                 Field(Field(l, "_center1", part("Center1")), "_center2", part("Center2"));
@@ -374,16 +374,16 @@ namespace GARRINO.Tests
                 rocket.AddComponent<SpriteRenderer>();
                 rocket.AddComponent<Rigidbody2D>();
                 rocket.AddComponent<BoxCollider2D>().isTrigger = true;
-                TrapChild(rocket, "Fire", typeof(Animator));
-                TrapAnimator(TrapChild(rocket, "Effect", typeof(Animator)), ("BombEffect", 0.5f));
+                Node("Fire", rocket.transform, null, typeof(Animator));
+                TrapAnimator(Node("Effect", rocket.transform, null, typeof(Animator)), ("BombEffect", 0.5f));
                 Field(Field(rocket.AddComponent<Rocket>(), "_moveMagnification", 2f), "_explosiveMagnification", 3f);
                 Engine.RegisterAsset(Path.Prefab.Rocket, rocket);
             });
             var launcher = room.Trap(TrapType.RocketLauncher, Vector3.zero, t =>
             {
-                TrapChild(t, "Launcher");
-                TrapChild(t, "Pipe");
-                TrapChild(t, "PipeSmoke", typeof(Animator));
+                Node("Launcher", t.transform);
+                Node("Pipe", t.transform);
+                Node("PipeSmoke", t.transform, null, typeof(Animator));
                 Field(t.AddComponent<RocketLauncher>(), "_range", 400f);
             });
             room.Play();

@@ -17,7 +17,7 @@ namespace GARRINO.Tests
     {
         static RectTransform MainNode(string name, string tag, Vector3 position, Vector2 size)
         {
-            var r = Scenes.StoryNode<RectTransform>(name, null, tag);
+            var r = Scenes.UiNode<RectTransform>(name, null, tag);
             r.position = position;
             r.sizeDelta = size;
             return r;
@@ -42,7 +42,7 @@ namespace GARRINO.Tests
                 button.gameObject.AddComponent<Image>();
                 button.gameObject.AddComponent<Button>();
                 play = button.gameObject.AddComponent<PlayPresenter>();
-                Set(play, "_fg", Scenes.StoryNode<Image>("Fg", button));
+                Set(play, "_fg", Scenes.UiNode<Image>("Fg", button));
             });
             var prepared = TrapType.None;
             traps.OnPrepareTrapObservable().Subscribe(x => prepared = x);
