@@ -112,10 +112,12 @@ namespace GARRINO.Tests
         [Fact]
         public void AResultReportsTheLargerOfTheSavedBestAndTodaysDamage()
         {
-            Scenes.MissionCommon();
+            Scenes.ResultCommon();
+            Scenes.ResultScene();
             Engine.Platform = RuntimePlatform.Android;
             PlayerPrefsManager.MaxDamage = 900;
-            Scenes.AdResultScene().Initialize(new ResultInfo(4, 300, 0));
+            Scenes.ShowResult(4, 300, 0);
+            Engine.Run(0.1f);
             Assert.Contains("analyze(900, 4)", PluginCalls());
         }
 

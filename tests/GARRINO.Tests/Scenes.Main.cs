@@ -56,7 +56,7 @@ namespace GARRINO.Tests
             }).ToList();
         }
 
-        /// <summary>Loads the bundled master data, registers Main, Result, Scenario and the doll prefab.</summary>
+        /// <summary>Loads the bundled master data, registers Main, Result (with the pop-up prefab), Scenario and the doll prefab.</summary>
         internal static void RegisterMain(float maxTimeWithoutDamage = 3f, float timeScale = 1f)
         {
             Loaded.Clear();
@@ -66,8 +66,8 @@ namespace GARRINO.Tests
             new GameObject("Breast").transform.SetParent(doll.transform);
             Engine.RegisterAsset("Prefabs/Doll", doll);
             Engine.RegisterScene(SceneName.Main, () => { Loaded.Add(SceneName.Main); BuildMain(maxTimeWithoutDamage, timeScale); });
-            Engine.RegisterScene(SceneName.Result, () => { Loaded.Add(SceneName.Result); BuildResult(); });
-            Engine.RegisterScene(SceneName.Scenario, () => { Loaded.Add(SceneName.Scenario); BuildScenario(); });
+            ResultScene(_ => Loaded.Add(SceneName.Result));
+            RegisterStoryScene(_ => Loaded.Add(SceneName.Scenario));
         }
 
         static void BuildMain(float maxTimeWithoutDamage, float timeScale)
@@ -190,48 +190,6 @@ namespace GARRINO.Tests
 
         /// <summary>Name of the clip that AudioManager's source last played ("SeSource" for most effects).</summary>
         internal static string LastSE(string source = "SeSource") { var clip = Source(source).lastPlayedClip; return clip == null ? null : clip.name; }
-
-        static void BuildResult()
-        {
-            var root = new GameObject("Result", typeof(RectTransform)) { tag = Tag.Result.Root };
-            root.AddComponent<Fader>();
-            root.AddComponent<ResultController>();
-            var t = root.transform;
-            UiNode<Text>("Day", t, Tag.UI.Result.Day);
-            UiNode<Text>("Damage", t, Tag.UI.Result.Damage);
-            foreach (var tag in new[] { Tag.UI.Result.NextButton, Tag.UI.Result.MissionButton, Tag.UI.Result.UpgradeButton })
-                Add<Image>(UiNode<Button>(tag, t, tag));
-            UiNode<Image>("MissionNew", t, Tag.UI.Result.MissionNewIcon);
-            UiNode<Image>("UpgradeNew", t, Tag.UI.Result.UpgradeNewIcon);
-            UiNode<PopUpPresenterManager>("PopUps", t, Tag.UI.Result.Root);
-            foreach (var tag in new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint })
-            {
-                var counter = UiNode<ImageNumberAnimator>(tag, t, tag);
-                DigitRow(counter.transform, 6);
-                if (tag != Tag.UI.Result.TotalPoint) Add<PointMover>(counter);
-            }
-            var movie = UiNode<Button>("Movie", t, Tag.UI.Result.MovieButton);
-            Field(Add<PresentButtonAnimator>(movie), "_effect", UiNode<Image>("Effect", movie.transform));
-            Add<Image>(UiNode<Button>("Twitter", t, Tag.UI.Result.TwitterButton));
-        }
-
-        static void BuildScenario()
-        {
-            var root = new GameObject("Scenario", typeof(RectTransform));
-            root.AddComponent<Fader>();
-            var controller = root.AddComponent<ScenarioController>();
-            var canvas = UiNode<Canvas>("Canvas", root.transform);
-            UiNode<Image>("Image", canvas.transform, Tag.UI.Scenario.ScenarioImage);
-            var text = new GameObject("Text", typeof(RectTransform)) { tag = Tag.UI.Scenario.Text };
-            Engine.RegisterAsset("Prefabs/ScenarioText", text);
-            Field(controller, "_textPrefab", text.AddComponent<Text>());
-            Field(controller, "_canvas", canvas);
-            Field(controller, "_baseDuration", 0.02f);
-            Field(controller, "_scenarioButton", UiNode<Button>("Next", canvas.transform));
-            Field(controller, "_skipButton", UiNode<Button>("Skip", canvas.transform));
-            var triangle = UiNode<Image>("Triangle", canvas.transform);
-            Field(controller, "_triangle", Add<TrianglePresenter>(triangle));
-        }
 
         /// <summary>Taps skip and next, as a reader does, until the Scenario scene is gone.</summary>
         internal static bool ReadScenario()

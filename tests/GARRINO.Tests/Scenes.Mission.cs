@@ -57,38 +57,5 @@ namespace GARRINO.Tests
                 Field(manager, "_grid", content.GetComponent<GridLayoutGroup>());
             });
         }
-
-        /// <summary>The objects ResultController.Initialize looks up (Result scene), with its root's controller.</summary>
-        internal static ResultController AdResultScene()
-        {
-            ResultController controller = null;
-            Engine.Build(() =>
-            {
-                var root = UiNode("ResultRoot", null, null, typeof(Fader), typeof(ResultController));
-                controller = root.GetComponent<ResultController>();
-                var t = root.transform;
-                UiNode("Day", t, Tag.UI.Result.Day, typeof(Text));
-                UiNode("Damage", t, Tag.UI.Result.Damage, typeof(Text));
-                foreach (var tag in new[] { Tag.UI.Result.NextButton, Tag.UI.Result.MissionButton, Tag.UI.Result.UpgradeButton, Tag.UI.Result.TwitterButton })
-                    UiNode(tag, t, tag, typeof(Image), typeof(Button));
-                UiNode("MissionNew", t, Tag.UI.Result.MissionNewIcon, typeof(Image));
-                UiNode("UpgradeNew", t, Tag.UI.Result.UpgradeNewIcon, typeof(Image));
-                UiNode("PopUps", t, Tag.UI.Result.Root, typeof(PopUpPresenterManager));
-                foreach (var tag in new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint })
-                {
-                    var counter = UiNode(tag, t, tag, typeof(PointMover), typeof(ImageNumberAnimator));
-                    for (int i = 0; i < 5; i++)
-                    {
-                        var digit = UiNode("Digit", counter.transform, null, typeof(Image), typeof(NumberPresenter));
-                        digit.transform.localPosition = new Vector3(i * 10, 0, 0);
-                        Field(digit.GetComponent<NumberPresenter>(), "_sprites", new Sprite[10]);
-                    }
-                }
-                var movie = UiNode("Movie", t, Tag.UI.Result.MovieButton, typeof(Image), typeof(Button), typeof(PresentButtonAnimator));
-                Field(movie.GetComponent<PresentButtonAnimator>(), "_effect", UiNode("Effect", movie.transform, null, typeof(Image)).GetComponent<Image>());
-            });
-            return controller;
-        }
-
     }
 }

@@ -42,8 +42,8 @@ namespace GARRINO.Tests
                 .Where(i => i.color.a > 0).Select(i => i.sprite.name));
         }
 
-        /// <summary>The Result scene (one root: ResultController and its Fader) and the Prefabs/PopUp prefab.</summary>
-        internal static void ResultScene()
+        /// <summary>The Result scene (one root: ResultController and its Fader) and the Prefabs/PopUp prefab; onBuilt sees the root.</summary>
+        internal static void ResultScene(Action<GameObject> onBuilt = null)
         {
             Engine.RegisterScene(SceneName.Result, () =>
             {
@@ -60,17 +60,10 @@ namespace GARRINO.Tests
                 RCounter(Tag.UI.Result.TotalPoint, t, typeof(ImageNumberAnimator));
                 var movie = UiNode("Movie", t, Tag.UI.Result.MovieButton, typeof(Image), typeof(Button), typeof(PresentButtonAnimator));
                 Field(movie.GetComponent<PresentButtonAnimator>(), "_effect", UiNode("Effect", movie.transform, null, typeof(Image)).GetComponent<Image>());
+                onBuilt?.Invoke(t.gameObject);
             });
 
-            var p = UiNode("PopUp", null, null).transform;
-            ((RectTransform)p).sizeDelta = new Vector2(640, 1136);
-            UiNode("Background", p, Tag.UI.Tutorial.Background, typeof(Image));
-            UiNode("Description", p, Tag.UI.Tutorial.Description, typeof(Text));
-            UiNode("YesText", UiNode("YesButton", p, Tag.UI.Tutorial.YesButton, typeof(Image), typeof(Button)).transform, null, typeof(Text));
-            UiNode("NoButton", p, Tag.UI.Tutorial.NoButton, typeof(Image), typeof(Button));
-            UiNode("PointIcon", p, Tag.UI.Tutorial.PointIcon, typeof(Image));
-            UiNode("Point", p, Tag.UI.Tutorial.Point, typeof(Text));
-            Engine.RegisterAsset(Path.Prefab.PopUp, p.gameObject);
+            RegisterTutorialPopUpPrefab();
         }
 
         /// <summary>Opens the result screen as MainController does at the end of a day.</summary>

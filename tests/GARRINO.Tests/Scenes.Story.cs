@@ -29,8 +29,8 @@ namespace GARRINO.Tests
         }
 
         /// <summary>Registers the Scenario scene: one root with Fader and ScenarioController, its canvas, the
-        /// scenario image, the next (marker) and skip buttons, the blinking triangle and the text prefab.</summary>
-        internal static StoryScene RegisterStoryScene()
+        /// scenario image, the next (marker) and skip buttons, the blinking triangle and the text prefab; onBuilt sees the root.</summary>
+        internal static StoryScene RegisterStoryScene(Action<GameObject> onBuilt = null)
         {
             var parts = new StoryScene();
             Engine.RegisterScene(SceneName.Scenario, () =>
@@ -53,6 +53,7 @@ namespace GARRINO.Tests
                 Field(controller, "_triangle", triangle);
                 Field(controller, "_textPrefab", text);
                 Field(controller, "_canvas", parts.Canvas);
+                onBuilt?.Invoke(root);
             });
             return parts;
         }
