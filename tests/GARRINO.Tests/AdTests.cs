@@ -23,7 +23,7 @@ namespace GARRINO.Tests
             Engine.RegisterAsset("MasterData/JSON/ad", new TextAsset(
                 "{\"banner\":{\"admob\":0,\"adGeneration\":100},\"rectangle\":{\"admob\":100,\"adGeneration\":0}," +
                 "\"delayRectangle\":{\"admob\":0,\"adGeneration\":100},\"interstitialPercentage\":100}"));
-            Scenes.MissionCommon();
+            Scenes.LoadMasterData();
             AndroidJavaObject.SetAnswer("canShowMaio", true);
             AndroidJavaObject.SetAnswer("canShowAdmobDelayPopUp", true);
             AndroidJavaObject.SetAnswer("canShowAdGenerationDelayPopUp", true);
@@ -60,7 +60,7 @@ namespace GARRINO.Tests
         {
             Engine.RegisterAsset("MasterData/JSON/ad", new TextAsset("{\"banner\":{\"admob\":100,\"adGeneration\":0}," +
                 "\"rectangle\":{\"admob\":30,\"adGeneration\":50},\"delayRectangle\":{\"admob\":30,\"adGeneration\":50},\"moviePercentage\":100}"));
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.ResultScene();
             PlayerPrefsManager.DoneTutorial = PlayerPrefsManager.DoneReview = true;
             Engine.Platform = RuntimePlatform.Android;
@@ -112,7 +112,7 @@ namespace GARRINO.Tests
         [Fact]
         public void AResultReportsTheLargerOfTheSavedBestAndTodaysDamage()
         {
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.ResultScene();
             Engine.Platform = RuntimePlatform.Android;
             PlayerPrefsManager.MaxDamage = 900;
@@ -124,7 +124,7 @@ namespace GARRINO.Tests
         [Fact]
         public void GoingToTheBackgroundRegistersADayAheadReminderAndComingBackCancelsIt()
         {
-            Scenes.MissionCommon();
+            Scenes.LoadMasterData();
             Engine.Platform = RuntimePlatform.Android;
             Engine.SetApplicationPause(true);
             Engine.SetApplicationPause(false);

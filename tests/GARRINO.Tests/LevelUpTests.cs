@@ -15,7 +15,7 @@ namespace GARRINO.Tests
     {
         public LevelUpTests()
         {
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.LevelUpScene();
             PlayerPrefsManager.DoneTutorial = true;
         }

@@ -23,7 +23,7 @@ namespace GARRINO.Tests
         [Fact]
         public void DamageTimesAndComboMissionsCompleteOnceAndAddTheirRewardToTheDay()
         {
-            var core = Scenes.MissionCommon().GetMissionCore();
+            var core = Scenes.LoadMasterData().GetMissionCore();
             var done = new List<string>();
             core.OnCompleteObservable().Subscribe(done.Add);
 
@@ -57,7 +57,7 @@ namespace GARRINO.Tests
         [Fact]
         public void EachCompletionSlidesItsOwnPopupInAndOutOneAfterTheOther()
         {
-            var core = Scenes.MissionCommon().GetMissionCore();
+            var core = Scenes.LoadMasterData().GetMissionCore();
             var root = Scenes.MissionWindow();
             Engine.Step();
             // One bomb hit of 300 completes mission 3 (bombs 100) and mission 1 (300 in all) together.
@@ -79,7 +79,7 @@ namespace GARRINO.Tests
         [Fact]
         public void MissionListMarksTheDoneRowsAndBackUnloadsTheScene()
         {
-            var common = Scenes.MissionCommon();
+            var common = Scenes.LoadMasterData();
             // The server's table may leave missions out: here mission 1 is gone, so rows and numbers differ.
             common.GetMissionCore().Setup(common.GetMissionCore().GetMissions().Skip(1).ToList());
             PlayerPrefsManager.SetDoneMission(2);

@@ -14,7 +14,7 @@ namespace GARRINO.Tests
     {
         public ResultTests()
         {
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.ResultScene();
             PlayerPrefsManager.DoneTutorial = true;
         }
@@ -36,7 +36,7 @@ namespace GARRINO.Tests
         {
             Engine.Platform = RuntimePlatform.Android; // touches reach the LevelUp Clicker on phones
             Scenes.LevelUpScene();
-            Scenes.Title.RegisterMission(null);
+            Scenes.MissionListScene();
             PlayerPrefsManager.DoneReview = true;
             PlayerPrefsManager.Point = 100;
             PlayerPrefsManager.TimeOfUpdateMasterData = System.DateTime.Now;

@@ -109,7 +109,7 @@ namespace GARRINO.Tests
         /// <summary>Loads master data (as Splash does), registers Prefabs/Doll and the Main scene's doll objects, loads it.</summary>
         internal static DollScene LoadDoll()
         {
-            SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
+            LoadMasterData();
             var s = new DollScene();
             Engine.Build(() =>
             {

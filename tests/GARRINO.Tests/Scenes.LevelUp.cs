@@ -32,15 +32,15 @@ namespace GARRINO.Tests
 
         /// <summary>
         /// The LevelUp scene (one root: LevelUpController, its Fader and the Clicker), the trap button prefab it
-        /// instantiates, and the Prefabs/DelayPopUp prefab (a background and a close button that fade).
+        /// instantiates, and the Prefabs/DelayPopUp prefab (a background and a close button that fade); onBuilt sees the root.
         /// </summary>
-        internal static void LevelUpScene()
+        internal static void LevelUpScene(Action<GameObject> onBuilt = null)
         {
             var prefab = LevelUpButton("LevelUpButton", null, null);
             Engine.RegisterAsset("Prefabs/LevelUpButton", prefab);
             Engine.RegisterScene(SceneName.LevelUp, () =>
             {
-                var root = UiNode("Root", null, Tag.LevelUp.Root, typeof(LevelUpController), typeof(Fader), typeof(Clicker));
+                var root = UiNode(SceneName.LevelUp, null, Tag.LevelUp.Root, typeof(LevelUpController), typeof(Fader), typeof(Clicker));
                 var t = root.transform;
                 UiNode("Back", t, Tag.UI.LevelUp.BackButton, typeof(Image), typeof(Button));
                 UiNode("Point", t, Tag.UI.LevelUp.Point, typeof(Text));
@@ -56,6 +56,7 @@ namespace GARRINO.Tests
                 Field(c, "_onSprite", NamedSprite("on"));
                 Field(c, "_offSprite", NamedSprite("off"));
                 Field(c, "canvasRoot", UiNode("Canvas", t, null).transform);
+                onBuilt?.Invoke(root);
             });
 
             var popUp = UiNode("DelayPopUp", null, null, typeof(DelayPopUp));

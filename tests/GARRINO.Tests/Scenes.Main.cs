@@ -56,16 +56,16 @@ namespace GARRINO.Tests
             }).ToList();
         }
 
-        /// <summary>Loads the bundled master data, registers Main, Result (with the pop-up prefab), Scenario and the doll prefab.</summary>
-        internal static void RegisterMain(float maxTimeWithoutDamage = 3f, float timeScale = 1f)
+        /// <summary>Loads the bundled master data, registers Main (onBuilt sees its root), Result (with the pop-up prefab), Scenario and the doll prefab.</summary>
+        internal static void RegisterMain(float maxTimeWithoutDamage = 3f, float timeScale = 1f, Action<GameObject> onBuilt = null)
         {
             Loaded.Clear();
             Main = null;
-            SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
+            LoadMasterData();
             var doll = new GameObject("DollBody");
             new GameObject("Breast").transform.SetParent(doll.transform);
             Engine.RegisterAsset("Prefabs/Doll", doll);
-            Engine.RegisterScene(SceneName.Main, () => { Loaded.Add(SceneName.Main); BuildMain(maxTimeWithoutDamage, timeScale); });
+            Engine.RegisterScene(SceneName.Main, () => { Loaded.Add(SceneName.Main); BuildMain(maxTimeWithoutDamage, timeScale); onBuilt?.Invoke(Main.Root); });
             ResultScene(_ => Loaded.Add(SceneName.Result));
             RegisterStoryScene(_ => Loaded.Add(SceneName.Scenario));
         }

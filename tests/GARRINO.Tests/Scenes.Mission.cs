@@ -13,14 +13,6 @@ namespace GARRINO.Tests
 {
     internal static partial class Scenes
     {
-        /// <summary>CommonController with the bundled master data loaded, as Splash does (Local mode).</summary>
-        internal static CommonController MissionCommon()
-        {
-            var common = SingletonMonoBehaviour<CommonController>.Instance;
-            common.OnInitObservable(MasterDataMode.Local).Subscribe();
-            return common;
-        }
-
         /// <summary>The Main scene's mission popup root with its window prefab (RectTransform, Text child).</summary>
         internal static MissionWindowRoot MissionWindow()
         {
@@ -37,8 +29,8 @@ namespace GARRINO.Tests
             return root;
         }
 
-        /// <summary>The Mission scene: one root with Fader + MissionController, a back button and the mission list.</summary>
-        internal static void MissionListScene()
+        /// <summary>The Mission scene: one root with Fader + MissionController, a back button and the mission list; onBuilt sees the root.</summary>
+        internal static void MissionListScene(Action<GameObject> onBuilt = null)
         {
             var item = UiNode("MissionItem", null, null, typeof(Image));
             UiNode("Title", item.transform, null, typeof(Text));
@@ -47,7 +39,7 @@ namespace GARRINO.Tests
             Engine.RegisterAsset("Prefabs/MissionItem", item);
             Engine.RegisterScene(SceneName.Mission, () =>
             {
-                var root = UiNode("MissionRoot", null, null, typeof(Canvas), typeof(Fader), typeof(MissionController));
+                var root = UiNode(SceneName.Mission, null, null, typeof(Canvas), typeof(Fader), typeof(MissionController));
                 Field(root.GetComponent<MissionController>(), "canvasRoot", root.transform);
                 UiNode("BackButton", root.transform, Tag.UI.Mission.BackButton, typeof(Image), typeof(Button));
                 var content = UiNode("Content", root.transform, null, typeof(GridLayoutGroup));
@@ -55,6 +47,7 @@ namespace GARRINO.Tests
                 Field(manager, "_item", item);
                 Field(manager, "_content", content.transform);
                 Field(manager, "_grid", content.GetComponent<GridLayoutGroup>());
+                onBuilt?.Invoke(root);
             });
         }
     }

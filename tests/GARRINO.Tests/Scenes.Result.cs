@@ -13,13 +13,6 @@ namespace GARRINO.Tests
 {
     internal static partial class Scenes
     {
-        /// <summary>What the splash leaves behind: the bundled master data (and the store) loaded, the sound manager made.</summary>
-        internal static void ResultCommon()
-        {
-            CommonController.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
-            AudioManager.Instance.ToString();
-        }
-
         /// <summary>A digit-image counter: NumberPresenter slots left to right, sprite i named "i".</summary>
         static GameObject RCounter(string tag, Transform parent, params Type[] types)
         {

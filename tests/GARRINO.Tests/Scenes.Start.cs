@@ -1,6 +1,8 @@
 using System.Linq;
 using GARRINO.Common;
 using GARRINO.Core;
+using Tulip;
+using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -25,6 +27,14 @@ namespace GARRINO.Tests
                 Field(splash, "loading", loading.AddComponent<Image>());
             });
             SceneManager.LoadScene(SceneName.Splash);
+        }
+
+        /// <summary>CommonController with the bundled master data (and the store) loaded, as Splash does in Local mode.</summary>
+        public static CommonController LoadMasterData()
+        {
+            var common = SingletonMonoBehaviour<CommonController>.Instance;
+            common.OnInitObservable(MasterDataMode.Local).Subscribe();
+            return common;
         }
 
         /// <summary>An object with the given components, tagged and placed under parent (keeping its local values).</summary>

@@ -20,14 +20,6 @@ namespace GARRINO.Tests
 
     internal static partial class Scenes
     {
-        /// <summary>The persistent CommonController with the bundled master data, as the splash loads it.</summary>
-        internal static CommonController StoryMasterData()
-        {
-            var common = SingletonMonoBehaviour<CommonController>.Instance;
-            common.OnInitObservable(MasterDataMode.Local).Subscribe();
-            return common;
-        }
-
         /// <summary>Registers the Scenario scene: one root with Fader and ScenarioController, its canvas, the
         /// scenario image, the next (marker) and skip buttons, the blinking triangle and the text prefab; onBuilt sees the root.</summary>
         internal static StoryScene RegisterStoryScene(Action<GameObject> onBuilt = null)

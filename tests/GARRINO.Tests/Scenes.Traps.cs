@@ -96,7 +96,7 @@ namespace GARRINO.Tests
         /// </summary>
         internal static TrapRoom AttackRoom()
         {
-            SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
+            LoadMasterData();
             CommonController.Instance.GetMissionCore().OnCompleteObservable().Subscribe();
             var room = new TrapRoom { NormalSprite = NamedSprite(), CircleSprite = NamedSprite() };
             DollAppearanceAnimator appear = null;

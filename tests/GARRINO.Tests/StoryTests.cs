@@ -17,7 +17,7 @@ namespace GARRINO.Tests
         [Fact]
         public void OpeningPlaysPageByPageByTapsThenAdvancesTheStepAndUnloads()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             var s = Scenes.RegisterStoryScene();
             var played = false;
             // As the splash does for a first start: load the scene, listen for the end, fade it in.
@@ -83,7 +83,7 @@ namespace GARRINO.Tests
         [Fact]
         public void The4000StoryOffersTheShareBeforeEndingAndFromDay90TheGameOverStoryPlaysInstead()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             Scenes.RegisterTutorialPopUpPrefab();
             var s = Scenes.RegisterStoryScene();
             System.Func<bool> gone = () => !SceneManager.GetSceneByName(SceneName.Scenario).isLoaded;
@@ -123,7 +123,7 @@ namespace GARRINO.Tests
         [Fact]
         public void WhichStoryPlaysFollowsTheSave()
         {
-            var core = Scenes.StoryMasterData().GetScenarioCore();
+            var core = Scenes.LoadMasterData().GetScenarioCore();
             var all = core.GetScenarios();
             Assert.Equal(new[] { 0, 0, 300, 1000, 2000, 4000, 10000 }, all.Select(x => x.damageCondition));
 

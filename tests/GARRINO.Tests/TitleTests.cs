@@ -21,7 +21,6 @@ namespace GARRINO.Tests
         [Fact]
         public void MenuButtonsLoadTheirSceneOnceAndRunItsTransitIn()
         {
-            S.LoadMasterData();
             PlayerPrefsManager.DoneTutorial = true;
             PlayerPrefsManager.Point = 250;
             var loads = new List<string>();
@@ -32,7 +31,7 @@ namespace GARRINO.Tests
                 loads.Add(root.name); roots[root.name] = root;
                 root.GetComponent<IObservableTransit>().OnDidInAsObservable().Subscribe(_ => ins.Add(root.name));
             };
-            S.RegisterMain(hook); S.RegisterLevelUp(hook); S.RegisterMission(hook);
+            Scenes.RegisterMain(onBuilt: hook); Scenes.LevelUpScene(hook); Scenes.MissionListScene(hook);
             var title = S.Build();
             Engine.Step();
             Assert.Equal("bgm_top", Scenes.Source("BgmSource").clip.name);
@@ -42,7 +41,7 @@ namespace GARRINO.Tests
             play.onClick.Invoke(); play.onClick.Invoke();
             Assert.Equal("se_button", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => ins.Contains(SceneName.Main), 2));
-            Assert.Equal("90", Text(roots[SceneName.Main], "RemainDayText"));   // MainController.Initialize ran
+            Assert.Equal("90", Scenes.Main.RemainDay.text);   // MainController.Initialize ran
 
             S.Button(title, "LevelUpButton").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => ins.Contains(SceneName.LevelUp), 2));
@@ -97,13 +96,13 @@ namespace GARRINO.Tests
         [Fact]
         public void DebugScreenSavesItsSettingsDumpsTablesAndPlaysAScenario()
         {
-            S.LoadMasterData();
+            Scenes.LoadMasterData();
             PlayerPrefsManager.Point = 5;
             PlayerPrefsManager.TimeScale = 2f;
             DebugController debug = null;
             S.RegisterDebug(c => debug = c);
             var scenarioIns = 0;
-            S.RegisterScenario(root => root.GetComponent<IObservableTransit>().OnDidInAsObservable().Subscribe(_ => scenarioIns++));
+            Scenes.RegisterStoryScene(root => root.GetComponent<IObservableTransit>().OnDidInAsObservable().Subscribe(_ => scenarioIns++));
             SceneManager.LoadSceneAsync(SceneName.Debug, LoadSceneMode.Additive);
             Engine.Run(0.1f);
             System.Func<string, object> f = name => Get(debug, name);

@@ -23,8 +23,7 @@ namespace GARRINO.Tests
         {
             PlayerPrefsManager.DoneTutorial = true;
             PlayerPrefsManager.MaxDamage = maxDamage;
-            SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
-            new GameObject("AudioManager", typeof(AudioManager));
+            Scenes.LoadMasterData();
             Engine.RegisterScene(SceneName.Main, Scenes.TrapRoom);
             SceneManager.LoadSceneAsync(SceneName.Main);
             Engine.Run(0.1f);

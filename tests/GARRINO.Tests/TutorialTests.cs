@@ -26,7 +26,7 @@ namespace GARRINO.Tests
         [Fact]
         public void FirstAttackSelectsTheBombWaitsForTwoBombsThenStartsPlay()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             var t = Scenes.RegisterTutorialScene();
             // What the chapter points at in Main: two trap buttons, their manager, the play button.
             PlayPresenter play = null;
@@ -96,7 +96,7 @@ namespace GARRINO.Tests
         [Fact]
         public void SecondAttackPointsAtMoneyAndSlotsClearsTheTrapsAndSavesTheTutorialDone()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             var t = Scenes.RegisterTutorialScene();
             ClearPresenter clear = null;
             Engine.Build(() =>
@@ -154,7 +154,7 @@ namespace GARRINO.Tests
         /// <summary>The first result screen (before the tutorial is done), with the Upgrade and Tutorial scenes ready.</summary>
         static TutorialScene FirstResultScreen(int damage, int missionBonus)
         {
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.ResultScene();
             Scenes.LevelUpScene();
             var t = Scenes.RegisterTutorialScene();
