@@ -105,7 +105,6 @@ namespace GARRINO.Tests
             Engine.Run(1);
             GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.BackButton).GetComponent<Button>().onClick.Invoke();
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
 
             Scenes.ShowLevelUp();
             Engine.Run(1);

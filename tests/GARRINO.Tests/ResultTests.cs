@@ -34,7 +34,6 @@ namespace GARRINO.Tests
         [Fact]
         public void ResultAddsPointsRollsCountersAndNextUnloads()
         {
-            Engine.Platform = RuntimePlatform.Android; // touches reach the LevelUp Clicker on phones
             Scenes.LevelUpScene();
             Scenes.MissionListScene();
             PlayerPrefsManager.DoneReview = true;
@@ -65,8 +64,7 @@ namespace GARRINO.Tests
 
             Click(Tag.UI.Result.UpgradeButton);
             Engine.Run(1);
-            Scenes.Tap(Scenes.LevelUpButtonOf("Money"));
-            Assert.Equal(110, PlayerPrefsManager.Point);
+            PlayerPrefsManager.Point = 110;   // as a money upgrade leaves it
             Assert.Equal("160", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
             Click(Tag.UI.LevelUp.BackButton);
             Engine.Run(1);

@@ -98,10 +98,7 @@ namespace GARRINO.Tests
             m.Point = UiNode<Text>("Point", ui, Tag.UI.Main.Point);
             Field(Add<PointPresenter>(m.Point), "_pointText", m.Point);
 
-            var window = new GameObject("MissionWindow", typeof(RectTransform));
-            UiNode<Text>("Text", window.transform);
-            Engine.RegisterAsset("Prefabs/MissionWindow", window);
-            Field(UiNode<MissionWindowRoot>("Missions", ui), "_prefab", window);
+            MissionWindow(ui);
 
             m.DamageSlider = UiNode<Slider>("DamageSlider", ui);
             m.DamageSlider.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 40);

@@ -13,8 +13,8 @@ namespace GARRINO.Tests
 {
     internal static partial class Scenes
     {
-        /// <summary>The Main scene's mission popup root with its window prefab (RectTransform, Text child).</summary>
-        internal static MissionWindowRoot MissionWindow()
+        /// <summary>The Main scene's mission popup root (under parent) with its window prefab (RectTransform, Text child).</summary>
+        internal static MissionWindowRoot MissionWindow(Transform parent = null)
         {
             var prefab = UiNode("MissionWindow", null, null, typeof(Image));
             ((RectTransform)prefab.transform).anchoredPosition = new Vector2(0, 100);
@@ -23,7 +23,7 @@ namespace GARRINO.Tests
             MissionWindowRoot root = null;
             Engine.Build(() =>
             {
-                root = UiNode("MissionWindowRoot", null, null).AddComponent<MissionWindowRoot>();
+                root = UiNode<MissionWindowRoot>("MissionWindowRoot", parent);
                 Field(root, "_prefab", prefab);
             });
             return root;
