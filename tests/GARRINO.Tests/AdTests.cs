@@ -1,7 +1,6 @@
 using System.Linq;
 using GARRINO.Ad;
 using GARRINO.Common;
-using GARRINO.Core;
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,3 @@
-using System.Linq;
 using GARRINO.Common;
 using GARRINO.Core;
 using UniRx;

@@ -7,7 +7,6 @@ using GARRINO.Common;
 using GARRINO.Core;
 using GARRINO.Doll;
 using GARRINO.Trap;
-using Tulip;
 using UniRx;
 using Unity.Linq;
 using UnityEngine;

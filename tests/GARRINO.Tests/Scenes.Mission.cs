@@ -3,9 +3,6 @@ using GARRINO.Common;
 using GARRINO.Core;
 using GARRINO.UI.Main;
 using GARRINO.UI.Mission;
-using GARRINO.UI.Result;
-using Tulip;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 

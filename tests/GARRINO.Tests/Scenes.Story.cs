@@ -2,8 +2,6 @@ using System;
 using GARRINO.Common;
 using GARRINO.Core;
 using GARRINO.UI.Scenario;
-using Tulip;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,14 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using GARRINO.Common;
 using GARRINO.Core;
-using GARRINO.Doll;
-using GARRINO.UI.LevelUp;
-using GARRINO.UI.Main;
 using GARRINO.UI.Title;
-using Tulip;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 

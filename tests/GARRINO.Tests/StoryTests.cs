@@ -1,7 +1,6 @@
 using System.Linq;
 using GARRINO.Common;
 using GARRINO.Core;
-using Tulip;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;

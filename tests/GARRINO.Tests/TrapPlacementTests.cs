@@ -4,7 +4,6 @@ using GARRINO.Core;
 using GARRINO.Room;
 using GARRINO.Trap;
 using GARRINO.UI.Main;
-using Tulip;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -4,7 +4,6 @@ using GARRINO.Core;
 using GARRINO.Trap;
 using GARRINO.UI.Common;
 using GARRINO.UI.Main;
-using Tulip;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
