@@ -1,7 +1,6 @@
 using GARRINO.Common;
 using GARRINO.Core;
 using UniRx;
-using UnityEngine.SceneManagement;
 using GARRINO.UI.Common;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -49,14 +48,14 @@ namespace GARRINO.Tests
 
             var root = money.transform.root.GetComponent<IObservablePopScene>();
             bool loadedAtPop = false;
-            root.OnPopSceneAsObservable().Subscribe(_ => loadedAtPop = SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
+            root.OnPopSceneAsObservable().Subscribe(_ => loadedAtPop = Scenes.IsLoaded(SceneName.LevelUp));
             GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.BackButton).GetComponent<Button>().onClick.Invoke();
             Engine.Run(0.15f);
             Assert.True(loadedAtPop);
             Assert.Equal("se_button2", Scenes.LastSE());
             Assert.InRange(GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.Point).GetComponent<Text>().color.a, 0.1f, 0.9f);
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.LevelUp));
         }
 
         [Fact]

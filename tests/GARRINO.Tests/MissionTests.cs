@@ -108,7 +108,7 @@ namespace GARRINO.Tests
             back.onClick.Invoke();
             Assert.Equal(1, popped);
             Assert.Equal("se_button2", AudioManager.Instance.GetComponentsInChildren<AudioSource>().Select(s => s.lastPlayedClip).Single(c => c != null).name);
-            Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName(SceneName.Mission).isLoaded, 2f));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Mission), 2f));
             Assert.True(root == null);
         }
     }

@@ -4,7 +4,6 @@ using GARRINO.Common;
 using GARRINO.Core;
 using SWorker;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -26,10 +25,7 @@ namespace GARRINO.Tests
 
         static float Alpha(string tag) { return GameObject.FindGameObjectWithTag(tag).GetComponent<Image>().color.a; }
 
-        static void Click(string tag)
-        {
-            GameObject.FindGameObjectWithTag(tag).GetComponent<Button>().onClick.Invoke();
-        }
+        static void Click(string tag) { Scenes.PopUpButton(tag).onClick.Invoke(); }
 
         [Fact]
         public void ResultAddsPointsRollsCountersAndNextUnloads()
@@ -57,10 +53,10 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { "0", "0", "160" }, new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint }.Select(Scenes.ResultCounter));
 
             Click(Tag.UI.Result.MissionButton);
-            Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName(SceneName.Mission).isLoaded && SceneManager.GetSceneByName(SceneName.Result).isLoaded, 1));
+            Assert.True(Engine.RunUntil(() => Scenes.IsLoaded(SceneName.Mission) && Scenes.IsLoaded(SceneName.Result), 1));
             Engine.Run(1);
             Click(Tag.UI.Mission.BackButton);
-            Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName(SceneName.Mission).isLoaded, 1));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Mission), 1));
 
             Click(Tag.UI.Result.UpgradeButton);
             Engine.Run(1);
@@ -68,12 +64,12 @@ namespace GARRINO.Tests
             Assert.Equal("160", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
             Click(Tag.UI.LevelUp.BackButton);
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.LevelUp));
             Assert.Equal("110", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
             Click(Tag.UI.Result.NextButton);
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.Result).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.Result));
             Assert.Equal(110, PlayerPrefsManager.Point);
         }
 

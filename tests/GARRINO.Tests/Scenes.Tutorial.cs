@@ -5,7 +5,6 @@ using GARRINO.UI.Common;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace GARRINO.Tests
@@ -111,6 +110,6 @@ namespace GARRINO.Tests
             });
         }
 
-        internal static bool TutorialLoaded { get { return SceneManager.GetSceneByName(SceneName.Tutorial).isLoaded; } }
+        internal static bool TutorialLoaded { get { return IsLoaded(SceneName.Tutorial); } }
     }
 }

@@ -3,7 +3,6 @@ using GARRINO.Common;
 using GARRINO.Core;
 using UniRx;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -72,7 +71,7 @@ namespace GARRINO.Tests
             // The last tap ends the opening: step 1, opening done, played fired, faded out and unloaded.
             Assert.False(played);
             s.Next.onClick.Invoke();
-            Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName(SceneName.Scenario).isLoaded, 2));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Scenario), 2));
             Assert.True(played);
             Assert.Equal(1, PlayerPrefsManager.ScenarioStep);
             Assert.True(PlayerPrefsManager.DoneOpening);
@@ -85,7 +84,7 @@ namespace GARRINO.Tests
             Scenes.LoadMasterData();
             Scenes.RegisterTutorialPopUpPrefab();
             var s = Scenes.RegisterStoryScene();
-            System.Func<bool> gone = () => !SceneManager.GetSceneByName(SceneName.Scenario).isLoaded;
+            System.Func<bool> gone = () => !Scenes.IsLoaded(SceneName.Scenario);
             System.Action play = () => SceneController.OnLoadAsyncAdditiveObservable(SceneName.Scenario)
                 .Subscribe(scene => scene.GetRootGameObjects().Single().GetComponent<Fader>().In());
             PlayerPrefsManager.DoneOpening = true;

@@ -137,7 +137,7 @@ namespace GARRINO.Tests
             click("_backButton");
             Engine.Run(0.1f);
             Assert.Equal(1.5f, PlayerPrefsManager.TimeScale);
-            Assert.False(SceneManager.GetSceneByName(SceneName.Debug).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.Debug));
             Assert.True(debug == null);
         }
 

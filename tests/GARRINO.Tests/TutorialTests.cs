@@ -6,7 +6,6 @@ using GARRINO.UI.Common;
 using GARRINO.UI.Main;
 using UniRx;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -140,8 +139,6 @@ namespace GARRINO.Tests
             Assert.True(Engine.RunUntil(() => !Scenes.TutorialLoaded, 1));
         }
 
-        static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
-
         /// <summary>Places a button of a loaded screen: its position and size, as the layout would.</summary>
         static void Place(string tag, Vector3 position, Vector2 size)
         {
@@ -180,10 +177,10 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(200, -440, 0), t.Sphere.transform.position);
             Assert.Equal(new Vector3(200, -295, 0), TutorialScene.At(t.Arrow));
             Assert.False(t.Veil.targetGraphic.raycastTarget);
-            Assert.False(Loaded(SceneName.LevelUp));
+            Assert.False(Scenes.IsLoaded(SceneName.LevelUp));
             TutorialScene.Tap(t.Sphere);
             Assert.Equal("se_button", Scenes.LastSE());
-            Assert.True(Engine.RunUntil(() => Loaded(SceneName.LevelUp), 1));
+            Assert.True(Engine.RunUntil(() => Scenes.IsLoaded(SceneName.LevelUp), 1));
             // The upgrade screen then starts the next chapter in a fresh Tutorial scene.
             Assert.True(Engine.RunUntil(() => t.Message != null && t.Message.StartsWith("置ける武器の"), 2));
         }
@@ -220,16 +217,16 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(-300, 470, 0), TutorialScene.At(t.Arrow));
             TutorialScene.Tap(t.Sphere);
             Assert.Equal("se_button2", Scenes.LastSE());
-            Assert.True(Engine.RunUntil(() => !Loaded(SceneName.LevelUp), 2));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.LevelUp), 2));
             Assert.Equal(10, PlayerPrefsManager.Point);
             Assert.Equal("10", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
             // Then Next on the result screen: the tap leaves the result and the Tutorial scene unloads.
             Assert.Equal(new Vector3(-200, -540, 0), t.Sphere.transform.position);
             Assert.Equal(new Vector3(-200, -395, 0), TutorialScene.At(t.Arrow));
-            Assert.True(Loaded(SceneName.Result));
+            Assert.True(Scenes.IsLoaded(SceneName.Result));
             TutorialScene.Tap(t.Sphere);
-            Assert.True(Engine.RunUntil(() => !Loaded(SceneName.Result) && !Scenes.TutorialLoaded, 2));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Result) && !Scenes.TutorialLoaded, 2));
             Assert.False(PlayerPrefsManager.DoneTutorial);
         }
     }
