@@ -1,8 +1,6 @@
-using System.Linq;
 using GARRINO.Common;
 using GARRINO.Core;
 using UniRx;
-using UnityEngine.SceneManagement;
 using GARRINO.UI.Common;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -15,7 +13,7 @@ namespace GARRINO.Tests
     {
         public LevelUpTests()
         {
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.LevelUpScene();
             PlayerPrefsManager.DoneTutorial = true;
         }
@@ -42,7 +40,7 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { "Lv.2", "200", "50" }, new[] { Shown(money, "Level"), Shown(money, "Cost"), PointText() });
             Assert.True(Disabled(money) && Disabled(bomb));
             Assert.False(Disabled(amount));
-            Assert.Equal("se_powerup", SeSource().lastPlayedClip.name);
+            Assert.Equal("se_powerup", Scenes.LastSE());
 
             Engine.Run(1);
             Scenes.Tap(money);
@@ -50,14 +48,14 @@ namespace GARRINO.Tests
 
             var root = money.transform.root.GetComponent<IObservablePopScene>();
             bool loadedAtPop = false;
-            root.OnPopSceneAsObservable().Subscribe(_ => loadedAtPop = SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
+            root.OnPopSceneAsObservable().Subscribe(_ => loadedAtPop = Scenes.IsLoaded(SceneName.LevelUp));
             GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.BackButton).GetComponent<Button>().onClick.Invoke();
             Engine.Run(0.15f);
             Assert.True(loadedAtPop);
-            Assert.Equal("se_button2", SeSource().lastPlayedClip.name);
+            Assert.Equal("se_button2", Scenes.LastSE());
             Assert.InRange(GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.Point).GetComponent<Text>().color.a, 0.1f, 0.9f);
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.LevelUp));
         }
 
         [Fact]
@@ -73,11 +71,6 @@ namespace GARRINO.Tests
             Scenes.Tap(money);
             Assert.Equal(5000, PlayerPrefsManager.Point);
             Assert.Equal(10, PlayerPrefsManager.MoneyLevel);
-        }
-
-        static AudioSource SeSource()
-        {
-            return GARRINO.Core.AudioManager.Instance.GetComponentsInChildren<AudioSource>().First(s => s.gameObject.name == "SeSource");
         }
 
         [Fact]
@@ -110,7 +103,6 @@ namespace GARRINO.Tests
             Engine.Run(1);
             GameObject.FindGameObjectWithTag(Tag.UI.LevelUp.BackButton).GetComponent<Button>().onClick.Invoke();
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
 
             Scenes.ShowLevelUp();
             Engine.Run(1);

@@ -23,7 +23,7 @@ namespace GARRINO.Tests
         [Fact]
         public void DamageTimesAndComboMissionsCompleteOnceAndAddTheirRewardToTheDay()
         {
-            var core = Scenes.MissionCommon().GetMissionCore();
+            var core = Scenes.LoadMasterData().GetMissionCore();
             var done = new List<string>();
             core.OnCompleteObservable().Subscribe(done.Add);
 
@@ -57,7 +57,7 @@ namespace GARRINO.Tests
         [Fact]
         public void EachCompletionSlidesItsOwnPopupInAndOutOneAfterTheOther()
         {
-            var core = Scenes.MissionCommon().GetMissionCore();
+            var core = Scenes.LoadMasterData().GetMissionCore();
             var root = Scenes.MissionWindow();
             Engine.Step();
             // One bomb hit of 300 completes mission 3 (bombs 100) and mission 1 (300 in all) together.
@@ -79,7 +79,7 @@ namespace GARRINO.Tests
         [Fact]
         public void MissionListMarksTheDoneRowsAndBackUnloadsTheScene()
         {
-            var common = Scenes.MissionCommon();
+            var common = Scenes.LoadMasterData();
             // The server's table may leave missions out: here mission 1 is gone, so rows and numbers differ.
             common.GetMissionCore().Setup(common.GetMissionCore().GetMissions().Skip(1).ToList());
             PlayerPrefsManager.SetDoneMission(2);
@@ -108,7 +108,7 @@ namespace GARRINO.Tests
             back.onClick.Invoke();
             Assert.Equal(1, popped);
             Assert.Equal("se_button2", AudioManager.Instance.GetComponentsInChildren<AudioSource>().Select(s => s.lastPlayedClip).Single(c => c != null).name);
-            Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName(SceneName.Mission).isLoaded, 2f));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Mission), 2f));
             Assert.True(root == null);
         }
     }

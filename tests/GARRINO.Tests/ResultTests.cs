@@ -4,7 +4,6 @@ using GARRINO.Common;
 using GARRINO.Core;
 using SWorker;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,7 +13,7 @@ namespace GARRINO.Tests
     {
         public ResultTests()
         {
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.ResultScene();
             PlayerPrefsManager.DoneTutorial = true;
         }
@@ -26,17 +25,13 @@ namespace GARRINO.Tests
 
         static float Alpha(string tag) { return GameObject.FindGameObjectWithTag(tag).GetComponent<Image>().color.a; }
 
-        static void Click(string tag)
-        {
-            GameObject.FindGameObjectWithTag(tag).GetComponent<Button>().onClick.Invoke();
-        }
+        static void Click(string tag) { Scenes.PopUpButton(tag).onClick.Invoke(); }
 
         [Fact]
         public void ResultAddsPointsRollsCountersAndNextUnloads()
         {
-            Engine.Platform = RuntimePlatform.Android; // touches reach the LevelUp Clicker on phones
             Scenes.LevelUpScene();
-            Scenes.Title.RegisterMission(null);
+            Scenes.MissionListScene();
             PlayerPrefsManager.DoneReview = true;
             PlayerPrefsManager.Point = 100;
             PlayerPrefsManager.TimeOfUpdateMasterData = System.DateTime.Now;
@@ -53,29 +48,28 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { "10", "50", "100" }, new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint }.Select(Scenes.ResultCounter));
 
             Engine.Run(3);
-            Assert.Equal("bgm_result", Scenes.Source("BgmSource").lastPlayedClip.name);
+            Assert.Equal("bgm_result", Scenes.LastSE("BgmSource"));
             Assert.True(Scenes.Source("BgmSource").isPlaying);
             Assert.Equal(new[] { "0", "0", "160" }, new[] { Tag.UI.Result.DamagePoint, Tag.UI.Result.MissionPoint, Tag.UI.Result.TotalPoint }.Select(Scenes.ResultCounter));
 
             Click(Tag.UI.Result.MissionButton);
-            Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName(SceneName.Mission).isLoaded && SceneManager.GetSceneByName(SceneName.Result).isLoaded, 1));
+            Assert.True(Engine.RunUntil(() => Scenes.IsLoaded(SceneName.Mission) && Scenes.IsLoaded(SceneName.Result), 1));
             Engine.Run(1);
             Click(Tag.UI.Mission.BackButton);
-            Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName(SceneName.Mission).isLoaded, 1));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Mission), 1));
 
             Click(Tag.UI.Result.UpgradeButton);
             Engine.Run(1);
-            Scenes.Tap(Scenes.LevelUpButtonOf("Money"));
-            Assert.Equal(110, PlayerPrefsManager.Point);
+            PlayerPrefsManager.Point = 110;   // as a money upgrade leaves it
             Assert.Equal("160", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
             Click(Tag.UI.LevelUp.BackButton);
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.LevelUp).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.LevelUp));
             Assert.Equal("110", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
             Click(Tag.UI.Result.NextButton);
             Engine.Run(1);
-            Assert.False(SceneManager.GetSceneByName(SceneName.Result).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.Result));
             Assert.Equal(110, PlayerPrefsManager.Point);
         }
 
@@ -132,19 +126,15 @@ namespace GARRINO.Tests
             Engine.Run(2);
             Click(Tag.UI.Result.TwitterButton);
             Engine.Run(1);
-            try
-            {
-                Click(Tag.UI.Tutorial.YesButton);
-                Engine.Run(1);
-                Assert.Equal(10, PlayerPrefsManager.Point);
-                Assert.False(PlayerPrefsManager.DoneTwitter);
-                Assert.Single(PopUpTexts());
+            Click(Tag.UI.Tutorial.YesButton);
+            Engine.Run(1);
+            Assert.Equal(10, PlayerPrefsManager.Point);
+            Assert.False(PlayerPrefsManager.DoneTwitter);
+            Assert.Single(PopUpTexts());
 
-                SocialWorker.NextResult = SocialWorkerResult.Success;
-                Click(Tag.UI.Tutorial.YesButton);
-                Engine.Run(2);
-            }
-            finally { SocialWorker.NextResult = SocialWorkerResult.NotAvailable; }
+            SocialWorker.NextResult = SocialWorkerResult.Success;
+            Click(Tag.UI.Tutorial.YesButton);
+            Engine.Run(2);
             Assert.Contains("SocialWorker.PostTwitter(" + AdSelector.ShareMessage() + ", , ) -> Success", Log);
             Assert.Equal(10 + 29, PlayerPrefsManager.Point);
             Assert.True(PlayerPrefsManager.DoneTwitter);

@@ -7,7 +7,6 @@ using GARRINO.Common;
 using GARRINO.Core;
 using GARRINO.Doll;
 using GARRINO.Trap;
-using Tulip;
 using UniRx;
 using Unity.Linq;
 using UnityEngine;
@@ -25,8 +24,8 @@ namespace GARRINO.Tests
             public DollCore Core;
             public DollAppearanceAnimator Appear;
             public BloodPresenter Blood;
-            public readonly Sprite[] BloodSprites = { DollSprite(), DollSprite() }, BurnSprites = { DollSprite(), DollSprite() };
-            public readonly List<Sprite> NormalBlood = new List<Sprite> { DollSprite() }, CircleBlood = new List<Sprite> { DollSprite() };
+            public readonly Sprite[] BloodSprites = { NamedSprite(), NamedSprite() }, BurnSprites = { NamedSprite(), NamedSprite() };
+            public readonly List<Sprite> NormalBlood = new List<Sprite> { NamedSprite() }, CircleBlood = new List<Sprite> { NamedSprite() };
             public readonly List<int> Totals = new List<int>();
             public readonly List<HitParameter> Hits = new List<HitParameter>();
             public readonly List<Vector3> Positions = new List<Vector3>();
@@ -48,8 +47,6 @@ namespace GARRINO.Tests
                 Send(GameState.Play);
             }
         }
-
-        static Sprite DollSprite() { return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); }
 
         static GameObject DollNode(string name, Transform parent, Vector2 at, params Type[] components)
         {
@@ -111,7 +108,7 @@ namespace GARRINO.Tests
         /// <summary>Loads master data (as Splash does), registers Prefabs/Doll and the Main scene's doll objects, loads it.</summary>
         internal static DollScene LoadDoll()
         {
-            SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
+            LoadMasterData();
             var s = new DollScene();
             Engine.Build(() =>
             {

@@ -13,25 +13,11 @@ namespace GARRINO.Tests
 {
     internal static partial class Scenes
     {
-        /// <summary>What the splash leaves behind: the bundled master data (and the store) loaded, the sound manager made.</summary>
-        internal static void ResultCommon()
-        {
-            CommonController.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
-            AudioManager.Instance.ToString();
-        }
-
-        internal static Sprite RSprite(string name)
-        {
-            var s = Sprite.Create(null, new Rect(), Vector2.zero);
-            s.name = name;
-            return s;
-        }
-
         /// <summary>A digit-image counter: NumberPresenter slots left to right, sprite i named "i".</summary>
         static GameObject RCounter(string tag, Transform parent, params Type[] types)
         {
             var go = UiNode(tag, parent, tag, types);
-            var digits = Enumerable.Range(0, 10).Select(i => RSprite(i.ToString())).ToArray();
+            var digits = Enumerable.Range(0, 10).Select(i => NamedSprite(i.ToString())).ToArray();
             for (int i = 0; i < 5; i++)
             {
                 var d = UiNode("Digit" + i, go.transform, null, typeof(Image), typeof(NumberPresenter));
@@ -49,8 +35,8 @@ namespace GARRINO.Tests
                 .Where(i => i.color.a > 0).Select(i => i.sprite.name));
         }
 
-        /// <summary>The Result scene (one root: ResultController and its Fader) and the Prefabs/PopUp prefab.</summary>
-        internal static void ResultScene()
+        /// <summary>The Result scene (one root: ResultController and its Fader) and the Prefabs/PopUp prefab; onBuilt sees the root.</summary>
+        internal static void ResultScene(Action<GameObject> onBuilt = null)
         {
             Engine.RegisterScene(SceneName.Result, () =>
             {
@@ -67,17 +53,10 @@ namespace GARRINO.Tests
                 RCounter(Tag.UI.Result.TotalPoint, t, typeof(ImageNumberAnimator));
                 var movie = UiNode("Movie", t, Tag.UI.Result.MovieButton, typeof(Image), typeof(Button), typeof(PresentButtonAnimator));
                 Field(movie.GetComponent<PresentButtonAnimator>(), "_effect", UiNode("Effect", movie.transform, null, typeof(Image)).GetComponent<Image>());
+                onBuilt?.Invoke(t.gameObject);
             });
 
-            var p = UiNode("PopUp", null, null).transform;
-            ((RectTransform)p).sizeDelta = new Vector2(640, 1136);
-            UiNode("Background", p, Tag.UI.Tutorial.Background, typeof(Image));
-            UiNode("Description", p, Tag.UI.Tutorial.Description, typeof(Text));
-            UiNode("YesText", UiNode("YesButton", p, Tag.UI.Tutorial.YesButton, typeof(Image), typeof(Button)).transform, null, typeof(Text));
-            UiNode("NoButton", p, Tag.UI.Tutorial.NoButton, typeof(Image), typeof(Button));
-            UiNode("PointIcon", p, Tag.UI.Tutorial.PointIcon, typeof(Image));
-            UiNode("Point", p, Tag.UI.Tutorial.Point, typeof(Text));
-            Engine.RegisterAsset(Path.Prefab.PopUp, p.gameObject);
+            RegisterTutorialPopUpPrefab();
         }
 
         /// <summary>Opens the result screen as MainController does at the end of a day.</summary>

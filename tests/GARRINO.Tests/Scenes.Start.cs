@@ -1,6 +1,8 @@
 using System.Linq;
 using GARRINO.Common;
 using GARRINO.Core;
+using Tulip;
+using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -27,8 +29,16 @@ namespace GARRINO.Tests
             SceneManager.LoadScene(SceneName.Splash);
         }
 
+        /// <summary>CommonController with the bundled master data (and the store) loaded, as Splash does in Local mode.</summary>
+        public static CommonController LoadMasterData()
+        {
+            var common = SingletonMonoBehaviour<CommonController>.Instance;
+            common.OnInitObservable(MasterDataMode.Local).Subscribe();
+            return common;
+        }
+
         /// <summary>An object with the given components, tagged and placed under parent (keeping its local values).</summary>
-        public static GameObject Node(string name, Transform parent, string tag, params System.Type[] components)
+        public static GameObject Node(string name, Transform parent, string tag = null, params System.Type[] components)
         {
             var go = new GameObject(name, components);
             if (tag != null) go.tag = tag;
@@ -37,9 +47,24 @@ namespace GARRINO.Tests
         }
 
         /// <summary>A UI object: a Node with a RectTransform.</summary>
-        public static GameObject UiNode(string name, Transform parent, string tag, params System.Type[] components)
+        public static GameObject UiNode(string name, Transform parent, string tag = null, params System.Type[] components)
         {
             return Node(name, parent, tag, new[] { typeof(RectTransform) }.Concat(components).ToArray());
+        }
+
+        /// <summary>A UiNode's component T (the one a RectTransform or Graphic requirement made, else added).</summary>
+        public static T UiNode<T>(string name, Transform parent, string tag = null) where T : Component
+        {
+            var go = UiNode(name, parent, tag);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        /// <summary>A named sprite `units` world units square (100 pixels a unit), pivoted at its centre.</summary>
+        public static Sprite NamedSprite(string name = null, int units = 1)
+        {
+            var s = Sprite.Create(new Texture2D(units * 100, units * 100), new Rect(0, 0, units * 100, units * 100), Vector2.one / 2);
+            s.name = name;
+            return s;
         }
 
         /// <summary>Sets a serialized field of a component, as the scene file does.</summary>

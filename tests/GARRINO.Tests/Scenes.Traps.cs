@@ -35,12 +35,6 @@ namespace GARRINO.Tests
         public int Damage { get { return Hits.Sum(h => h.damage); } }
         /// <summary>Blood the scratches left on the breast (DollBloodManager's upper-body total).</summary>
         public int Scratch { get { return ((List<DollDamageByType>)Scenes.Read(Doll.GetComponent<DollBloodManager>(), "_container")).First(d => d.bodyType == BodyType.UpperBody).damage; } }
-        /// <summary>Name of the clip that AudioManager's source last played ("SeSource" for most effects).</summary>
-        public string Se(string source = "SeSource")
-        {
-            var clip = AudioManager.Instance.GetComponentsInChildren<AudioSource>().First(a => a.name == source).lastPlayedClip;
-            return clip == null ? null : clip.name;
-        }
         public void Play() { State.OnNext(GameState.Play); }
         /// <summary>The engine reporting the doll's body entering the trap's trigger.</summary>
         public void Touch(GameObject trap) { trap.SendMessage("OnTriggerEnter2D", Breast.GetComponent<Collider2D>()); }
@@ -78,10 +72,10 @@ namespace GARRINO.Tests
                 foreach (var f in new[] { "_verticalWidth", "_roofFloorThickness", "_leftRightThickness" }) Scenes.Field(drawer, f, f == "_verticalWidth" ? 750f : 40f);
                 Scenes.Field(drawer, "_wallHeight", 1334f);
                 foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall", "CenterBack", "LeftBack", "RightBack" })
-                    Scenes.TrapChild(area, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Scenes.TrapSprite(100);
+                    Scenes.Node(n, area.transform, null, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = Scenes.NamedSprite();
                 var physics = new GameObject("Physics") { tag = Tag.Room.Physics };
                 Scenes.Field(physics.AddComponent<GARRINO.Room.PhysicsWallLocator>(), "_thickness", 40f);
-                foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall" }) Scenes.TrapChild(physics, n, typeof(BoxCollider2D));
+                foreach (var n in new[] { "Floor", "Roof", "LeftWall", "RightWall" }) Scenes.Node(n, physics.transform, null, typeof(BoxCollider2D));
             });
             Engine.Step();
         }
@@ -89,17 +83,6 @@ namespace GARRINO.Tests
 
     internal static partial class Scenes
     {
-        internal static Sprite TrapSprite(int px) { return Sprite.Create(new Texture2D(px, px), new Rect(0, 0, px, px), Vector2.one / 2); }
-
-        /// <summary>A child with the given name and components.</summary>
-        internal static GameObject TrapChild(GameObject parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            foreach (var c in components) go.AddComponent(c);
-            return go;
-        }
-
         internal static Animator TrapAnimator(GameObject go, params (string name, float length)[] clips)
         {
             var a = go.GetComponent<Animator>() ?? go.AddComponent<Animator>();
@@ -113,14 +96,14 @@ namespace GARRINO.Tests
         /// </summary>
         internal static TrapRoom AttackRoom()
         {
-            SingletonMonoBehaviour<CommonController>.Instance.OnInitObservable(MasterDataMode.Local).Subscribe();
+            LoadMasterData();
             CommonController.Instance.GetMissionCore().OnCompleteObservable().Subscribe();
-            var room = new TrapRoom { NormalSprite = TrapSprite(10), CircleSprite = TrapSprite(20) };
+            var room = new TrapRoom { NormalSprite = NamedSprite(), CircleSprite = NamedSprite() };
             DollAppearanceAnimator appear = null;
             Engine.Build(() =>
             {
                 var body = new GameObject("Body") { tag = Tag.Doll.BodyRoot };
-                var breast = TrapChild(body, "Breast", typeof(Rigidbody2D), typeof(PolygonCollider2D));
+                var breast = Node("Breast", body.transform, null, typeof(Rigidbody2D), typeof(PolygonCollider2D));
                 breast.tag = Tag.Doll.Body;
                 breast.layer = LayerMask.NameToLayer("Body");
                 breast.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-20, -20), new Vector2(20, -20), new Vector2(20, 20), new Vector2(-20, 20) };

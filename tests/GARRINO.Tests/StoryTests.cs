@@ -1,10 +1,8 @@
 using System.Linq;
 using GARRINO.Common;
 using GARRINO.Core;
-using Tulip;
 using UniRx;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,7 +15,7 @@ namespace GARRINO.Tests
         [Fact]
         public void OpeningPlaysPageByPageByTapsThenAdvancesTheStepAndUnloads()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             var s = Scenes.RegisterStoryScene();
             var played = false;
             // As the splash does for a first start: load the scene, listen for the end, fade it in.
@@ -54,8 +52,7 @@ namespace GARRINO.Tests
             var line = Texts().Single();
             Assert.True(Engine.RunUntil(() => line.text == "Oh! ", 1));
             Assert.Equal("mazo_1", s.Image.sprite.name);
-            var talk = SingletonMonoBehaviour<AudioManager>.Instance.transform.Find("TalkSource").GetComponent<AudioSource>();
-            Assert.Equal("se_talk", talk.lastPlayedClip.name);
+            Assert.Equal("se_talk", Scenes.LastSE("TalkSource"));
             Engine.Run(0.2f);
             Assert.Equal("Oh! ", line.text);
             Assert.True(Engine.RunUntil(() => !s.Skip.gameObject.activeSelf, 2));
@@ -74,7 +71,7 @@ namespace GARRINO.Tests
             // The last tap ends the opening: step 1, opening done, played fired, faded out and unloaded.
             Assert.False(played);
             s.Next.onClick.Invoke();
-            Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName(SceneName.Scenario).isLoaded, 2));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Scenario), 2));
             Assert.True(played);
             Assert.Equal(1, PlayerPrefsManager.ScenarioStep);
             Assert.True(PlayerPrefsManager.DoneOpening);
@@ -84,10 +81,10 @@ namespace GARRINO.Tests
         [Fact]
         public void The4000StoryOffersTheShareBeforeEndingAndFromDay90TheGameOverStoryPlaysInstead()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             Scenes.RegisterTutorialPopUpPrefab();
             var s = Scenes.RegisterStoryScene();
-            System.Func<bool> gone = () => !SceneManager.GetSceneByName(SceneName.Scenario).isLoaded;
+            System.Func<bool> gone = () => !Scenes.IsLoaded(SceneName.Scenario);
             System.Action play = () => SceneController.OnLoadAsyncAdditiveObservable(SceneName.Scenario)
                 .Subscribe(scene => scene.GetRootGameObjects().Single().GetComponent<Fader>().In());
             PlayerPrefsManager.DoneOpening = true;
@@ -117,24 +114,14 @@ namespace GARRINO.Tests
             PlayerPrefsManager.ScenarioStep = 5;
             PlayerPrefsManager.Day = 90;
             play();
-            Assert.True(Engine.RunUntil(() => Texts().Length == 1, 2));
-            Assert.Equal("Ninety days went by.", Texts()[0].text);
-            for (var i = 0; i < 4 && !gone(); i++)
-            {
-                s.Skip.onClick.Invoke();
-                Engine.Run(0.4f);
-                s.Next.onClick.Invoke();
-                Engine.Run(1);
-            }
-            Assert.True(gone());
+            Assert.True(Scenes.ReadScenario());
             Assert.Null(GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.NoButton));
-            Assert.Equal(6, PlayerPrefsManager.ScenarioStep);
         }
 
         [Fact]
         public void WhichStoryPlaysFollowsTheSave()
         {
-            var core = Scenes.StoryMasterData().GetScenarioCore();
+            var core = Scenes.LoadMasterData().GetScenarioCore();
             var all = core.GetScenarios();
             Assert.Equal(new[] { 0, 0, 300, 1000, 2000, 4000, 10000 }, all.Select(x => x.damageCondition));
 

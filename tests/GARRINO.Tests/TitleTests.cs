@@ -16,13 +16,11 @@ namespace GARRINO.Tests
 {
     public class TitleTests : UnityTest
     {
-        static AudioSource Source(string name) { return AudioManager.Instance.transform.Find(name).GetComponent<AudioSource>(); }
         static string Text(GameObject root, string child) { return root.transform.Find(child).GetComponent<Text>().text; }
 
         [Fact]
         public void MenuButtonsLoadTheirSceneOnceAndRunItsTransitIn()
         {
-            S.LoadMasterData();
             PlayerPrefsManager.DoneTutorial = true;
             PlayerPrefsManager.Point = 250;
             var loads = new List<string>();
@@ -33,17 +31,17 @@ namespace GARRINO.Tests
                 loads.Add(root.name); roots[root.name] = root;
                 root.GetComponent<IObservableTransit>().OnDidInAsObservable().Subscribe(_ => ins.Add(root.name));
             };
-            S.RegisterMain(hook); S.RegisterLevelUp(hook); S.RegisterMission(hook);
+            Scenes.RegisterMain(onBuilt: hook); Scenes.LevelUpScene(hook); Scenes.MissionListScene(hook);
             var title = S.Build();
             Engine.Step();
-            Assert.Equal("bgm_top", Source("BgmSource").clip.name);
+            Assert.Equal("bgm_top", Scenes.Source("BgmSource").clip.name);
             Assert.False(S.Button(title, "DebugButton").gameObject.activeSelf);
 
             var play = S.Button(title, "PlayButton");
             play.onClick.Invoke(); play.onClick.Invoke();
-            Assert.Equal("se_button", Source("SeSource").lastPlayedClip.name);
+            Assert.Equal("se_button", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => ins.Contains(SceneName.Main), 2));
-            Assert.Equal("90", Text(roots[SceneName.Main], "RemainDayText"));   // MainController.Initialize ran
+            Assert.Equal("90", Scenes.Main.RemainDay.text);   // MainController.Initialize ran
 
             S.Button(title, "LevelUpButton").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => ins.Contains(SceneName.LevelUp), 2));
@@ -59,7 +57,7 @@ namespace GARRINO.Tests
         [Fact]
         public void SoundButtonMutesEverySourceAndSavesThenRestores()
         {
-            Sprite on = S.Sprite(), off = S.Sprite();
+            Sprite on = Scenes.NamedSprite(), off = Scenes.NamedSprite();
             var image = S.Build(on, off).transform.Find("SoundButton").GetComponent<Image>();
             Engine.Step();
             var sources = AudioManager.Instance.GetComponentsInChildren<AudioSource>();
@@ -98,13 +96,13 @@ namespace GARRINO.Tests
         [Fact]
         public void DebugScreenSavesItsSettingsDumpsTablesAndPlaysAScenario()
         {
-            S.LoadMasterData();
+            Scenes.LoadMasterData();
             PlayerPrefsManager.Point = 5;
             PlayerPrefsManager.TimeScale = 2f;
             DebugController debug = null;
             S.RegisterDebug(c => debug = c);
             var scenarioIns = 0;
-            S.RegisterScenario(root => root.GetComponent<IObservableTransit>().OnDidInAsObservable().Subscribe(_ => scenarioIns++));
+            Scenes.RegisterStoryScene(root => root.GetComponent<IObservableTransit>().OnDidInAsObservable().Subscribe(_ => scenarioIns++));
             SceneManager.LoadSceneAsync(SceneName.Debug, LoadSceneMode.Additive);
             Engine.Run(0.1f);
             System.Func<string, object> f = name => Get(debug, name);
@@ -139,7 +137,7 @@ namespace GARRINO.Tests
             click("_backButton");
             Engine.Run(0.1f);
             Assert.Equal(1.5f, PlayerPrefsManager.TimeScale);
-            Assert.False(SceneManager.GetSceneByName(SceneName.Debug).isLoaded);
+            Assert.False(Scenes.IsLoaded(SceneName.Debug));
             Assert.True(debug == null);
         }
 
@@ -147,9 +145,9 @@ namespace GARRINO.Tests
         public void FaderFadesEveryGraphicInAndOutBlockingInput()
         {
             var es = SingletonMonoBehaviour<CommonController>.Instance.GetEventSystem();
-            var root = S.Go(null, "Root", null, typeof(Fader));
-            var image = S.Ui<Image>(root.transform, "Image");
-            var sprite = S.Ui<SpriteRenderer>(S.Go(root.transform, "Group").transform, "Sprite");
+            var root = Scenes.Node("Root", null, null, typeof(Fader));
+            var image = Scenes.UiNode<Image>("Image", root.transform);
+            var sprite = Scenes.UiNode<SpriteRenderer>("Sprite", Scenes.Node("Group", root.transform).transform);
             var fader = root.GetComponent<Fader>();
             int ins = 0, outs = 0;
             fader.OnDidInAsObservable().Subscribe(_ => ins++);
@@ -176,8 +174,8 @@ namespace GARRINO.Tests
         public void TopInSliderSlidesThePanelDownAndBackUpBlockingInput()
         {
             var es = SingletonMonoBehaviour<CommonController>.Instance.GetEventSystem();
-            var root = S.Go(null, "Root", null, typeof(TopInSlider));
-            var panel = S.Ui<Image>(root.transform, "Panel").rectTransform;
+            var root = Scenes.Node("Root", null, null, typeof(TopInSlider));
+            var panel = Scenes.UiNode<Image>("Panel", root.transform).rectTransform;
             panel.sizeDelta = new Vector2(300, 200);
             Set(root.GetComponent<TopInSlider>(), "_target", panel);
             var slider = root.GetComponent<TopInSlider>();

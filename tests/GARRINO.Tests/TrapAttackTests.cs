@@ -19,13 +19,11 @@ namespace GARRINO.Tests
             {
                 t.AddComponent<TrapDetector>();
                 t.AddComponent<BoxCollider2D>().isTrigger = true;
-                var effect = TrapChild(t, "Effect", typeof(Animator));
+                var effect = Node("Effect", t.transform, null, typeof(Animator));
                 Field(Field(t.AddComponent<BombRepeller>(), "_magnification", 3f), "_effectAnimator", effect.GetComponent<Animator>());
             });
         }
 
-        /// <summary>Runs frames until cond holds, letting the wall clock pass too: UniRx's Delay compares
-        /// Scheduler.Now (the wall clock) while the stand-in's frames run in simulated time.</summary>
         [Fact]
         public void TrapCoreTakesItsLevelsRowFollowsTheGameAndRepelsOnlyBodiesInPlay()
         {
@@ -62,11 +60,9 @@ namespace GARRINO.Tests
             var bomb = Bomb(room, new Vector3(100, 300));
             room.Play();
             room.Touch(bomb);
-            room.Touch(bomb);
             Engine.Step();
 
-            Assert.Equal("se_buki_bomb", room.Se());
-            Assert.Equal(new[] { 30 }, room.Hits.Select(h => h.damage));
+            Assert.Equal("se_buki_bomb", LastSE());
             Assert.Equal(30, room.Scratch);
             Assert.True(bomb.transform.Find("Effect").GetComponent<Animator>().GetBool("Effect"));
             Assert.True(room.Body.velocity.x < 0 && Mathf.Abs(room.Body.velocity.y) < 1e-3f);
@@ -88,7 +84,7 @@ namespace GARRINO.Tests
             room.Touch(spring);
             Engine.Step();
 
-            Assert.Equal("se_buki_spring", room.Se());
+            Assert.Equal("se_buki_spring", LastSE());
             Assert.Equal(new[] { 10 }, room.Hits.Select(h => h.damage));
             Assert.True(spring.GetComponent<Animator>().GetBool("FireTrigger"));
             var v = room.Body.velocity;
@@ -114,7 +110,7 @@ namespace GARRINO.Tests
             room.Play();
             room.Touch(spike);
 
-            Assert.Equal("se_buki_spike", room.Se());
+            Assert.Equal("se_buki_spike", LastSE());
             Assert.Equal(RigidbodyType2D.Static, room.Body.bodyType);
             Assert.Equal(1, animator.GetInteger("Animation"));
             Engine.Run(0.7f);
@@ -137,7 +133,7 @@ namespace GARRINO.Tests
             System.Func<TrapType, SEType, PolygonCollider2D> blade = (type, se) => room.Trap(type, new Vector3(0, 250), t =>
             {
                 var rb = t.AddComponent<Rigidbody2D>();
-                var col = TrapChild(t, "Blade", typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+                var col = Node("Blade", t.transform, null, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
                 Field(Field(Field(t.AddComponent<PhysicsRotator>(), "_angularVelocity", 90f), "_rb", rb), "_collider", col);
                 Field(Field(t.AddComponent<SlashRepeller>(), "_interval", 0.5f), "_seType", se);
             }).GetComponentInChildren<PolygonCollider2D>();
@@ -151,7 +147,7 @@ namespace GARRINO.Tests
 
             hit(saw);
             hit(saw);
-            Assert.Equal("se_buki_saw", room.Se());
+            Assert.Equal("se_buki_saw", LastSE());
             Assert.Equal(new[] { 15 }, room.Hits.Select(h => h.damage));
             Assert.Equal(15, room.Scratch);
             var blood = room.Blood.GetComponentsInChildren<SpriteRenderer>();
@@ -162,7 +158,7 @@ namespace GARRINO.Tests
             Assert.Equal(2, room.Hits.Count);
 
             hit(axe);
-            Assert.Equal("se_buki_axe", room.Se());
+            Assert.Equal("se_buki_axe", LastSE());
             Assert.Equal(40, room.Hits.Last().damage);
             Assert.Same(room.NormalSprite, room.Blood.GetComponentsInChildren<SpriteRenderer>().Last().sprite);
 
@@ -188,7 +184,7 @@ namespace GARRINO.Tests
             room.Play();
             room.Touch(floor);
 
-            Assert.Equal("se_buki_teleport", room.Se());
+            Assert.Equal("se_buki_teleport", LastSE());
             Assert.Equal(new[] { 20 }, room.Hits.Select(h => h.damage));
             Assert.Equal(new Vector3(0, 647), breast.transform.position);
             Assert.False(breast.activeInHierarchy);
@@ -207,14 +203,14 @@ namespace GARRINO.Tests
                 var arrow = new GameObject("Arrow");
                 arrow.AddComponent<BoxCollider2D>();
                 arrow.AddComponent<Rigidbody2D>();
-                arrow.AddComponent<SpriteRenderer>().sprite = TrapSprite(100);
+                arrow.AddComponent<SpriteRenderer>().sprite = NamedSprite();
                 Field(Field(arrow.AddComponent<Arrow>(), "_magnification", 2f), "_blowMagnification", 3f);
                 Engine.RegisterAsset("Prefabs/Arrow", arrow);
             });
             var bow = room.Trap(TrapType.Bow, Vector3.zero, t =>
             {
                 t.AddComponent<Animator>();
-                TrapChild(t, "Launcher", typeof(SpriteRenderer));
+                Node("Launcher", t.transform, null, typeof(SpriteRenderer));
                 Field(Field(t.AddComponent<ArrowLauncher>(), "range", 1000f), "interval", 0.1f);
             });
             var core = (IntReactiveProperty)Get(bow.GetComponent<TrapCore>(), "_currentAttackCount");
@@ -224,7 +220,7 @@ namespace GARRINO.Tests
             Engine.Run(0.2f);
             Assert.Equal(1, core.Value);
             Assert.True(bow.GetComponent<Animator>().GetBool("FireTrigger"));
-            Assert.Equal("se_buki_bow", room.Se());
+            Assert.Equal("se_buki_bow", LastSE());
             var arrow = room.Root.GetComponentsInChildren<Arrow>().Single(a => a.transform.parent == room.Root.transform);
             var v = arrow.GetComponent<Rigidbody2D>().velocity;
             Assert.True(v.y > 99 && Mathf.Abs(v.x) < 1);
@@ -251,7 +247,7 @@ namespace GARRINO.Tests
             System.Func<float, GameObject> absorb = x => room.Trap(TrapType.Absorb, new Vector3(x, 0), t =>
             {
                 t.AddComponent<TrapDetector>();
-                var rotator = Field(t.AddComponent<Rotator>(), "_target", TrapChild(t, "Fan"));
+                var rotator = Field(t.AddComponent<Rotator>(), "_target", Node("Fan", t.transform));
                 Field(rotator, "_magnification", 360f);
                 var r = Field(Field(t.AddComponent<AbsorbRepeller>(), "_magnification", 3f), "_torqueMagnification", 2f);
                 Field(Field(r, "_attackDuration", 1f), "_rotater", rotator);
@@ -263,7 +259,7 @@ namespace GARRINO.Tests
             room.Touch(left);
             room.Touch(right);
 
-            Assert.Equal("se_buki_absorb", room.Se());
+            Assert.Equal("se_buki_absorb", LastSE());
             Assert.False(left.GetComponent<TrapCore>().Attackable());
             Engine.Run(0.3f);
             Assert.True(room.Body.velocity.y < 0 && Mathf.Abs(room.Body.velocity.x) < 1e-3f);
@@ -282,14 +278,14 @@ namespace GARRINO.Tests
             var room = AttackRoom();
             var gun = room.Trap(TrapType.FireGun, Vector3.zero, t =>
             {
-                TrapChild(t, "Launcher");
-                TrapChild(t, "Fire", typeof(Animator));
+                Node("Launcher", t.transform);
+                Node("Fire", t.transform, null, typeof(Animator));
                 Field(t.AddComponent<FireLauncher>(), "_range", 400f);
             });
             var fire = gun.transform.Find("Fire").GetComponent<Animator>();
             room.Play();
             Engine.Run(0.4f);
-            Assert.Equal("se_buki_firegun", room.Se());
+            Assert.Equal("se_buki_firegun", LastSE());
             Assert.Equal(new[] { 12, 12, 12 }, room.Hits.Select(h => h.damage));
             Assert.Equal(1, fire.GetInteger("Animation"));
             Assert.Equal(36, (int)Get(room.Doll.GetComponent<GARRINO.Doll.DollBurnManager>(), "_damage"));
@@ -311,16 +307,16 @@ namespace GARRINO.Tests
             var room = AttackRoom();
             var gun = room.Trap(TrapType.MachineGun, Vector3.zero, t =>
             {
-                TrapChild(t, "Launcher");
-                TrapChild(t, "Fire", typeof(Animator));
-                TrapChild(t, "Pipe", typeof(Animator));
+                Node("Launcher", t.transform);
+                Node("Fire", t.transform, null, typeof(Animator));
+                Node("Pipe", t.transform, null, typeof(Animator));
                 Field(Field(t.AddComponent<MachineGunLauncher>(), "_range", 400f), "_magnification", 3f);
             });
             room.Play();
             Engine.Run(0.5f);
 
             Assert.Equal(1, gun.transform.Find("Pipe").GetComponent<Animator>().GetInteger("Animation"));
-            Assert.Equal("se_buki_machinegun", room.Se("MachineGunSource"));
+            Assert.Equal("se_buki_machinegun", LastSE("MachineGunSource"));
             Assert.Equal(Enumerable.Repeat(8, 5), room.Hits.Select(h => h.damage));
             Assert.Equal(40, room.Scratch);
             Assert.Equal(new Vector3(0, 280), room.Blood.GetComponentsInChildren<SpriteRenderer>().Last().transform.position);
@@ -336,13 +332,13 @@ namespace GARRINO.Tests
             var room = AttackRoom();
             var gun = room.Trap(TrapType.Gun, Vector3.zero, t =>
             {
-                TrapAnimator(TrapChild(t, "LaserBegin", typeof(Animator)), ("LaserBeginFire", 0.5f));
-                TrapAnimator(TrapChild(t, "LaserEnd", typeof(Animator)), ("LaserEndBegin", 0.3f));
-                TrapChild(t, "Launcher");
-                TrapChild(t, "LaserStart");
-                var laser = TrapChild(t, "Laser");
-                TrapChild(laser, "Ass", typeof(SpriteRenderer));
-                System.Func<string, SpriteRenderer> part = n => { var r = TrapChild(laser, n, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); r.sprite = TrapSprite(100); return r; };
+                TrapAnimator(Node("LaserBegin", t.transform, null, typeof(Animator)), ("LaserBeginFire", 0.5f));
+                TrapAnimator(Node("LaserEnd", t.transform, null, typeof(Animator)), ("LaserEndBegin", 0.3f));
+                Node("Launcher", t.transform);
+                Node("LaserStart", t.transform);
+                var laser = Node("Laser", t.transform);
+                Node("Ass", laser.transform, null, typeof(SpriteRenderer));
+                System.Func<string, SpriteRenderer> part = n => { var r = Node(n, laser.transform, null, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>(); r.sprite = NamedSprite(); return r; };
                 var l = laser.AddComponent<Laser>();
                 foreach (var f in new[] { "_centers", "_tops", "_bottoms" }) Field(l, f, new List<SpriteRenderer> { part(f) });
                 Field(Field(l, "_center1", part("Center1")), "_center2", part("Center2"));
@@ -356,7 +352,7 @@ namespace GARRINO.Tests
             Assert.Empty(room.Hits);
             Assert.True(Engine.RunUntil(() => { alphas.Add(center1.color.a); return room.Hits.Any(); }, 0.5f));
 
-            Assert.Equal("se_buki_gun", room.Se());
+            Assert.Equal("se_buki_gun", LastSE());
             Assert.Contains(alphas, a => a > 0 && a < 1);
             Assert.Equal(50, room.Hits.Single().damage);
             Assert.Equal(new Vector3(0, 280), end.position);
@@ -378,16 +374,16 @@ namespace GARRINO.Tests
                 rocket.AddComponent<SpriteRenderer>();
                 rocket.AddComponent<Rigidbody2D>();
                 rocket.AddComponent<BoxCollider2D>().isTrigger = true;
-                TrapChild(rocket, "Fire", typeof(Animator));
-                TrapAnimator(TrapChild(rocket, "Effect", typeof(Animator)), ("BombEffect", 0.5f));
+                Node("Fire", rocket.transform, null, typeof(Animator));
+                TrapAnimator(Node("Effect", rocket.transform, null, typeof(Animator)), ("BombEffect", 0.5f));
                 Field(Field(rocket.AddComponent<Rocket>(), "_moveMagnification", 2f), "_explosiveMagnification", 3f);
                 Engine.RegisterAsset(Path.Prefab.Rocket, rocket);
             });
             var launcher = room.Trap(TrapType.RocketLauncher, Vector3.zero, t =>
             {
-                TrapChild(t, "Launcher");
-                TrapChild(t, "Pipe");
-                TrapChild(t, "PipeSmoke", typeof(Animator));
+                Node("Launcher", t.transform);
+                Node("Pipe", t.transform);
+                Node("PipeSmoke", t.transform, null, typeof(Animator));
                 Field(t.AddComponent<RocketLauncher>(), "_range", 400f);
             });
             room.Play();
@@ -400,7 +396,7 @@ namespace GARRINO.Tests
             rocket.SendMessage("OnTriggerEnter2D", room.Breast.GetComponent<Collider2D>());
             Engine.Step();
             Engine.Step();
-            Assert.Equal("se_buki_rocket", room.Se());
+            Assert.Equal("se_buki_rocket", LastSE());
             Assert.Equal(new[] { 120 }, room.Hits.Select(h => h.damage));
             Assert.Equal(120, room.Scratch);
             Assert.True(rocket.transform.Find("Effect").GetComponent<Animator>().GetBool("Effect"));

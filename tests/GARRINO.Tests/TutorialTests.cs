@@ -4,10 +4,8 @@ using GARRINO.Core;
 using GARRINO.Trap;
 using GARRINO.UI.Common;
 using GARRINO.UI.Main;
-using Tulip;
 using UniRx;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,11 +13,9 @@ namespace GARRINO.Tests
 {
     public class TutorialTests : UnityTest
     {
-        static string LastSE() { return SingletonMonoBehaviour<AudioManager>.Instance.transform.Find("SeSource").GetComponent<AudioSource>().lastPlayedClip.name; }
-
         static RectTransform MainNode(string name, string tag, Vector3 position, Vector2 size)
         {
-            var r = Scenes.StoryNode<RectTransform>(name, null, tag);
+            var r = Scenes.UiNode<RectTransform>(name, null, tag);
             r.position = position;
             r.sizeDelta = size;
             return r;
@@ -28,7 +24,7 @@ namespace GARRINO.Tests
         [Fact]
         public void FirstAttackSelectsTheBombWaitsForTwoBombsThenStartsPlay()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             var t = Scenes.RegisterTutorialScene();
             // What the chapter points at in Main: two trap buttons, their manager, the play button.
             PlayPresenter play = null;
@@ -44,7 +40,7 @@ namespace GARRINO.Tests
                 button.gameObject.AddComponent<Image>();
                 button.gameObject.AddComponent<Button>();
                 play = button.gameObject.AddComponent<PlayPresenter>();
-                Set(play, "_fg", Scenes.StoryNode<Image>("Fg", button));
+                Set(play, "_fg", Scenes.UiNode<Image>("Fg", button));
             });
             var prepared = TrapType.None;
             traps.OnPrepareTrapObservable().Subscribe(x => prepared = x);
@@ -65,7 +61,7 @@ namespace GARRINO.Tests
             TutorialScene.Tap(t.Sphere);
             Assert.Equal(TrapType.Bomb, prepared);
             Assert.Equal(TrapType.Bomb, Get(traps, "_currentTrapType"));
-            Assert.Equal("se_bukiselect", LastSE());
+            Assert.Equal("se_bukiselect", Scenes.LastSE());
             Assert.False(TutorialScene.Shown(t.Arrow) || t.Sphere.gameObject.activeSelf);
 
             // "Place two bombs": the finger shows where, taps reach the room, and the installer reports each bomb.
@@ -91,14 +87,14 @@ namespace GARRINO.Tests
             Assert.False(playing);
             TutorialScene.Tap(t.Sphere);
             Assert.True(playing);
-            Assert.Equal("se_play", LastSE());
+            Assert.Equal("se_play", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => !Scenes.TutorialLoaded, 1));
         }
 
         [Fact]
         public void SecondAttackPointsAtMoneyAndSlotsClearsTheTrapsAndSavesTheTutorialDone()
         {
-            Scenes.StoryMasterData();
+            Scenes.LoadMasterData();
             var t = Scenes.RegisterTutorialScene();
             ClearPresenter clear = null;
             Engine.Build(() =>
@@ -132,7 +128,7 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(340, 560, 0), t.Sphere.transform.position);
             TutorialScene.Tap(t.Sphere);
             Assert.Equal(1, cleared);
-            Assert.Equal("se_dustbox", LastSE());
+            Assert.Equal("se_dustbox", Scenes.LastSE());
             Assert.True(Engine.RunUntil(() => t.Message != null, 1.5f));
             Assert.StartsWith("配置を工夫しながら", t.Message);
             t.Dismiss();
@@ -142,8 +138,6 @@ namespace GARRINO.Tests
             Assert.True(PlayerPrefsManager.DoneTutorial);
             Assert.True(Engine.RunUntil(() => !Scenes.TutorialLoaded, 1));
         }
-
-        static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
 
         /// <summary>Places a button of a loaded screen: its position and size, as the layout would.</summary>
         static void Place(string tag, Vector3 position, Vector2 size)
@@ -156,7 +150,7 @@ namespace GARRINO.Tests
         /// <summary>The first result screen (before the tutorial is done), with the Upgrade and Tutorial scenes ready.</summary>
         static TutorialScene FirstResultScreen(int damage, int missionBonus)
         {
-            Scenes.ResultCommon();
+            Scenes.LoadMasterData();
             Scenes.ResultScene();
             Scenes.LevelUpScene();
             var t = Scenes.RegisterTutorialScene();
@@ -183,10 +177,10 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(200, -440, 0), t.Sphere.transform.position);
             Assert.Equal(new Vector3(200, -295, 0), TutorialScene.At(t.Arrow));
             Assert.False(t.Veil.targetGraphic.raycastTarget);
-            Assert.False(Loaded(SceneName.LevelUp));
+            Assert.False(Scenes.IsLoaded(SceneName.LevelUp));
             TutorialScene.Tap(t.Sphere);
-            Assert.Equal("se_button", LastSE());
-            Assert.True(Engine.RunUntil(() => Loaded(SceneName.LevelUp), 1));
+            Assert.Equal("se_button", Scenes.LastSE());
+            Assert.True(Engine.RunUntil(() => Scenes.IsLoaded(SceneName.LevelUp), 1));
             // The upgrade screen then starts the next chapter in a fresh Tutorial scene.
             Assert.True(Engine.RunUntil(() => t.Message != null && t.Message.StartsWith("置ける武器の"), 2));
         }
@@ -210,7 +204,7 @@ namespace GARRINO.Tests
             TutorialScene.Tap(t.Cube);
             Assert.Equal(2, PlayerPrefsManager.MoneyLevel);
             Assert.Equal(60, PlayerPrefsManager.Point);
-            Assert.Equal("se_powerup", LastSE());
+            Assert.Equal("se_powerup", Scenes.LastSE());
             Assert.Equal(new Vector3(150, 270, 0), t.Cube.transform.position);
             TutorialScene.Tap(t.Cube);
             Assert.Equal(2, PlayerPrefsManager.AmountLevel);
@@ -222,17 +216,17 @@ namespace GARRINO.Tests
             Assert.Equal(new Vector3(-300, 570, 0), t.Sphere.transform.position);
             Assert.Equal(new Vector3(-300, 470, 0), TutorialScene.At(t.Arrow));
             TutorialScene.Tap(t.Sphere);
-            Assert.Equal("se_button2", LastSE());
-            Assert.True(Engine.RunUntil(() => !Loaded(SceneName.LevelUp), 2));
+            Assert.Equal("se_button2", Scenes.LastSE());
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.LevelUp), 2));
             Assert.Equal(10, PlayerPrefsManager.Point);
             Assert.Equal("10", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
             // Then Next on the result screen: the tap leaves the result and the Tutorial scene unloads.
             Assert.Equal(new Vector3(-200, -540, 0), t.Sphere.transform.position);
             Assert.Equal(new Vector3(-200, -395, 0), TutorialScene.At(t.Arrow));
-            Assert.True(Loaded(SceneName.Result));
+            Assert.True(Scenes.IsLoaded(SceneName.Result));
             TutorialScene.Tap(t.Sphere);
-            Assert.True(Engine.RunUntil(() => !Loaded(SceneName.Result) && !Scenes.TutorialLoaded, 2));
+            Assert.True(Engine.RunUntil(() => !Scenes.IsLoaded(SceneName.Result) && !Scenes.TutorialLoaded, 2));
             Assert.False(PlayerPrefsManager.DoneTutorial);
         }
     }
