@@ -37,8 +37,7 @@ namespace UnityEngine
             m_Playing = true; m_StartTime = Time.time; lastPlayedClip = clip;
         }
         public void Stop() { m_Playing = false; time = 0; }
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) lastPlayedClip = clip; }
+        public void PlayOneShot(AudioClip clip) { if (clip != null) lastPlayedClip = clip; }
 
         internal override void OnEnabledInternal() { if (playOnAwake && clip != null) Play(); }
         internal override void OnDisabledInternal() { Stop(); }

@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0 }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
@@ -130,14 +128,13 @@ namespace UnityEngine
         }
 
         // Messages -------------------------------------------------------------------------------------------
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value)
         {
             bool received = false;
             foreach (var c in m_Components.ToList())
                 if (c is MonoBehaviour mb && !mb.m_Destroyed)
                     received |= Engine.Invoke(mb, methodName, value, true);
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 

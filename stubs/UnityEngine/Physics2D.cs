@@ -35,17 +35,15 @@ namespace UnityEngine
         {
             if (Moves) velocity += force / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
         }
-        public void AddForceAtPosition(Vector2 force, Vector2 position) { AddForceAtPosition(force, position, ForceMode2D.Force); }
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode)
+        public void AddForceAtPosition(Vector2 force, Vector2 position)
         {
-            AddForce(force, mode);
+            AddForce(force);
             Vector2 r = position - worldCenterOfMass;
-            AddTorque(r.x * force.y - r.y * force.x, mode);
+            AddTorque(r.x * force.y - r.y * force.x);
         }
-        public void AddTorque(float torque) { AddTorque(torque, ForceMode2D.Force); }
-        public void AddTorque(float torque, ForceMode2D mode)
+        public void AddTorque(float torque)
         {
-            if (Moves) angularVelocity += torque / inertia * Mathf.Rad2Deg * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
+            if (Moves) angularVelocity += torque / inertia * Mathf.Rad2Deg * Time.fixedDeltaTime;
         }
     }
 

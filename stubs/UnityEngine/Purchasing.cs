@@ -5,7 +5,6 @@
 // UnityPurchasing.SetNextPurchasePaid() (not Unity API): then the next purchase is paid and the listener's
 // ProcessPurchase runs with that product. Engine.Reset clears that flag. Each purchase is logged.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -34,8 +33,7 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; }
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
+        public ProductDefinition(string id, ProductType type) { this.id = id; }
         public string id { get; private set; }
         public override bool Equals(object obj) { return obj is ProductDefinition d && d.id == id; }
         public override int GetHashCode() { return id.GetHashCode(); }
@@ -48,25 +46,10 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; private set; }
     }
 
-    public class ProductCollection
-    {
-        readonly Product[] m_Products;
-        internal ProductCollection(IEnumerable<Product> products) { m_Products = products.ToArray(); }
-        public HashSet<Product> set { get { return new HashSet<Product>(m_Products); } }
-        public Product WithID(string id) { return m_Products.FirstOrDefault(p => p.definition.id == id); }
-    }
-
     public class PurchaseEventArgs
     {
         internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
         public Product purchasedProduct { get; private set; }
-    }
-
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
-    {
-        readonly Dictionary<string, string> m_Dic = new Dictionary<string, string>();
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return m_Dic.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class StandardPurchasingModule : IPurchasingModule
@@ -81,10 +64,9 @@ namespace UnityEngine.Purchasing
         ConfigurationBuilder() { }
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
         public HashSet<ProductDefinition> products { get { return m_Products; } }
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            m_Products.Add(new ProductDefinition(id, id, type));
+            m_Products.Add(new ProductDefinition(id, type));
             return this;
         }
     }
@@ -107,9 +89,13 @@ namespace UnityEngine.Purchasing
         sealed class Controller : IStoreController, IExtensionProvider
         {
             readonly IStoreListener m_Listener;
-            public Controller(IStoreListener listener, IEnumerable<Product> products) { m_Listener = listener; this.products = new ProductCollection(products); }
-            public ProductCollection products { get; private set; }
-            public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId, ProductType.Consumable), false)); }
+            readonly Product[] m_Products;
+            public Controller(IStoreListener listener, IEnumerable<Product> products) { m_Listener = listener; m_Products = products.ToArray(); }
+            public void InitiatePurchase(string productId)
+            {
+                InitiatePurchase(m_Products.FirstOrDefault(p => p.definition.id == productId)
+                    ?? new Product(new ProductDefinition(productId, ProductType.Consumable), false));
+            }
             public void InitiatePurchase(Product product)
             {
                 if (!product.availableToPurchase)

@@ -27,8 +27,7 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) { return new Scene(Engine.s_Scenes[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.s_Scenes.FirstOrDefault(s => s.name == name)); }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.LoadScene(sceneName, mode, true); }
+        public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName, LoadSceneMode.Single, true); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.LoadScene(sceneName, mode, false); }
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Engine.UnloadScene(Engine.s_Scenes.FirstOrDefault(s => s.name == sceneName)); }

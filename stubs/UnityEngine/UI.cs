@@ -146,10 +146,9 @@ namespace UnityEngine.UI
 
         public virtual bool IsInteractable() { return m_Interactable; }
 
-        /// <summary>A left press on an interactable selectable selects it, as in Unity.</summary>
+        /// <summary>A press on an interactable selectable selects it, as in Unity.</summary>
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
         }
         public virtual void OnPointerUp(PointerEventData eventData) { }
@@ -164,9 +163,7 @@ namespace UnityEngine.UI
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
         public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
-        void Press() { if (IsActive() && IsInteractable()) m_OnClick.Invoke(); }
-
-        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) m_OnClick.Invoke(); }
     }
 
     public class Toggle : Selectable, IPointerClickHandler
@@ -178,8 +175,7 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
         public bool isOn { get { return m_IsOn; } set { if (m_IsOn == value) return; m_IsOn = value; m_OnValueChanged.Invoke(value); } }
 
-        void Flip() { if (IsActive() && IsInteractable()) isOn = !isOn; }
-        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Flip(); }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
     }
 
     [RequireComponent(typeof(RectTransform))]
