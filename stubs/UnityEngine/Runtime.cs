@@ -179,20 +179,15 @@ namespace UnityEngine
         public override string ToString() { return m_Text; }
     }
 
-    public class Texture : Object
+    /// <summary>No pixels: a sprite's size is its rect.</summary>
+    public class Texture2D : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public sealed class Sprite : Object
     {
         Vector2 m_Pivot;   // as given to Create: a fraction of the rect, (0, 0) its bottom left corner
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public float pixelsPerUnit { get { return 100f; } }
         /// <summary>The rect in world units, centred so that the pivot sits at the origin, as in Unity.</summary>
@@ -204,7 +199,7 @@ namespace UnityEngine
                 return new Bounds(new Vector3((0.5f - m_Pivot.x) * size.x, (0.5f - m_Pivot.y) * size.y, 0), size);
             }
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, m_Pivot = pivot }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { rect = rect, m_Pivot = pivot }; }
     }
 
     public sealed class AudioClip : Object
@@ -258,7 +253,7 @@ namespace UnityEngine
                 var bytes = File.ReadAllBytes(file);
                 int w = 0, h = 0;
                 if (ext == ".png" && bytes.Length >= 24) { w = bytes[16] << 24 | bytes[17] << 16 | bytes[18] << 8 | bytes[19]; h = bytes[20] << 24 | bytes[21] << 16 | bytes[22] << 8 | bytes[23]; }
-                asset = Sprite.Create(new Texture2D(w, h) { name = Path.GetFileNameWithoutExtension(file) }, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
+                asset = Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
             }
             else if (ext == ".wav")
             {

@@ -3,8 +3,9 @@
 // text; Button.onClick runs on a pointer click while the button is active, enabled and interactable;
 // Slider/Toggle keep their value and fire onValueChanged when it changes (Scrollbar/InputField/Dropdown/
 // ScrollRect give UniRx their event and Unity's default value); layout groups keep Unity's default cell size and
-// spacing without arranging children. Text.preferredWidth/Height are a plain estimate (longest line x fontSize x
-// 0.6, lines x fontSize x 1.2 x lineSpacing). State lives in serialized fields, so Instantiate copies it.
+// spacing without arranging children. Text.preferredWidth/Height are a plain estimate at Unity's default font size
+// and line spacing (longest line x 14 x 0.6, lines x 14 x 1.2); rich-text tags are not counted. State lives in
+// serialized fields, so Instantiate copies it.
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
@@ -112,9 +113,7 @@ namespace UnityEngine.UI
         static readonly Regex s_Tags = new Regex("</?(b|i|size|color|material|quad)(=[^>]*)?>");
 
         [SerializeField] protected string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
-        [SerializeField] float m_LineSpacing = 1f;
-        [SerializeField] bool m_RichText = true;
+        const int FontSize = 14;   // Unity's default; nothing sets another
 
         public virtual string text
         {
@@ -126,13 +125,13 @@ namespace UnityEngine.UI
         string[] Lines()
         {
             if (string.IsNullOrEmpty(m_Text)) return new string[0];
-            var shown = m_RichText ? s_Tags.Replace(m_Text, "") : m_Text;
+            var shown = s_Tags.Replace(m_Text, "");
             return shown.Replace("\r\n", "\n").Split('\n');
         }
-        /// <summary>Estimate: the longest line's characters x fontSize x 0.6.</summary>
-        public virtual float preferredWidth { get { return Lines().Select(l => l.Length).DefaultIfEmpty(0).Max() * m_FontSize * 0.6f; } }
-        /// <summary>Estimate: lines x fontSize x 1.2 x lineSpacing.</summary>
-        public virtual float preferredHeight { get { return Lines().Length * m_FontSize * 1.2f * m_LineSpacing; } }
+        /// <summary>Estimate: the longest line's characters x font size x 0.6.</summary>
+        public virtual float preferredWidth { get { return Lines().Select(l => l.Length).DefaultIfEmpty(0).Max() * FontSize * 0.6f; } }
+        /// <summary>Estimate: lines x font size x 1.2.</summary>
+        public virtual float preferredHeight { get { return Lines().Length * FontSize * 1.2f; } }
     }
 
     [RequireComponent(typeof(RectTransform))]
