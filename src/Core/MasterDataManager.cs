@@ -118,6 +118,14 @@ namespace GARRINO.Core
                 ObservableWWW.Get(URL.AdJSON())
             )
             .Timeout(TimeSpan.FromSeconds(5f))
+            .Select(results => 
+            {
+                Debug.Log("success to download");
+                // Every fetch stamps the update time, so the refresh runs at most once every three hours.
+                PlayerPrefsManager.TimeOfUpdateMasterData = DateTime.Now;
+                SetupMasterData(results);
+                return Unit.Default;
+            })
             .DoOnError(ex => 
             {
                 // load from local.
@@ -131,14 +139,6 @@ namespace GARRINO.Core
                     PlayerPrefsManager.TimeOfUpdateMasterData = DateTime.Now;
                     LoadLocalMasterData();
                 }
-            })
-            .Select(results => 
-            {
-                Debug.Log("success to download");
-                // Every fetch stamps the update time, so the refresh runs at most once every three hours.
-                PlayerPrefsManager.TimeOfUpdateMasterData = DateTime.Now;
-                SetupMasterData(results);
-                return Unit.Default;
             })
             .Catch((Exception ex) => Observable.ReturnUnit());
         }

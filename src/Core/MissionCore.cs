@@ -106,7 +106,7 @@ namespace GARRINO.Core
             });
 
             // 単一条件の場合
-            var noWeapon1Damage = _missions.Where(mission => mission.weapon1 == 0);
+            var noWeapon1Damage = damageMissions.Where(mission => mission.weapon1 == 0);
             // Missions without weapon1 compare the total damage from all traps.
             noWeapon1Damage.Where(mission => !PlayerPrefsManager.GetDoneMission(mission.number))
             .Where(mission => 

@@ -52,6 +52,11 @@ namespace GARRINO.Tests
             core.OnDamage(Hit("k3", TrapType.Spike, 20));
             Assert.Equal(4, done.Count);
             Assert.Equal(0, core.GetMissionBonus());
+
+            // A hit-count mission naming no trap needs no damage, so a hit does not complete it as a damage mission.
+            core.Setup(new List<MissionMaster> { new MissionMaster { number = 11, mission = "Hit 3 traps", type = "times", times = 3 } });
+            core.OnDamage(Hit("k4", TrapType.Spike, 20));
+            Assert.Equal(4, done.Count);
         }
 
         [Fact]

@@ -91,6 +91,14 @@ namespace GARRINO.Tests
                     Assert.True(Engine.RunUntil(() => Common.GetMoneyAndAmountMasters() != null, 10f));
                     Assert.Equal(10, Common.GetMoneyAndAmountMasters().Count);
                     Assert.True((DateTime.Now - PlayerPrefsManager.TimeOfUpdateMasterData).TotalMinutes < 1);
+
+                    // Tables that arrive but do not parse fall back to the bundled set too, never half replaced.
+                    server.Failing = false;
+                    served["master_cost_amount.csv"] = "level,money,moneyLevelUpPointCost,amount,amountLevelUpPointCost\n1,lots,100,4,150\n";
+                    Engine.Reset();
+                    Common.OnInitObservable(MasterDataMode.Network).Subscribe();
+                    Assert.True(Engine.RunUntil(() => Common.GetMoneyAndAmountMasters() != null, 10f));
+                    Assert.Equal(10, Common.GetMoneyAndAmountMasters().Count);
                 }
                 finally { HttpClient.DefaultProxy = new WebProxy(); }
             }
