@@ -136,5 +136,20 @@ namespace GARRINO.Tests
             Assert.Contains(Log, l => l.EndsWith(".hideAdmobDelayRectangle()"));
             Assert.Null(Object.FindObjectOfType<DelayPopUp>());
         }
+
+        [Fact]
+        public void DelayPopUpClosedWhileFadingInShowsNoAd()
+        {
+            Engine.Platform = RuntimePlatform.Android;
+            AndroidJavaObject.SetAnswer("canShowAdmobDelayPopUp", true);
+            Scenes.SeedRoll(0, roll => roll <= 25);
+            Scenes.ShowLevelUp();
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DelayPopUp>() != null, 1));
+            Engine.Run(1.1f);
+            Object.FindObjectOfType<DelayPopUp>().GetComponentInChildren<Button>().onClick.Invoke();
+            Engine.Run(1);
+            Assert.Contains(Log, l => l.EndsWith(".hideAdmobDelayRectangle()"));
+            Assert.DoesNotContain(Log, l => l.EndsWith(".showAdmobDelayRectangle()"));
+        }
     }
 }

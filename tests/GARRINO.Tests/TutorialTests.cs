@@ -186,6 +186,17 @@ namespace GARRINO.Tests
         }
 
         [Fact]
+        public void FirstResultMessageLeavesAnUnlockPopUpShownBesideItAsItWas()
+        {
+            PlayerPrefsManager.MaxDamage = 450;
+            FirstResultScreen(450, 0);
+            System.Func<string[]> texts = () => GameObject.FindGameObjectsWithTag(Tag.UI.Tutorial.Description).Select(g => g.GetComponent<Text>().text).ToArray();
+            Assert.True(Engine.RunUntil(() => texts().Any(m => m.StartsWith("マゾォにダメージを与えると")), 2));
+            Assert.Contains("Sawが開放されました！", texts());
+            Assert.Single(GameObject.FindGameObjectsWithTag(Tag.UI.Tutorial.YesButton));
+        }
+
+        [Fact]
         public void FirstPowerUpUpgradesMoneyAndAmountGoesBackAndTheNextTapLeavesTheResult()
         {
             var t = FirstResultScreen(95, 0);   // a weak first day: 10, and the gift of 100 pays for both upgrades (50 + 50)

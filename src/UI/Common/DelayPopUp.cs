@@ -20,6 +20,7 @@ namespace GARRINO.UI.Common
     {
         [SerializeField] Image[] images;
         [SerializeField] Button button;
+        bool closed;
 
         public void Initialize()
         {
@@ -30,6 +31,7 @@ namespace GARRINO.UI.Common
             // First lets the button close the pop-up only once, even if pressed again during the
             // fade-out.
             button.OnClickAsObservable().First().Subscribe(_ => {
+                closed = true;
                 AdController.HideDelayRectangle();
                 FadeOut();
             });
@@ -44,9 +46,9 @@ namespace GARRINO.UI.Common
                 s.Join(i.DOColor(Consts.s_visibleColor, Consts.s_fadeDuration).SetEase(Ease.Linear));
             });
             // The ad is shown only after the fade finishes, so it never appears over a half-faded
-            // pop-up.
+            // pop-up, and not at all once the pop-up has been closed.
             s.OnComplete(() => {
-                AdController.ShowDelayRectangle();
+                if (!closed) AdController.ShowDelayRectangle();
             });
             s.Play();
         }

@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using GARRINO.Common;
 using UniRx;
+using Unity.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,20 +31,20 @@ namespace GARRINO.UI.Common
             _cacheGameObject = popUpInstance;
 
             //必要ない要素は消す
-            GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.PointIcon).SetActive(false);
-            GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.Point).SetActive(false);
-            GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.YesButton).SetActive(false);
-            GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.NoButton).SetActive(false);
+            popUpInstance.Descendants().First(g => g.tag == Tag.UI.Tutorial.PointIcon).SetActive(false);
+            popUpInstance.Descendants().First(g => g.tag == Tag.UI.Tutorial.Point).SetActive(false);
+            popUpInstance.Descendants().First(g => g.tag == Tag.UI.Tutorial.YesButton).SetActive(false);
+            popUpInstance.Descendants().First(g => g.tag == Tag.UI.Tutorial.NoButton).SetActive(false);
 
             //Y座標中央 高さ20%の場所に生成
-            var backgroundObject = GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.Background);
+            var backgroundObject = popUpInstance.Descendants().First(g => g.tag == Tag.UI.Tutorial.Background);
             var rectTransform = backgroundObject.GetComponent<RectTransform>();
             // Anchors span 80% of the width and 20% of the height, centred at 50% on the y axis.
             rectTransform.anchorMin = new Vector2(0.1f, 0.4f);
             rectTransform.anchorMax = new Vector2(0.9f, 0.6f);
 
             //テキストの設定
-            var descriptionText = GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.Description).GetComponent<Text>();
+            var descriptionText = popUpInstance.Descendants().First(g => g.tag == Tag.UI.Tutorial.Description).GetComponent<Text>();
             descriptionText.text = text;
             descriptionText.alignment = TextAnchor.MiddleCenter;
             // Together with anchorMin of (0,0), this stretches the text to fill its parent so the
