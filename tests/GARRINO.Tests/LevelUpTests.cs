@@ -114,13 +114,19 @@ namespace GARRINO.Tests
             Assert.DoesNotContain(Log, l => l.Contains("Exception"));
         }
 
-        [Fact]
-        public void DelayPopUpFadesInShowsAdAndClosesOnItsButton()
+        /// <summary>Opens the upgrade screen on a phone with a delay ad ready and a roll that brings the delay pop-up.</summary>
+        static void ShowLevelUpWithDelayPopUp()
         {
             Engine.Platform = RuntimePlatform.Android;
             AndroidJavaObject.SetAnswer("canShowAdmobDelayPopUp", true);
             Scenes.SeedRoll(0, roll => roll <= 25);
             Scenes.ShowLevelUp();
+        }
+
+        [Fact]
+        public void DelayPopUpFadesInShowsAdAndClosesOnItsButton()
+        {
+            ShowLevelUpWithDelayPopUp();
             Engine.Run(0.5f);
             var popUp = Object.FindObjectOfType<DelayPopUp>();
             Assert.NotNull(popUp);
@@ -140,10 +146,7 @@ namespace GARRINO.Tests
         [Fact]
         public void DelayPopUpClosedWhileFadingInShowsNoAd()
         {
-            Engine.Platform = RuntimePlatform.Android;
-            AndroidJavaObject.SetAnswer("canShowAdmobDelayPopUp", true);
-            Scenes.SeedRoll(0, roll => roll <= 25);
-            Scenes.ShowLevelUp();
+            ShowLevelUpWithDelayPopUp();
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DelayPopUp>() != null, 1));
             Engine.Run(1.1f);
             Object.FindObjectOfType<DelayPopUp>().GetComponentInChildren<Button>().onClick.Invoke();
