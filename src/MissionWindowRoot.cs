@@ -32,7 +32,7 @@ namespace GARRINO
                     {
                         Debug.Log(str);
                         completeCache.Add(str);
-                    });
+                    }).AddTo(this);
 
                     // The animating flag keeps only one popup on screen; further completions wait
                     // in completeCache.

@@ -49,7 +49,7 @@ namespace GARRINO.Trap
                 .OnComplete(() => {
                     // Resets mask and line to their start so the next clear can play the same wipe
                     // again.
-                    _line.transform.SetX(-377);
+                    _line.transform.localPosition = new Vector3(-377, _line.transform.localPosition.y, _line.transform.localPosition.z);
                     _mask.transform.SetLocalScaleX(1);
                     var list = GameObject.FindGameObjectsWithTag(Common.Tag.Trap.Core).ToList();
                     // Trap Telepote 存在するかチェック && Destroy前に実行する必要.

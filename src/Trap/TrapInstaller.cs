@@ -183,8 +183,10 @@ namespace GARRINO.Trap
             t.GetComponents<IRedrawableTrap>().ToList().ForEach(i => i.Redraw());
             // Completing the partner re-enters Complete on that object; at that point two
             // teleports exist, so the partner's InstallMoreTeleportIfNeed returns early and no
-            // third teleport is spawned.
+            // third teleport is spawned. A partner that fails its checks is released together
+            // with this teleport, and neither is fixed.
             t.GetComponents<ICompletableInstallTrap>().ToList().ForEach(i => i.Complete());
+            if (!gameObject.activeSelf) { return; }
             t.GetComponent<ITrapPositionFixer>().Fix(tRoomAreaDetailType);
 
             var teleportGameObjects =

@@ -82,6 +82,8 @@ namespace GARRINO.Tests
             Engine.Run(1);
             Assert.Equal(new[] { 0f, 1f }, new[] { Alpha(Tag.UI.Result.MissionNewIcon), Alpha(Tag.UI.Result.UpgradeNewIcon) });
             Assert.Equal(new[] { "Sawが開放されました！" }, PopUpTexts());
+            var ok = (RectTransform)GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.YesButton).transform;
+            Assert.Equal(0.11f, ok.anchorMin.y); // the OK button sits near the bottom of the pop-up
             Click(Tag.UI.Tutorial.YesButton);
             Engine.Run(1);
             Assert.Equal(new[] { "Axeが開放されました！" }, PopUpTexts());

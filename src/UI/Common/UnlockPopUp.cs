@@ -77,8 +77,8 @@ namespace GARRINO.UI.Common {
 			Vector2 buttonSizeScale = new Vector2(buttonSize.x / popUpWidth, buttonSize.y / deviceHeight);	// ポップアップに対する大きさを算出
 			RectTransform yesButtonRT = yesButton.GetComponent<RectTransform>();
 			float bottomMargin = 0.11f; // 下部からの余白
-			yesButtonRT.anchorMin = new Vector2((1f-buttonSizeScale.x)/2f, 1f-bottomMargin-buttonSizeScale.y);
-			yesButtonRT.anchorMax = new Vector2(1f-(1f-buttonSizeScale.x)/2f, 1f-bottomMargin);
+			yesButtonRT.anchorMin = new Vector2((1f-buttonSizeScale.x)/2f, bottomMargin);
+			yesButtonRT.anchorMax = new Vector2(1f-(1f-buttonSizeScale.x)/2f, bottomMargin+buttonSizeScale.y);
 			
 			// 不要な要素を非表示にする
 			obj.Descendants().First(g => g.name == "NoButton").SetActive(false);
