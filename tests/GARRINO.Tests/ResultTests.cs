@@ -84,13 +84,14 @@ namespace GARRINO.Tests
             Assert.Equal(new[] { "Sawが開放されました！" }, PopUpTexts());
             var ok = (RectTransform)GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.YesButton).transform;
             Assert.Equal(0.11f, ok.anchorMin.y); // the OK button sits near the bottom of the pop-up
+            Engine.Platform = RuntimePlatform.Android;
             Click(Tag.UI.Tutorial.YesButton);
-            Engine.Run(1);
-            Assert.Equal(new[] { "Axeが開放されました！" }, PopUpTexts());
+            Assert.True(Engine.RunUntil(() => PopUpTexts().SequenceEqual(new[] { "Axeが開放されました！" }), 1));
             Assert.Equal("0", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
-            Click(Tag.UI.Tutorial.YesButton);
+            Click(Tag.UI.Tutorial.YesButton); // OK while it still fades in: its ad is not shown after it has been hidden
             Engine.Run(2);
             Assert.Empty(PopUpTexts());
+            Assert.EndsWith("hideAdGenerationPopUpRectangle()", Log.Last(l => l.Contains("PopUpRectangle")));
             Assert.Equal("45", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
             Click(Tag.UI.Result.NextButton);
@@ -159,6 +160,12 @@ namespace GARRINO.Tests
             Click(Tag.UI.Tutorial.NoButton);
             Engine.Run(1);
             Assert.Empty(PopUpTexts());
+            // No while the pop-up still fades in: its ad is not shown after it has been hidden.
+            Click(Tag.UI.Result.MovieButton);
+            Engine.Step();
+            Click(Tag.UI.Tutorial.NoButton);
+            Engine.Run(1);
+            Assert.EndsWith("hideAdGenerationPopUpMovieRectangle()", Log.Last(l => l.Contains("PopUpMovieRectangle")));
 
             Click(Tag.UI.Result.MovieButton);
             Engine.Run(1);

@@ -68,6 +68,7 @@ namespace GARRINO.UI.Common
             var nativeCallbackReceiver =
                 GameObject.FindGameObjectWithTag(Tag.Core.NativeCallbackReciever)
                     .GetComponent<NativeCallbackReciever>();
+            var closed = false;
 
             nativeCallbackReceiver
                 .OnDidShowMaioObservable()
@@ -142,6 +143,7 @@ namespace GARRINO.UI.Common
                     AudioManager.Instance.PlaySE(SEType.CommonCancel);
 
                     //ポップアップ消える
+                    closed = true;
                     AdController.HidePopUpMovieRectangle();
 
                     //非動画視聴中のとき
@@ -162,11 +164,11 @@ namespace GARRINO.UI.Common
             noButtonRect.anchorMin = new Vector2(0.25f - yesButtonSize.x / 2, 1 - yesButtonPositionOffsetY - yesButtonSize.y);
             noButtonRect.anchorMax = new Vector2(0.25f + yesButtonSize.x / 2, 1 - yesButtonPositionOffsetY);
 
-            // The popup movie rectangle is shown only after the fade-in ends, and the hide paths
-            // take it down before fading out.
+            // The popup movie rectangle is shown only after the fade-in ends, and not once No has
+            // taken it down before fading out.
             FadeInAnimator.Animate(popUpInstance, () =>
             {
-                AdController.ShowPopUpMovieRectangle();
+                if (!closed) AdController.ShowPopUpMovieRectangle();
             });
 
             _cachedGameObject = popUpInstance;

@@ -54,8 +54,10 @@ namespace GARRINO.UI.Common {
 			
 			// "はい" ボタン
 			Button yesButton = obj.Descendants().First(g => g.name == "YesButton").GetComponent<Button>();
+			bool closed = false;
 			yesButton.OnClickAsObservable().Subscribe(_ => {
 			
+				closed = true;
 				AdController.HidePopUpRectangle();
 				
 				Tulip.SingletonMonoBehaviour<AudioManager>.Instance.PlaySE(SEType.CommonSelect);
@@ -85,10 +87,10 @@ namespace GARRINO.UI.Common {
 			obj.Descendants().First(g => g.name == "PointIcon").SetActive(false);
 			obj.Descendants().First(g => g.name == "Point").SetActive(false);
 			
-			// フェードインモーションをした後に広告を表示する
+			// フェードインモーションをした後に広告を表示する（閉じられた後は表示しない）
 			FadeInAnimator.Animate(obj, () =>
 			{
-				AdController.ShowPopUpRectangle();
+				if (!closed) AdController.ShowPopUpRectangle();
 			});
 			
 		}
