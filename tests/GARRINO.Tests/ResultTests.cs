@@ -18,11 +18,6 @@ namespace GARRINO.Tests
             PlayerPrefsManager.DoneTutorial = true;
         }
 
-        static string[] PopUpTexts()
-        {
-            return GameObject.FindGameObjectsWithTag(Tag.UI.Tutorial.Description).Select(g => g.GetComponent<Text>().text).ToArray();
-        }
-
         static float Alpha(string tag) { return GameObject.FindGameObjectWithTag(tag).GetComponent<Image>().color.a; }
 
         static void Click(string tag) { Scenes.PopUpButton(tag).onClick.Invoke(); }
@@ -81,16 +76,16 @@ namespace GARRINO.Tests
             Scenes.ShowResult(1, 450, 0);
             Engine.Run(1);
             Assert.Equal(new[] { 0f, 1f }, new[] { Alpha(Tag.UI.Result.MissionNewIcon), Alpha(Tag.UI.Result.UpgradeNewIcon) });
-            Assert.Equal(new[] { "Sawが開放されました！" }, PopUpTexts());
+            Assert.Equal(new[] { "Sawが開放されました！" }, Scenes.PopUpTexts());
             var ok = (RectTransform)GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.YesButton).transform;
             Assert.Equal(0.11f, ok.anchorMin.y); // the OK button sits near the bottom of the pop-up
             Engine.Platform = RuntimePlatform.Android;
             Click(Tag.UI.Tutorial.YesButton);
-            Assert.True(Engine.RunUntil(() => PopUpTexts().SequenceEqual(new[] { "Axeが開放されました！" }), 1));
+            Assert.True(Engine.RunUntil(() => Scenes.PopUpTexts().SequenceEqual(new[] { "Axeが開放されました！" }), 1));
             Assert.Equal("0", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
             Click(Tag.UI.Tutorial.YesButton); // OK while it still fades in: its ad is not shown after it has been hidden
             Engine.Run(2);
-            Assert.Empty(PopUpTexts());
+            Assert.Empty(Scenes.PopUpTexts());
             Assert.EndsWith("hideAdGenerationPopUpRectangle()", Log.Last(l => l.Contains("PopUpRectangle")));
             Assert.Equal("45", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
 
@@ -98,7 +93,7 @@ namespace GARRINO.Tests
             Engine.Run(1);
             Scenes.ShowResult(2, 450, 0);
             Engine.Run(3);
-            Assert.Empty(PopUpTexts());
+            Assert.Empty(Scenes.PopUpTexts());
             Assert.Equal(0f, Alpha(Tag.UI.Result.UpgradeNewIcon));
             Assert.Equal("90", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
         }
@@ -110,14 +105,14 @@ namespace GARRINO.Tests
             Scenes.ShowResult(1, 95, 0);
             Engine.Run(1);
             Assert.Equal(10, PlayerPrefsManager.Point);
-            Assert.Single(PopUpTexts());
+            Assert.Single(Scenes.PopUpTexts());
 
             Click(Tag.UI.Tutorial.YesButton);
             Engine.Run(1);
             Assert.Contains("Application.OpenURL: " + URL.Review(), Log);
             Assert.True(PlayerPrefsManager.DoneReview);
             Assert.Equal(10 + 29, PlayerPrefsManager.Point); // ceil(95 x 0.3)
-            Assert.Empty(PopUpTexts());
+            Assert.Empty(Scenes.PopUpTexts());
         }
 
         [Fact]
@@ -133,7 +128,7 @@ namespace GARRINO.Tests
             Engine.Run(1);
             Assert.Equal(10, PlayerPrefsManager.Point);
             Assert.False(PlayerPrefsManager.DoneTwitter);
-            Assert.Single(PopUpTexts());
+            Assert.Single(Scenes.PopUpTexts());
 
             SocialWorker.NextResult = SocialWorkerResult.Success;
             Click(Tag.UI.Tutorial.YesButton);
@@ -141,7 +136,7 @@ namespace GARRINO.Tests
             Assert.Contains("SocialWorker.PostTwitter(" + AdSelector.ShareMessage() + ", , ) -> Success", Log);
             Assert.Equal(10 + 29, PlayerPrefsManager.Point);
             Assert.True(PlayerPrefsManager.DoneTwitter);
-            Assert.Empty(PopUpTexts());
+            Assert.Empty(Scenes.PopUpTexts());
             Assert.Null(GameObject.FindGameObjectWithTag(Tag.UI.Result.TwitterButton));
             Assert.Equal("39", Scenes.ResultCounter(Tag.UI.Result.TotalPoint));
         }
@@ -159,7 +154,7 @@ namespace GARRINO.Tests
             Assert.Equal("15", GameObject.FindGameObjectWithTag(Tag.UI.Tutorial.Point).GetComponent<Text>().text); // ceil(10 x 1.5)
             Click(Tag.UI.Tutorial.NoButton);
             Engine.Run(1);
-            Assert.Empty(PopUpTexts());
+            Assert.Empty(Scenes.PopUpTexts());
             // No while the pop-up still fades in: its ad is not shown after it has been hidden.
             Click(Tag.UI.Result.MovieButton);
             Engine.Step();
@@ -180,7 +175,7 @@ namespace GARRINO.Tests
             Engine.Run(1);
             Assert.Equal(10 + 15, PlayerPrefsManager.Point);
             Assert.All(sources, s => Assert.Equal(1f, s.volume));
-            Assert.Empty(PopUpTexts());
+            Assert.Empty(Scenes.PopUpTexts());
         }
     }
 }

@@ -46,6 +46,12 @@ namespace GARRINO.Tests
 
     internal static partial class Scenes
     {
+        /// <summary>The descriptions of every pop-up on screen, made from the "Prefabs/PopUp" prefab.</summary>
+        internal static string[] PopUpTexts()
+        {
+            return GameObject.FindGameObjectsWithTag(Tag.UI.Tutorial.Description).Select(g => g.GetComponent<Text>().text).ToArray();
+        }
+
         /// <summary>The "Prefabs/PopUp" prefab: background, description, yes/no buttons, point icon and text,
         /// each named and tagged as TutorialPopUp and the other pop-ups look them up.</summary>
         internal static void RegisterTutorialPopUpPrefab()

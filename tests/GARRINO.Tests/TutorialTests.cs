@@ -190,9 +190,8 @@ namespace GARRINO.Tests
         {
             PlayerPrefsManager.MaxDamage = 450;
             FirstResultScreen(450, 0);
-            System.Func<string[]> texts = () => GameObject.FindGameObjectsWithTag(Tag.UI.Tutorial.Description).Select(g => g.GetComponent<Text>().text).ToArray();
-            Assert.True(Engine.RunUntil(() => texts().Any(m => m.StartsWith("マゾォにダメージを与えると")), 2));
-            Assert.Contains("Sawが開放されました！", texts());
+            Assert.True(Engine.RunUntil(() => Scenes.PopUpTexts().Any(m => m.StartsWith("マゾォにダメージを与えると")), 2));
+            Assert.Contains("Sawが開放されました！", Scenes.PopUpTexts());
             Assert.Single(GameObject.FindGameObjectsWithTag(Tag.UI.Tutorial.YesButton));
         }
 
