@@ -116,8 +116,8 @@ namespace GARRINO.Ad
         /// </summary>
         public static bool ShouldInterstitial()
         {
-            var num = Random.Range(0, 100);
-            if (num < interstitialPercentage)
+            var random = Random.Range(0, 100);
+            if (random < interstitialPercentage)
             {
                 return true;
             }
@@ -127,8 +127,8 @@ namespace GARRINO.Ad
 
         public static bool ShouldMovie()
         {
-            var num = Random.Range(0, 100);
-            if (num < moviePercentage)
+            var random = Random.Range(0, 100);
+            if (random < moviePercentage)
             {
                 return true;
             }
