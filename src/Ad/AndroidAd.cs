@@ -147,14 +147,12 @@ namespace GARRINO.Ad
 
         private static bool CanShowAdmobDelayPopUp()
         {
-            bool can = GetPluginInstance().CallStatic<AndroidJavaObject>("getInstance").Call<bool>("canShowAdmobDelayPopUp");
-            return can;
+            return GetPluginInstance().CallStatic<AndroidJavaObject>("getInstance").Call<bool>("canShowAdmobDelayPopUp");
         }
 
         private static bool CanShowAdGenerationDelayPopUp()
         {
-            bool can = GetPluginInstance().CallStatic<AndroidJavaObject>("getInstance").Call<bool>("canShowAdGenerationDelayPopUp");
-            return can;
+            return GetPluginInstance().CallStatic<AndroidJavaObject>("getInstance").Call<bool>("canShowAdGenerationDelayPopUp");
         }
 
         /// <summary>
@@ -172,8 +170,7 @@ namespace GARRINO.Ad
 
         public static bool CanShowMaio()
         {
-            bool can = GetPluginInstance().CallStatic<AndroidJavaObject>("getInstance").Call<bool>("canShowMaio");
-            return can;
+            return GetPluginInstance().CallStatic<AndroidJavaObject>("getInstance").Call<bool>("canShowMaio");
         }
     }
 }

@@ -234,14 +234,12 @@ namespace GARRINO.Ad
 
         private static bool CanShowAdmobDelayPopUp()
         {
-            bool can = CanShowAdmobDelayRectangle_();
-            return can;
+            return CanShowAdmobDelayRectangle_();
         }
 
         private static bool CanShowAdGenerationDelayPopUp()
         {
-            bool can = CanShowAdGenerationDelayRectangle_();
-            return can;
+            return CanShowAdGenerationDelayRectangle_();
         }
     }
 }
