@@ -269,7 +269,7 @@ namespace GARRINO.Common
         {
             // Mission 3 uses key "Mission_3". Only 1 counts as done, and there is no range check
             // on the number.
-            var done = PlayerPrefs.GetInt(s_DamageMissionPrefix + number.ToString(), 0);
+            var done = PlayerPrefs.GetInt(s_DoneMissionPrefix + number.ToString(), 0);
             return done == 1 ? true : false;
         }
 
@@ -278,7 +278,7 @@ namespace GARRINO.Common
         {
             // This only ever writes 1; apart from the DeleteAll calls below, nothing here clears a
             // mission.
-            PlayerPrefs.SetInt(s_DamageMissionPrefix + number.ToString(), 1);
+            PlayerPrefs.SetInt(s_DoneMissionPrefix + number.ToString(), 1);
         }
 
 
@@ -402,7 +402,7 @@ namespace GARRINO.Common
         private const string s_DoneTwitter = "DonwTwitter";
         private const string s_DoneReview = "DoneReview";
         private const string s_LevelKeySuffix = "_Level";
-        private const string s_DamageMissionPrefix = "Mission_";
+        private const string s_DoneMissionPrefix = "Mission_";
         private const string s_IsShowUnlockPopUpPrefix = "IsShowUnlockPopUp_";
         private const string TimeOfUpdateMasterDataKey = "TimeOfUpdateMasterData";
         private const string s_ForceUnlockKey = "ForceUnlock";
