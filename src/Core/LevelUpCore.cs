@@ -38,8 +38,6 @@ namespace GARRINO.Core
             var moneyAndAmountMasters = commonController.GetMoneyAndAmountMasters();
             var trapMasters = commonController.GetTrapMasters();
 
-            var point = PlayerPrefsManager.Point;
-
             // Builds every TrapType except None by casting 0..count-1, which assumes the enum
             // values are contiguous and start at zero.
             var trapTypes = Enumerable.Range(0, Enum.GetValues(typeof(TrapType)).Length)

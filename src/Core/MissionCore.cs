@@ -202,8 +202,7 @@ namespace GARRINO.Core
         {
             // Throws if no trap master has this id, or if its name is not a TrapType member.
             var trapMaster = SingletonMonoBehaviour<CommonController>.Instance.GetTrapMasters().First(m => m.id == weaponNumber);
-            var type = (TrapType)Enum.Parse(typeof(TrapType), trapMaster.name); 
-            return type;
+            return (TrapType)Enum.Parse(typeof(TrapType), trapMaster.name);
         }
 
         int ComboCout(MissionMaster mission)
@@ -220,8 +219,7 @@ namespace GARRINO.Core
             PlayerPrefsManager.SetDoneMission(mission.number);
             _completedMissions.Add(mission);
 
-            var str = "mission complete!\n" + mission.ToString();
-            Debug.Log(str);
+            Debug.Log("mission complete!\n" + mission.ToString());
             // Throws if OnCompleteObservable was never called, because the subject is created only
             // there.
             _completeStream.OnNext(mission.mission);

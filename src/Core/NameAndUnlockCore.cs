@@ -37,8 +37,7 @@ namespace GARRINO.Core
 
         TrapType TrapTypeWithString(string str)
         {
-            var ret = (TrapType)System.Enum.Parse(typeof(TrapType), str);
-            return ret;
+            return (TrapType)System.Enum.Parse(typeof(TrapType), str);
         }
 
         // true: locked.

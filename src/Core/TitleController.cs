@@ -121,7 +121,7 @@ namespace GARRINO.Core
                        var observableTransit = root.GetComponent<GARRINO.Common.IObservableTransit>();
                        // Initialize runs before In() so the main scene is set up before its entry
                        // transition plays.
-                       var m = root.GetComponent<MainController>(); m.Initialize();
+                       root.GetComponent<MainController>().Initialize();
                        observableTransit.In();
                      });
 
@@ -139,7 +139,7 @@ namespace GARRINO.Core
                      {
                        GameObject root = mainScene.GetRootGameObjects().Single();
                        var observableTransit = root.GetComponent<GARRINO.Common.IObservableTransit>();
-                       var m = root.GetComponent<MainController>(); m.Initialize();
+                       root.GetComponent<MainController>().Initialize();
 
                        // Subscribed before In() so a completion signal raised during In() is not
                        // missed.
@@ -167,8 +167,7 @@ namespace GARRINO.Core
 
                        if (sceneName == Common.SceneName.LevelUp)
                        {
-                         var c = root.GetComponent<LevelUpController>();
-                         c.Initialize();
+                         root.GetComponent<LevelUpController>().Initialize();
                        }
 
                        observableTransit.In();
