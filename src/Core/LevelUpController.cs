@@ -208,8 +208,8 @@ namespace GARRINO.Core
 			yield return SceneController.OnLoadAsyncAdditiveObservable(Common.SceneName.Tutorial).First().ToYieldInstruction();
 
 			// The tutorial scene must hold exactly one root object, or Single throws.
-			var tutorialScene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(Common.SceneName.Tutorial).GetRootGameObjects().Single();
-			var tutorialPresenter = tutorialScene.GetComponent<GARRINO.UI.Common.TutorialPresenter>();
+			var tutorialRoot = UnityEngine.SceneManagement.SceneManager.GetSceneByName(Common.SceneName.Tutorial).GetRootGameObjects().Single();
+			var tutorialPresenter = tutorialRoot.GetComponent<GARRINO.UI.Common.TutorialPresenter>();
 			tutorialPresenter.Initialize(TutorialStep.FirstPowerUp);
 			tutorialPresenter.Animate();
 		}
