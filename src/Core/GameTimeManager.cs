@@ -62,9 +62,9 @@ namespace GARRINO.Core
 					if(Time.timeScale!=0) _timeWithoutDamage.Value+=Time.deltaTime/Time.timeScale;
 				}).AddTo(disposables);
 			});
-			var player = GameObject.FindGameObjectWithTag(Tag.Doll.Core);
+			var doll = GameObject.FindGameObjectWithTag(Tag.Doll.Core);
 			// Any damage restarts the damage-free count from 0.
-			player.GetComponent<Doll.IDamageAsObservable>().OnDamageAsObservable().Subscribe(hitData=>{
+			doll.GetComponent<Doll.IDamageAsObservable>().OnDamageAsObservable().Subscribe(hitData=>{
 				_timeWithoutDamage.Value=0;
 			});
 			// Reaching the limit stops the timer and resets the count before signalling the end,
