@@ -146,12 +146,12 @@ namespace GARRINO.Core
                     // 動画の表示額を計算
                     // ダメージ最大プレイ時と今回のポイントを比較し、
                     // 大きい方に動画視聴インセンティブを乗算して報酬量とする
-                    var damageOfmax = DamageToPoint.Calculate(PlayerPrefsManager.MaxDamage);
-                    var damageOfNow = DamageToPoint.Calculate(info.damage);
+                    var pointOfMax = DamageToPoint.Calculate(PlayerPrefsManager.MaxDamage);
+                    var pointOfNow = DamageToPoint.Calculate(info.damage);
                     // 動画視聴インセンティブの倍率
                     var movieRewardInsentive = AdSelector.Insentive();
-                    var applyInsentiveMax = damageOfmax * movieRewardInsentive;
-                    var applyInsentiveNow = damageOfNow * movieRewardInsentive;
+                    var applyInsentiveMax = pointOfMax * movieRewardInsentive;
+                    var applyInsentiveNow = pointOfNow * movieRewardInsentive;
                     var movieReward = Mathf.CeilToInt(Mathf.Max(applyInsentiveMax, applyInsentiveNow));
 
                     popUpPresenterManager.ShowMoviePopUp(movieReward);
