@@ -196,23 +196,23 @@ namespace GARRINO.Core
                 .DoOnCancel(() =>
                 {
                     // On skip the whole line is joined and shown at once, then the paragraph ends.
-                    var temp = string.Empty;
-                    str.ForEach(t => { temp += t; });
-                    text.text = temp;
+                    var wholeText = string.Empty;
+                    str.ForEach(t => { wholeText += t; });
+                    text.text = wholeText;
                     PlayNext(scenario);
                 }).Subscribe(i =>
                 {
-                    string temp = string.Empty;
+                    string shownText = string.Empty;
                     if (index != 0)
                     {
-                        Enumerable.Range(0, index).ToList().ForEach(j => { temp += str[j]; });
+                        Enumerable.Range(0, index).ToList().ForEach(j => { shownText += str[j]; });
                     }
 
                     // Tick i is zero based, so i + 1 characters are shown; for "abc" the ticks
                     // show "a", "ab", "abc".
-                    temp += str[index].Substring(0, (int) i + 1);
+                    shownText += str[index].Substring(0, (int) i + 1);
 
-                    text.text = temp;
+                    text.text = shownText;
                     SingletonMonoBehaviour<AudioManager>.Instance.PlaySE(SEType.Talk);
                 });
         }
