@@ -173,7 +173,7 @@ namespace GARRINO.Room
             {
                 var index = orderdXList.IndexOf(x);
                 var minX = orderdXList[index - 1];
-                var prefab = GameObject.Instantiate(_prefab, transform) as GameObject;
+                var prefab = GameObject.Instantiate(_prefab, transform);
                 var prefabCollider = prefab.GetComponent<BoxCollider2D>();
                 // The segment keeps the full wall thickness and spans only the gap between the two
                 // cut points.
@@ -197,7 +197,7 @@ namespace GARRINO.Room
             {
                 var index = orderdYList.IndexOf(y);
                 var minY = orderdYList[index - 1];
-                var prefab = GameObject.Instantiate(_prefab, transform) as GameObject;
+                var prefab = GameObject.Instantiate(_prefab, transform);
                 var prefabCollider = prefab.GetComponent<BoxCollider2D>();
                 prefabCollider.size = new Vector2(wall.size.x, Mathf.Abs(y - minY));
                 prefabCollider.offset = new Vector2(wallBounds.center.x, (y + minY) / 2f);
