@@ -83,21 +83,21 @@ namespace GARRINO.Room
 		/// </summary>
 		public void Setup()
 		{
-			var wallObservable = gameObject
+			var wallRenderers = gameObject
 				.Descendants()
 				.OfComponent<SpriteRenderer>();
 
 			//描く要素を取得しておく
-			_floor = wallObservable.First(wall => wall.name == "Floor");
-			_leftWall = wallObservable.First(wall => wall.name == "LeftWall");
-			_rightWall = wallObservable.First(wall => wall.name == "RightWall");
-			_roof = wallObservable.First(wall => wall.name == "Roof");
+			_floor = wallRenderers.First(wall => wall.name == "Floor");
+			_leftWall = wallRenderers.First(wall => wall.name == "LeftWall");
+			_rightWall = wallRenderers.First(wall => wall.name == "RightWall");
+			_roof = wallRenderers.First(wall => wall.name == "Roof");
 
 			_backs = new List<SpriteRenderer>();
 
-			_backs.Add(wallObservable.First(wall => wall.name == "CenterBack"));
-			_backs.Add(wallObservable.First(wall => wall.name == "LeftBack"));
-			_backs.Add(wallObservable.First(wall => wall.name == "RightBack"));
+			_backs.Add(wallRenderers.First(wall => wall.name == "CenterBack"));
+			_backs.Add(wallRenderers.First(wall => wall.name == "LeftBack"));
+			_backs.Add(wallRenderers.First(wall => wall.name == "RightBack"));
 
 			// Backs start visible here, but Start calls Clear right after Setup, so nothing stays
 			// visible until Draw is called.
