@@ -61,8 +61,7 @@ namespace GARRINO.Trap
             gameObject.FixedUpdateAsObservable()
                 .Take(1)
                 .Subscribe(_ => {
-                    var cachedAudioManager = Tulip.SingletonMonoBehaviour<AudioManager>.Instance;
-                    cachedAudioManager.PlaySE(SEType.Bow);
+                    Tulip.SingletonMonoBehaviour<AudioManager>.Instance.PlaySE(SEType.Bow);
                     rigidBody.velocity = force * Mathf.Pow(10f, _magnification);
                 });
         }

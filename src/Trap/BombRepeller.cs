@@ -24,8 +24,7 @@ namespace GARRINO.Trap
 
             _repelStream.Where(_ => core.Attackable())
                 .Subscribe(target => {
-                    var cachedAudioManager = Tulip.SingletonMonoBehaviour<AudioManager>.Instance;
-                    cachedAudioManager.PlaySE(SEType.Bomb);
+                    Tulip.SingletonMonoBehaviour<AudioManager>.Instance.PlaySE(SEType.Bomb);
                     core.Attacked();
                     target.GetComponent<IDamageable>().Damage(core.GetHitParameter());
                     target.GetComponent<IScratchable>().Scratch(core.GetHitParameter().damage);

@@ -66,8 +66,7 @@ namespace GARRINO.Trap
         }
 
         private void Fire() {
-            var cachedAudioManager = Tulip.SingletonMonoBehaviour<AudioManager>.Instance;
-            cachedAudioManager.PlaySE(SEType.FireGun);
+            Tulip.SingletonMonoBehaviour<AudioManager>.Instance.PlaySE(SEType.FireGun);
             var dir = dollPosition - transform.position;
             // Only colliders on the "Body" layer are hit, at any distance along the line toward
             // the doll.
