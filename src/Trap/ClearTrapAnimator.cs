@@ -41,9 +41,6 @@ namespace GARRINO.Trap
         private void Start() {
             var duration = 0.5f;
             GameObject.FindGameObjectWithTag(Common.Tag.UI.Main.ClearButton).GetComponent<UI.Main.IObservableClear>().OnClearObservable().Subscribe(_ => {
-                var scaleX = _mask.transform.localScale;
-                // This copy is never applied; the tween below scales the mask.
-                scaleX.x = 1500;
                 DOTween.Sequence().Join(_mask.transform.DOScaleX(1500, duration).SetEase(Ease.Linear))
                 .Join(_line.transform.DOLocalMoveX(377, duration).SetEase(Ease.Linear))
                 .OnComplete(() => {
