@@ -52,10 +52,10 @@ namespace GARRINO.Trap
 
             // Holds the last type chosen on the trap buttons; None means nothing is selected, so
             // no new trap is placed.
-            var trapNotCached = TrapType.None;
+            var selectedTrapType = TrapType.None;
             var prepareTrapObservable = GameObject.FindGameObjectWithTag(Tag.UI.Main.TrapButton.Root).GetComponent<IObservablePrepare>().OnPrepareTrapObservable();
             prepareTrapObservable.Subscribe(trap => {
-                trapNotCached = trap;
+                selectedTrapType = trap;
             });
 
             // Single throws unless exactly one object has the room sprite tag.
@@ -81,17 +81,17 @@ namespace GARRINO.Trap
                     {
                         // Both the amount limit and the wallet must allow installation before a
                         // new trap is taken from the pool.
-                        if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && trapNotCached != TrapType.None)
+                        if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && selectedTrapType != TrapType.None)
                         {
-                            Prepare(pos, trapNotCached);
+                            Prepare(pos, selectedTrapType);
                         }
                     }
                 }
                 else
                 {
-                    if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && trapNotCached != TrapType.None)
+                    if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && selectedTrapType != TrapType.None)
                     {
-                        Prepare(pos, trapNotCached);
+                        Prepare(pos, selectedTrapType);
                     }
                 }
             });
