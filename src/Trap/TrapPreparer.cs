@@ -59,8 +59,8 @@ namespace GARRINO.Trap
             });
 
             // Single throws unless exactly one object has the room sprite tag.
-            var on = GameObject.FindGameObjectsWithTag(Tag.Room.Sprite).Single().GetComponent<IObservableDrag>().OnBeginDragObservable();
-            on.Select(pos => ConvertPosition(pos)).Subscribe(pos => {
+            var beginDragObservable = GameObject.FindGameObjectsWithTag(Tag.Room.Sprite).Single().GetComponent<IObservableDrag>().OnBeginDragObservable();
+            beginDragObservable.Select(pos => ConvertPosition(pos)).Subscribe(pos => {
                 var traps = GameObject.FindGameObjectsWithTag(Tag.Trap.Core);
                 if(traps.Any())
                 {
