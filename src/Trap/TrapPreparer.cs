@@ -105,8 +105,7 @@ namespace GARRINO.Trap
             trap.GetComponents<IInitializableTrap>().ForEach(component => {
                 component.Initialize();
             });
-            var iMover = trap.GetComponent<TrapMover>();
-            iMover.Move(position);
+            trap.GetComponent<TrapMover>().Move(position);
         }
 
         Vector3 ConvertPosition(Vector2 screenPosition)
