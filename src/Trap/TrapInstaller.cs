@@ -51,7 +51,7 @@ namespace GARRINO.Trap
             return _iAmount ?? (_iAmount = GameObject.FindGameObjectWithTag(Tag.Core.Amount).GetComponent<IAmount>());
         }
 
-        private IRoomAreaDetailTypeableWithPosition GetIRoomAreaDetailTypeWithPosition()
+        private IRoomAreaDetailTypeableWithPosition GetIRoomAreaDetailTypeableWithPosition()
         {
             return _iRoomAreaDetailTypeableWithPosition ?? (_iRoomAreaDetailTypeableWithPosition = GameObject.FindGameObjectWithTag(Tag.Room.Area).GetComponent<IRoomAreaDetailTypeableWithPosition>());
         }
@@ -84,7 +84,7 @@ namespace GARRINO.Trap
             {
                 SingletonMonoBehaviour<AudioManager>.Instance.PlaySE(SEType.InstallTrap);
                 var roomAreaDetailType =
-                    GetIRoomAreaDetailTypeWithPosition().Get(transform.position);
+                    GetIRoomAreaDetailTypeableWithPosition().Get(transform.position);
                 gameObject.GetComponent<ITrapPositionFixer>().Fix(roomAreaDetailType);
 
                 InstallMoreTeleportIfNeed();
@@ -154,7 +154,7 @@ namespace GARRINO.Trap
             // Reset to the origin first, so a pooled instance does not keep its previous position
             // if no branch below assigns one.
             t.transform.position = Vector3.zero;
-            var roomAreaDetailType = GetIRoomAreaDetailTypeWithPosition().Get(transform.position);
+            var roomAreaDetailType = GetIRoomAreaDetailTypeableWithPosition().Get(transform.position);
             var tRoomAreaDetailType = RoomAreaDetailType.None;
             if (CanInstallSymmetry(roomAreaDetailType))
             {
