@@ -203,18 +203,18 @@ namespace GARRINO.Trap
             var candidateBound = GetComponent<IBoundsable>().GetBounds();
             // The trap tag of the opposite surface gives the plane the mirrored bounds are moved
             // onto. For a floor or roof only y changes; for a wall only x changes.
-            var gameObject = GameObject.FindGameObjectWithTag(SymmetryTag(roomAreaDetailType));
+            var symmetryObject = GameObject.FindGameObjectWithTag(SymmetryTag(roomAreaDetailType));
             var candidate = candidateBound;
 
             if (roomAreaDetailType == RoomAreaDetailType.Roof ||
                 roomAreaDetailType == RoomAreaDetailType.Floor)
             {
-                candidate.center = new Vector3(candidate.center.x, gameObject.transform.position.y,
+                candidate.center = new Vector3(candidate.center.x, symmetryObject.transform.position.y,
                     candidate.center.z);
             }
             else
             {
-                candidate.center = new Vector3(gameObject.transform.position.x, candidate.center.y,
+                candidate.center = new Vector3(symmetryObject.transform.position.x, candidate.center.y,
                     candidate.center.z);
             }
             var boundsEnumerable = gameObjects.Where(g => g != this.gameObject).Select(g => g.GetComponent<IBoundsable>().GetBounds());
@@ -246,18 +246,18 @@ namespace GARRINO.Trap
 
         private Vector3 SymmetryPosition(RoomAreaDetailType roomAreaDetailType, Vector3 basePosition)
         {
-            var gameObject = GameObject.FindGameObjectWithTag(SymmetryTag(roomAreaDetailType));
+            var symmetryObject = GameObject.FindGameObjectWithTag(SymmetryTag(roomAreaDetailType));
             if (roomAreaDetailType == RoomAreaDetailType.Roof ||
                 roomAreaDetailType == RoomAreaDetailType.Floor)
             {
                 var position = basePosition;
-                position.y = gameObject.transform.position.y;
+                position.y = symmetryObject.transform.position.y;
                 return position;
             }
             else
             {
                 var position = basePosition;
-                position.x = gameObject.transform.position.x;
+                position.x = symmetryObject.transform.position.x;
                 return position;
             }
         }
