@@ -52,15 +52,15 @@ namespace GARRINO.Trap
 
             // Holds the last type chosen on the trap buttons; None means nothing is selected, so
             // no new trap is placed.
-            var trapNotCached = TrapType.None;
+            var selectedTrapType = TrapType.None;
             var prepareTrapObservable = GameObject.FindGameObjectWithTag(Tag.UI.Main.TrapButton.Root).GetComponent<IObservablePrepare>().OnPrepareTrapObservable();
             prepareTrapObservable.Subscribe(trap => {
-                trapNotCached = trap;
+                selectedTrapType = trap;
             });
 
             // Single throws unless exactly one object has the room sprite tag.
-            var on = GameObject.FindGameObjectsWithTag(Tag.Room.Sprite).Single().GetComponent<IObservableDrag>().OnBeginDragObservable();
-            on.Select(pos => ConvertPosition(pos)).Subscribe(pos => {
+            var beginDragObservable = GameObject.FindGameObjectsWithTag(Tag.Room.Sprite).Single().GetComponent<IObservableDrag>().OnBeginDragObservable();
+            beginDragObservable.Select(pos => ConvertPosition(pos)).Subscribe(pos => {
                 var traps = GameObject.FindGameObjectsWithTag(Tag.Trap.Core);
                 if(traps.Any())
                 {
@@ -81,17 +81,17 @@ namespace GARRINO.Trap
                     {
                         // Both the amount limit and the wallet must allow installation before a
                         // new trap is taken from the pool.
-                        if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && trapNotCached != TrapType.None)
+                        if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && selectedTrapType != TrapType.None)
                         {
-                            Prepare(pos, trapNotCached);
+                            Prepare(pos, selectedTrapType);
                         }
                     }
                 }
                 else
                 {
-                    if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && trapNotCached != TrapType.None)
+                    if(GetIAmount().CanInstall() && GetIWallet().CanInstall() && selectedTrapType != TrapType.None)
                     {
-                        Prepare(pos, trapNotCached);
+                        Prepare(pos, selectedTrapType);
                     }
                 }
             });
@@ -105,8 +105,7 @@ namespace GARRINO.Trap
             trap.GetComponents<IInitializableTrap>().ForEach(component => {
                 component.Initialize();
             });
-            var iMover = trap.GetComponent<TrapMover>();
-            iMover.Move(position);
+            trap.GetComponent<TrapMover>().Move(position);
         }
 
         Vector3 ConvertPosition(Vector2 screenPosition)
