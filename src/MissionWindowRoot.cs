@@ -39,7 +39,7 @@ namespace GARRINO
                     this.UpdateAsObservable().Where(_ => completeCache.Any()).Where(_ => !animating).Subscribe(_ =>
                     {
                         animating = true;
-                        var go = Instantiate(_prefab, transform, false) as GameObject;
+                        var go = Instantiate(_prefab, transform, false);
                         Text txt = go.GetComponentInChildren<Text>();
                         var rectTrans = go.GetComponent<RectTransform>();
                         // Takes the newest entry first, so queued completions show last in, first

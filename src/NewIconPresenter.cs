@@ -48,7 +48,7 @@ namespace GARRINO
                         if (damageCondition < damageMax)
                         {
                             //damage/damageMax * sliderMaxSize
-                            var normalized = (float)damageCondition / (float)damageMax;
+                            var normalized = (float)damageCondition / damageMax;
                             var size = transform.parent.GetComponent<RectTransform>().rect;
                             // Centres the icon on the fraction. For example, damage 30 of 120 on a
                             // 400-wide slider gives 100 minus half the icon width.
