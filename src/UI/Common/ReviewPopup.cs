@@ -38,8 +38,7 @@ namespace GARRINO.UI.Common
             
             //Yes
             var yesButton = popUpInstance.Descendants().First(g => g.name == "YesButton").GetComponent<Button>();
-            IObservable<Unit> yesObservable = yesButton.OnClickAsObservable();
-            yesObservable
+            yesButton.OnClickAsObservable()
                 .ThrottleFirst(TimeSpan.FromSeconds(Consts.s_clickInterval))
                 .Subscribe(_ =>
                 {
@@ -68,9 +67,8 @@ namespace GARRINO.UI.Common
 
             //No
             var noButton = popUpInstance.Descendants().First(g => g.name == "NoButton").GetComponent<Button>();
-            IObservable<Unit> noObservable = noButton.OnClickAsObservable();
 
-            noObservable
+            noButton.OnClickAsObservable()
                 .ThrottleFirst(TimeSpan.FromSeconds(Consts.s_clickInterval))
                 .Subscribe(_ =>
                 {

@@ -63,9 +63,8 @@ namespace GARRINO.UI.Main
 		int FetchMaxDamage()
 		{
 			var step = PlayerPrefsManager.ScenarioStep;
-			var maxDamage = CommonController.Instance.GetScenarioCore().GetScenarios()[step].damageCondition;
 
-			return maxDamage;
+			return CommonController.Instance.GetScenarioCore().GetScenarios()[step].damageCondition;
 		}
 	}
 }
