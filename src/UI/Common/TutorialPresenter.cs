@@ -402,8 +402,8 @@ namespace GARRINO.UI.Common
             yield return popUp.OnHideObservable().Take(1).ToYieldInstruction();
             this.sphere.gameObject.SetActive(true);
             {
-                var moneyText = GameObject.FindGameObjectWithTag(Tag.UI.Main.AmountText).GetComponent<RectTransform>();
-                Vector3 target = moneyText.transform.position;
+                var amountText = GameObject.FindGameObjectWithTag(Tag.UI.Main.AmountText).GetComponent<RectTransform>();
+                Vector3 target = amountText.transform.position;
                 target.z = 0f;
                 this.sphere.transform.position = target;
                 target.y += 100f;
