@@ -81,8 +81,8 @@ namespace GARRINO
           GameObject bodyRoot = GameObject.FindGameObjectWithTag(Tag.Doll.BodyRoot);
           // The body is shifted so the "Breast" bone, not the root, lands on the destination
           // portal.
-          GameObject tailBone = bodyRoot.Descendants().Where(g => g.name == "Breast").First();
-          UnityEngine.Vector3 positionDelta = teleport.transform.position - tailBone.transform.position;
+          GameObject breastBone = bodyRoot.Descendants().Where(g => g.name == "Breast").First();
+          UnityEngine.Vector3 positionDelta = teleport.transform.position - breastBone.transform.position;
           // The body is disabled while moved so its colliders do not trip triggers along the way.
           bodyRoot.SetActive(false);
           bodyRoot.transform.position += positionDelta;
