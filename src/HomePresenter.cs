@@ -28,14 +28,14 @@ namespace GARRINO
                 {
                     // Publish().RefCount() shares one subscription to the state stream between the
                     // Play and Stop handlers.
-                    var whenGameStatePlaying = GameObject.FindGameObjectWithTag(Tag.Core.MainController)
+                    var stateStream = GameObject.FindGameObjectWithTag(Tag.Core.MainController)
                                                          .GetComponent<IObservableGameState>().OnGameStateObservable().Publish().RefCount();
-                    whenGameStatePlaying.Where(state => state == GameState.Play).Subscribe(_ =>
+                    stateStream.Where(state => state == GameState.Play).Subscribe(_ =>
                     {
                         _button.enabled = false;
                         _img.sprite = _offSprite;
                     });
-                    whenGameStatePlaying.Where(state => state == GameState.Stop).Subscribe(_ =>
+                    stateStream.Where(state => state == GameState.Stop).Subscribe(_ =>
                     {
                         _button.enabled = true;
                         _img.sprite = _onSprite;

@@ -33,13 +33,13 @@ namespace GARRINO
 
                     // Watches MainController's state. Single() requires exactly one tagged object,
                     // and StartWith(Stop) hides the button at start.
-                    var whenGameStatePlaying = GameObject.FindGameObjectsWithTag(Tag.Core.MainController).Single()
+                    var stateStream = GameObject.FindGameObjectsWithTag(Tag.Core.MainController).Single()
                                                          .GetComponent<IObservableGameState>().OnGameStateObservable().StartWith(GameState.Stop);
-                    whenGameStatePlaying.Where(state => state == GameState.Play).Subscribe(_ =>
+                    stateStream.Where(state => state == GameState.Play).Subscribe(_ =>
                     {
                         img.color = Consts.s_visibleColor;
                     });
-                    whenGameStatePlaying.Where(state => state == GameState.Stop).Subscribe(_ =>
+                    stateStream.Where(state => state == GameState.Stop).Subscribe(_ =>
                     {
                         img.color = Consts.s_clearColor;
                     });
