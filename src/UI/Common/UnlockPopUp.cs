@@ -30,8 +30,8 @@ namespace GARRINO.UI.Common {
 			float popUpWidth = popUpSize.x * widthScale;
 			// Height is tied to width (1.1×) rather than to the prefab height. For example, a
 			// 640×1136 prefab gives a width of 620, a height of 682 and a scale of about 0.60.
-			float deviceHeight = popUpWidth * 1.1f;
-			float popUpHeightScale = deviceHeight / popUpSize.y;
+			float popUpHeight = popUpWidth * 1.1f;
+			float popUpHeightScale = popUpHeight / popUpSize.y;
 
 			// 背景画像のアンカーを設定
 			RectTransform popUpBackgroundRT = obj.Descendants().First(g => g.name == "Background").GetComponent<RectTransform>();
@@ -42,8 +42,8 @@ namespace GARRINO.UI.Common {
 
 			// 文章
 			Text description = obj.Descendants().First(g => g.name == "Description").GetComponent<Text>();
-			string untranslatedString = Tulip.SingletonMonoBehaviour<CommonController>.Instance.GetNameAndUnlockCore().GetName(type);
-			description.text = untranslatedString + "が開放されました！";
+			string trapName = Tulip.SingletonMonoBehaviour<CommonController>.Instance.GetNameAndUnlockCore().GetName(type);
+			description.text = trapName + "が開放されました！";
 			Vector2 position = description.rectTransform.anchoredPosition;
 			position.y += 50f;
 			description.rectTransform.anchoredPosition = position;
@@ -76,7 +76,7 @@ namespace GARRINO.UI.Common {
 		
 			Vector2 buttonSize = new Vector2(230f, 90f);		// ボタンサイズ
 			// Button size as a fraction of the scaled pop-up, not of the prefab.
-			Vector2 buttonSizeScale = new Vector2(buttonSize.x / popUpWidth, buttonSize.y / deviceHeight);	// ポップアップに対する大きさを算出
+			Vector2 buttonSizeScale = new Vector2(buttonSize.x / popUpWidth, buttonSize.y / popUpHeight);	// ポップアップに対する大きさを算出
 			RectTransform yesButtonRT = yesButton.GetComponent<RectTransform>();
 			float bottomMargin = 0.11f; // 下部からの余白
 			yesButtonRT.anchorMin = new Vector2((1f-buttonSizeScale.x)/2f, bottomMargin);
