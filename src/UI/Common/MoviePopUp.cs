@@ -42,18 +42,18 @@ namespace GARRINO.UI.Common
             var popUpInstance = MonoBehaviour.Instantiate(popUpPrefab, parent, false);
 
             //背景設定
-            var backGrounds = popUpInstance.Descendants().First(g => g.name == "Background");
-            var backGround = backGrounds.GetComponent<RectTransform>();
-            var backGroundSize = popUpInstance.GetComponent<RectTransform>().rect.size;
+            var backGroundObj = popUpInstance.Descendants().First(g => g.name == "Background");
+            var backGround = backGroundObj.GetComponent<RectTransform>();
+            var popUpSize = popUpInstance.GetComponent<RectTransform>().rect.size;
             // Background width is 96.875% of the popup, and its height keeps a 1:1.4 ratio to that
             // width, centred vertically. Example: a 640x1136 popup gives a width of 620, a height
             // of 868 and a height fraction of about 0.764.
-            var widthOffset = 0.96875f;
-            var width = backGroundSize.x * widthOffset;
+            var widthScale = 0.96875f;
+            var width = popUpSize.x * widthScale;
             var aspectHeight = width * 1.4f;
-            var heightOffset = aspectHeight / backGroundSize.y;
-            backGround.anchorMin = new Vector2((1 - widthOffset) / 2, (1 - heightOffset) / 2);
-            backGround.anchorMax = new Vector2(1 - (1 - widthOffset) / 2, 1 - (1 - heightOffset) / 2);
+            var heightScale = aspectHeight / popUpSize.y;
+            backGround.anchorMin = new Vector2((1 - widthScale) / 2, (1 - heightScale) / 2);
+            backGround.anchorMax = new Vector2(1 - (1 - widthScale) / 2, 1 - (1 - heightScale) / 2);
 
             //Description
             var descriptionObj = popUpInstance.Descendants().First(g => g.name == "Description");
