@@ -33,11 +33,11 @@ namespace GARRINO
                     try
                     {
                         IEnumerable<TrapType> lockedTrapTypes = types.ToList().Where(t => unlockCore.GetIsLock(t));
-                        var trap = unlockCore.GetNameAndUnlockMasters().Where(m => lockedTrapTypes.Any(t => t == m.type))
+                        var lockedMasters = unlockCore.GetNameAndUnlockMasters().Where(m => lockedTrapTypes.Any(t => t == m.type))
                                                                        .OrderBy(m => m.damage);
                         // First() throws when no locked trap has a master entry; the catch then
                         // hides the icon.
-                        var lockedTrapType = trap.First().type;
+                        var lockedTrapType = lockedMasters.First().type;
                         var damageCondition = unlockCore.GetNameAndUnlockMasters()
                                                         .First(m => m.type == lockedTrapType).damage;
 
@@ -49,10 +49,10 @@ namespace GARRINO
                         {
                             //damage/damageMax * sliderMaxSize
                             var normalized = (float)damageCondition / damageMax;
-                            var size = transform.parent.GetComponent<RectTransform>().rect;
+                            var parentRect = transform.parent.GetComponent<RectTransform>().rect;
                             // Centres the icon on the fraction. For example, damage 30 of 120 on a
                             // 400-wide slider gives 100 minus half the icon width.
-                            image.rectTransform.anchoredPosition = new Vector2(size.size.x* normalized  - image.rectTransform.rect.size.x / 2, 0);
+                            image.rectTransform.anchoredPosition = new Vector2(parentRect.size.x* normalized  - image.rectTransform.rect.size.x / 2, 0);
                             image.color = Consts.s_visibleColor;
                         }
                         else
