@@ -49,8 +49,8 @@ namespace GARRINO.UI.Common
 							var damage = PlayerPrefsManager.MaxDamage;
 							// The reward is whichever is larger, the point passed in or the value
 							// computed from the saved max damage.
-							var tmpPoint = Mathf.Max(point, DamageToPoint.CalculateForTwitter(damage));
-							PlayerPrefsManager.Point += tmpPoint;
+							var twitterPoint = Mathf.Max(point, DamageToPoint.CalculateForTwitter(damage));
+							PlayerPrefsManager.Point += twitterPoint;
 
 							FadeOutAnimator.Animate(go, () =>
 							{
