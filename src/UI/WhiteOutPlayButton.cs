@@ -23,8 +23,8 @@ namespace GARRINO.UI
 
 		public void OnPointerDown (PointerEventData data)
 		{
-			var par = 0.75f;
-			GetImage().color = new Color (par, par, par, 1.0f);
+			var grey = 0.75f;
+			GetImage().color = new Color (grey, grey, grey, 1.0f);
 			// The material must expose a float _IsWhite: 1 with 0.75 grey while pressed, 0 with
 			// 0.5 grey on release.
 			GetMaterial().SetFloat("_IsWhite", 1.0f);
