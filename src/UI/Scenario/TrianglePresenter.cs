@@ -21,8 +21,8 @@ namespace GARRINO.UI.Scenario
         public void Show()
         {
             DOTween.Sequence()
-                .Append(GetImage().DOColor(Consts.s_visibleColor, 0.3f))
-                .Append(GetImage().DOColor(Consts.s_clearColor, 0.3f))
+                .Append(GetImage().DOColor(Consts.s_visibleColor, Consts.s_fadeDuration))
+                .Append(GetImage().DOColor(Consts.s_clearColor, Consts.s_fadeDuration))
                 .SetLoops(-1).SetId(tweenId);
         }
 
